@@ -1,0 +1,417 @@
+using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using TestToolMain;
+using CommandHelper;
+
+namespace CollectionBox24
+{
+    public class Model
+    {
+        public Model()
+        {
+        }
+    }
+    /// <summary>
+    /// Page1.xaml 的交互逻辑
+    /// </summary>
+    public partial class Page1 : BasePage, System.ComponentModel.INotifyPropertyChanged
+    {
+        public class Condition : System.ComponentModel.INotifyPropertyChanged
+        {
+            private int state;
+
+            public int State
+            {
+                get { return state; }
+                set
+                {
+                    state = value;
+                    OnPropertyChanged("State");
+                }
+            }
+            public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
+            private void OnPropertyChanged(string propertyName)
+            {
+                if (PropertyChanged != null)
+                {
+                    PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+                }
+            }
+        }
+        private CommandHelper.CollectionBox24Cmd cmd = new CommandHelper.CollectionBox24Cmd();
+        bool IsReadState = false;
+        bool IsReadState_Modbus = false;
+        private System.Collections.ObjectModel.ObservableCollection<Condition> conditionEntity
+            = new System.Collections.ObjectModel.ObservableCollection<Condition>();
+        public System.Collections.ObjectModel.ObservableCollection<Condition> ConditionEntity
+        {
+            get { return conditionEntity; }
+            set
+            {
+                if (conditionEntity == value) return;
+                conditionEntity = value;
+                OnPropertyChanged("ConditionEntity");
+            }
+        }
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
+        private void OnPropertyChanged(string propertyName)
+        {
+            if (PropertyChanged != null)
+            {
+                PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+            }
+        }
+        public Page1()
+        {
+            this.InitializeComponent();
+            for (int i = 0; i < 24; i++)
+            {
+                Condition c = new Condition() { State = 0 };
+                ConditionEntity.Add(c);
+            }
+            DataContext = this;
+        }
+
+        private void BtnReadState_Click(object sender, RoutedEventArgs e)
+        {
+            var validate = this.CommValidate("IsReadState");
+            if (!validate)
+            {
+                return;
+            }
+            else if (txtAddress.Text == "")
+            {
+                App.AddSystemLog(LogEntity.LogLevelEnum.Info, "读状态前请输入地址!");
+            }
+            else
+            {
+                if (IsReadState == true)
+                {
+                    IsReadState = false;
+                    btnReadState.DataContext = false;
+                }
+                else
+                {
+                    IsReadState = true;
+                    btnReadState.DataContext = true;
+                        System.Threading.Thread thread = new System.Threading.Thread(ReadState);
+                    thread.IsBackground = true;
+                    thread.Start();
+                }
+            }
+        }
+
+        private void BtnReadState_modbus_Click(object sender, RoutedEventArgs e)
+        {
+            var validate = this.CommValidate("IsReadState_modbus");
+            if (!validate)
+            {
+                return;
+            }
+            else if (txtAddress.Text == "")
+            {
+                App.AddSystemLog(LogEntity.LogLevelEnum.Info, "读状态前请输入地址!");
+            }
+            else
+            {
+                if (IsReadState_Modbus == true)
+                {
+                    IsReadState_Modbus = false;
+                    btnReadState_modbus.DataContext = false;
+                }
+                else
+                {
+                    IsReadState_Modbus = true;
+                    btnReadState_modbus.DataContext = true;
+                    System.Threading.Thread thread = new System.Threading.Thread(ReadState_Modbus);
+                    thread.IsBackground = true;
+                    thread.Start();
+                }
+            }
+        }
+
+        private void ReadState()
+        {
+            while (IsReadState == true)
+            {
+                this.IsNum();
+                this.Dispatcher.Invoke(new Action(()=>
+                {
+                    int address;
+                    if (int.TryParse(txtAddress.Text, out address))
+                    {
+                        var data = cmd.ReadState(address);
+                        this.SendData(data);
+                    }
+                }));
+                System.Threading.Thread.Sleep(1000);
+            }
+        }
+
+        private void ReadState_Modbus()
+        {
+            while (IsReadState_Modbus == true)
+            {
+                this.IsNum();
+                this.Dispatcher.Invoke(new Action(() =>
+                {
+                    int address;
+                    if (int.TryParse(txtAddress.Text, out address))
+                    {
+                        var data = cmd.ReadState_Modbus(address);
+                        this.SendData(data);
+                    }
+                }));
+                System.Threading.Thread.Sleep(1000);
+            }
+        }
+
+        private void GetState(byte[] data)
+        {
+            int Sum = cmd.CalcSum(data.Skip(1).Take(data.Length - 3).ToArray());
+            if (data[0] == 0x2A && data[2] == 67 && data[data.Length - 1] == 10)
+            {
+                if (Sum == data[data.Length - 2])
+                {
+                    for (int i = 0; i < data.Length - 6 && i < ConditionEntity.Count; i++)
+                    {
+                        ConditionEntity[i].State = data[4 + i];
+                    }
+                }
+            }
+        }
+
+        private void GetState_Modbus(byte[] data)
+        {
+            var crc = cmd.Crc16(data.Take(data.Length - 2).ToArray());
+            if (crc[0] == data[data.Length - 1] && crc[1] == data[data.Length - 2])
+            {
+                byte[] res = data.Skip(3).Take(48).ToArray();
+                int j = 0;
+                for (int i = 0; i < this.ConditionEntity.Count && j + 1 < res.Length; i++)
+                {
+                    this.ConditionEntity[i].State = (int)cmd.BytesToUInt(0, 0, res[j], res[j+1]);
+                    j += 2;
+                }
+            }
+        }
+
+        private void Button_Click(object sender, RoutedEventArgs e)
+        {
+            this.ReadAdd();
+        }
+        private void ReadAdd()
+        {
+            var validate = this.CommValidate();
+            if (!validate)
+            {
+                return;
+            }
+            else
+            {
+                var redata = cmd.ReadAddress();
+                this.SendData(redata);
+            }
+        }
+
+        private void GetAdd(byte[] data)
+        {
+            int Sum = cmd.CalcSum(data.Skip(1).Take(data.Length - 3).ToArray());
+            if (data.Length >= 6 && data[0] == 0x2A && data[5] == 10)
+            {
+                if (Sum == data[4])
+                {
+                    this.Dispatcher.Invoke(new Action(()=>
+                    {
+                        this.txtAddress.Text = data[1].ToString();
+                    }));
+                    App.AddSystemLog(LogEntity.LogLevelEnum.Info, "读地址成功,地址为" + data[1]);
+                }
+
+            }
+            else
+            {
+                App.AddSystemLog(LogEntity.LogLevelEnum.Info, "sunpn读地址失败,验证不通过");
+            }
+        }
+
+
+        private void GetAdd_Modbus(byte[] data)
+        {
+            var crc = cmd.Crc16(data.Take(data.Length - 2).ToArray());
+            if (data.Length >= 5 && crc[0]  == data[data.Length - 1] && crc[1] == data[data.Length - 2])
+            {
+                this.Dispatcher.Invoke(new Action(() =>
+                {
+                    this.txtAddress.Text = cmd.BytesToUInt(0,0,data[3],data[4]).ToString();
+                }));
+                App.AddSystemLog(LogEntity.LogLevelEnum.Info, "Modbus读地址成功,地址为" + cmd.BytesToUInt(0,0, data[3], data[4]));
+            }
+            else
+            {
+                App.AddSystemLog(LogEntity.LogLevelEnum.Info, "Modbus读地址失败,验证不通过");
+            }
+        }
+
+
+        private void Button_Click_1(object sender, RoutedEventArgs e)
+        {
+            this.WriteAdd();
+        }
+        private void WriteAdd()
+        {
+            this.IsNum();
+            var validate = this.CommValidate();
+            if (!validate)
+            {
+                return;
+            }
+            else
+            {
+                int address;
+                if (!int.TryParse(this.txtAddress.Text, out address))
+                {
+                    return;
+                }
+                var redata = cmd.WriteAddress(address);
+                this.SendData(redata);
+            }
+        }
+
+        /// <summary>
+        /// 串口数据接收事件
+        /// </summary>
+        /// <param name="bytes"></param>
+        public override void OnSerialPortDataReceive(byte[] bytes)
+        {
+            this.ReceiveByte(bytes);
+        }
+        /// <summary>
+        /// TCP客户端数据接收事件
+        /// </summary>
+        /// <param name="bytes"></param>
+        public override void OnTcpClientDataReceive(byte[] bytes)
+        {
+            this.ReceiveByte(bytes);
+        }
+        /// <summary>
+        /// TCP服务端数据接收事件
+        /// </summary>
+        /// <param name="endPoint"></param>
+        /// <param name="bytes"></param>
+        public override void OnTcpServerDataReceive(System.Net.IPEndPoint endPoint, byte[] bytes)
+        {
+            this.ReceiveByte(bytes);
+        }
+
+        public override void OnPageHide()
+        {
+            this.IsReadState = false;
+        }
+        public override void OnPageShow()
+        {
+        }
+        public override byte GetProductCode()
+        {
+            return 0x2A;
+        }
+
+        private void ReceiveByte(byte[] bytes)
+        {
+            if (bytes == null || bytes.Length < 3)
+            {
+                return;
+            }
+            byte identify = bytes[2];
+            if (bytes.Length > 50)
+            {
+                identify = bytes[1];
+            }
+            switch (identify)
+            {
+                case 0x5A://5A读地址
+                    {
+                        this.GetAdd(bytes);
+                        break;
+                    }
+                case 0x03:
+                    this.GetAdd_Modbus(bytes);
+                    break;
+                case 0x7A://7A写地址
+                    {
+                        int Sum = this.cmd.CalcSum(bytes.Skip(1).Take(bytes.Length - 3).ToArray());
+
+                        if (bytes.Length >= 5 && bytes[0] == 0x2A && bytes[bytes.Length - 1] == 10 && Sum == bytes[4])
+                        {
+                            App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "写地址成功,sunpn与modbus共用地址");
+                        }
+                        else
+                        {
+                            App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "写地址返回指令验证失败");
+                        }
+                    }
+                    break;
+                case 0x06:
+                    break;
+                case 67:
+                    this.GetState(bytes);
+                    break;
+                case 0x04:
+                    this.GetState_Modbus(bytes);
+                    break;
+                default:
+                    App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "未找到相关产品");
+                    break;
+            }
+        }
+        public void SendData(byte[] redata)
+        {
+            if (App.SerialPortHelper != null)
+                App.SerialPortHelper.SendData(redata);
+            if (App.TcpHelper != null)
+                App.TcpHelper.SendDataSync(redata);
+            App.TcpServerSendData(redata);
+        }
+
+        public bool CommValidate(string key = "")
+        {
+            if (App.SerialPortHelper == null && App.TcpHelper == null)
+            {
+                App.AddSystemLog(LogEntity.LogLevelEnum.Info, "未打开串口或TCP!");
+                return false;
+            }
+            else if (IsReadState && key != "IsReadState")
+            {
+                App.AddSystemLog(LogEntity.LogLevelEnum.Info, "正在读状态，请先关闭!");
+                btnReadState.Focus();
+                return false;
+            }
+            else if (this.IsReadState_Modbus && key != "IsReadState_modbus")
+            {
+                App.AddSystemLog(LogEntity.LogLevelEnum.Info, "正在读状态，请先关闭!");
+                this.btnReadState_modbus.Focus();
+                return false;
+            }
+            return true;
+        }
+
+
+        private void IsNum()
+        {
+            int address = 0;
+            this.Dispatcher.Invoke(new Action(() =>
+            {
+                bool b = int.TryParse(txtAddress.Text, out address);
+                if (!b)
+                {
+                    MessageBox.Show("请输入数字");
+                    txtAddress.Focus();
+                }
+            }));
+        }
+    }
+}

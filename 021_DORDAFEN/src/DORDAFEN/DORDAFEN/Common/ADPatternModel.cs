@@ -1,0 +1,17 @@
+using Module.Models;
+
+
+
+namespace DORDAFEN
+{
+   public  class ADPatternModel
+    {
+        public int PatternValues { get; set; }
+        public string PatternName { get; set; }
+
+
+
+
+
+    }
+}
