@@ -24,6 +24,10 @@ namespace CommandHelper
         /// 该关键字用于指示当返回的数据不正确时，原因是什么
         /// </summary>
         public const string KEY_DATA_NOT_CORRECT_REASON = "DataNotCorrectReason";
+        /// <summary>
+        /// KEY_DATA_IS_CORRECT 对应的数据正确值
+        /// </summary>
+        public const string CORRECT_FLAGE = "true";
 
         #region Command方法
         /// <summary>
@@ -152,9 +156,9 @@ namespace CommandHelper
         /// </summary>
         /// <param name="data"></param>
         /// <returns></returns>
-        public int CalcSum(byte[] data)
+        public byte CalcSum(byte[] data)
         {
-            int calCheckSum = 0x000000FF & data.Select(x => (int)x).Sum() % 256;
+            byte calCheckSum = (byte)(0x000000FF & data.Select(x => (int)x).Sum() % 256);
             return calCheckSum;
         }
         #endregion

@@ -68,8 +68,8 @@ namespace TestToolMain.Helper
         private void StartReadOnNewThread() {
             if (!isReading)
             {
+                isReading = true;//须在两个线程启动前置位，否则检测线程可能立即退出
                 Task.Factory.StartNew(() => {
-                    isReading = true;
                     int tmpcount = 0;
                     while (isReading)
                     {
