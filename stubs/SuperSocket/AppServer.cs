@@ -5,6 +5,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace SuperSocket.SocketBase
@@ -102,8 +103,7 @@ namespace SuperSocket.SocketBase
 
         void Close(CloseReason reason)
         {
-            var c = client;
-            client = null;
+            var c = Interlocked.Exchange(ref client, null);
             if (c == null)
                 return;
             c.Close();
