@@ -173,7 +173,7 @@ namespace SP_MPT2RS485
         private void BtnReadADValue_Click(object sender, RoutedEventArgs e)
         {
             Task.Factory.StartNew(()=> { 
-            for(uint i=1;i<6;i++)
+            for(uint i=1;i<=6;i++)
             {
                 byte[] demo = cmd.GetReadADValueCmd(App.DeviceLocalAddress, 1, i);
                     SendData(demo);
