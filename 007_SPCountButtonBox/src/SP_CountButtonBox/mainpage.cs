@@ -3,7 +3,6 @@ using CommandHelper;
 using System.Windows;
 using System.Windows.Controls;
 using TestToolMain;
-using TestToolMain.LogEntity;
 
 namespace SP_CountButtonBox
 {
@@ -738,7 +737,7 @@ namespace SP_CountButtonBox
             {
                 xuHao = 0xFF;
                 System.Threading.Thread thread = new System.Threading.Thread(Baochun);
-                thread.Start(default(ButtonStruct));
+                thread.Start();
             }
             else
             {
@@ -751,7 +750,6 @@ namespace SP_CountButtonBox
         {
             try
             {
-                ButtonStruct button = (ButtonStruct)obj;
                 Application.Current.Dispatcher.Invoke(() => { btnRead.IsEnabled = false; });
                 for (int i = 0; i < 20; i++)
                 {
@@ -819,7 +817,7 @@ namespace SP_CountButtonBox
                     App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "请填写有效的间隔时间");
                     return;
                 }
-                jiange *= 100;
+                jiange = Math.Round(jiange * 100);
                 if (jiange < 0)
                 {
                     App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "请填写有效的间隔时间");
@@ -836,7 +834,7 @@ namespace SP_CountButtonBox
                     App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "请填写有效的延迟时间");
                     return;
                 }
-                yanchi *= 100;
+                yanchi = Math.Round(yanchi * 100);
                 if (yanchi < 0)
                 {
                     App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "请填写有效的延迟时间");
@@ -877,7 +875,7 @@ namespace SP_CountButtonBox
                     App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "请填写有效的间隔时间");
                     return;
                 }
-                jiange *= 100;
+                jiange = Math.Round(jiange * 100);
                 if (jiange < 0)
                 {
                     App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "请填写有效的间隔时间");
@@ -894,7 +892,7 @@ namespace SP_CountButtonBox
                     App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "请填写有效的延迟时间");
                     return;
                 }
-                yanchi *= 100;
+                yanchi = Math.Round(yanchi * 100);
                 if (yanchi < 0)
                 {
                     App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "请填写有效的延迟时间");
@@ -935,7 +933,7 @@ namespace SP_CountButtonBox
                     App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "请填写有效的间隔时间");
                     return;
                 }
-                jiange *= 100;
+                jiange = Math.Round(jiange * 100);
                 if (jiange < 0)
                 {
                     App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "请填写有效的间隔时间");
@@ -952,7 +950,7 @@ namespace SP_CountButtonBox
                     App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "请填写有效的延迟时间");
                     return;
                 }
-                yanchi *= 100;
+                yanchi = Math.Round(yanchi * 100);
                 if (yanchi < 0)
                 {
                     App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "请填写有效的延迟时间");
@@ -993,7 +991,7 @@ namespace SP_CountButtonBox
                     App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "请填写有效的间隔时间");
                     return;
                 }
-                jiange *= 100;
+                jiange = Math.Round(jiange * 100);
                 if (jiange < 0)
                 {
                     App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "请填写有效的间隔时间");
@@ -1010,7 +1008,7 @@ namespace SP_CountButtonBox
                     App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "请填写有效的延迟时间");
                     return;
                 }
-                yanchi *= 100;
+                yanchi = Math.Round(yanchi * 100);
                 if (yanchi < 0)
                 {
                     App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "请填写有效的延迟时间");
