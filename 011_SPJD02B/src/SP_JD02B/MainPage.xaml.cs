@@ -69,6 +69,7 @@ namespace SP_JD02B
 
             App.SerialPortHelper?.SendData(cmd.GetReadElectrostaticMonitorCmd(App.DeviceLocalAddress, 1u));
             App.TcpHelper?.SendDataSync(cmd.GetReadElectrostaticMonitorCmd(App.DeviceLocalAddress, 1u));
+            App.TcpServerSendData(cmd.GetReadElectrostaticMonitorCmd(App.DeviceLocalAddress, 1u));
         }
 
         private void HandleReadElectrostaticMonitor(byte[] bytes)
@@ -105,6 +106,7 @@ namespace SP_JD02B
 
             App.SerialPortHelper?.SendData(cmd.GetReadConfigurationParamCmd(App.DeviceLocalAddress, 1u));
             App.TcpHelper?.SendDataSync(cmd.GetReadConfigurationParamCmd(App.DeviceLocalAddress, 1u));
+            App.TcpServerSendData(cmd.GetReadConfigurationParamCmd(App.DeviceLocalAddress, 1u));
         }
 
         private void HandleReadConfigurationParam(byte[] bytes)
@@ -179,6 +181,7 @@ namespace SP_JD02B
 
             App.SerialPortHelper?.SendData(cmd.GetWriteConfigurationParamCmd(App.DeviceLocalAddress, 1u, wirelessSwitch, wirelessChannel, wirelessPower, resistanceAlarmUpperLimit, resistanceAlarmLowerLimit));
             App.TcpHelper?.SendDataSync(cmd.GetWriteConfigurationParamCmd(App.DeviceLocalAddress, 1u, wirelessSwitch, wirelessChannel, wirelessPower, resistanceAlarmUpperLimit, resistanceAlarmLowerLimit));
+            App.TcpServerSendData(cmd.GetWriteConfigurationParamCmd(App.DeviceLocalAddress, 1u, wirelessSwitch, wirelessChannel, wirelessPower, resistanceAlarmUpperLimit, resistanceAlarmLowerLimit));
         }
         #endregion
 
