@@ -204,6 +204,17 @@ namespace CollectionBox24
         {
             this.ReadAdd();
         }
+        private void BtnReadAdd_Modbus_Click(object sender, RoutedEventArgs e)
+        {
+            if (this.CommValidate())
+                this.SendData(cmd.ReaAddress_Modbus());
+        }
+        private void BtnWriteAdd_Modbus_Click(object sender, RoutedEventArgs e)
+        {
+            int address;
+            if (this.CommValidate() && int.TryParse(this.txtAddress.Text, out address))
+                this.SendData(cmd.WriteAddress_Modbus(address));
+        }
         private void ReadAdd()
         {
             var validate = this.CommValidate();
@@ -311,6 +322,7 @@ namespace CollectionBox24
         public override void OnPageHide()
         {
             this.IsReadState = false;
+            this.IsReadState_Modbus = false;
         }
         public override void OnPageShow()
         {
@@ -327,7 +339,7 @@ namespace CollectionBox24
                 return;
             }
             byte identify = bytes[2];
-            if (bytes.Length > 50)
+            if (bytes.Length > 50 || bytes[0] != 0x2A)//Modbus返回按功能码bytes[1]区分
             {
                 identify = bytes[1];
             }
