@@ -287,7 +287,7 @@ namespace HF_WSD
         }
         private void btnTiming_Click(object sender, RoutedEventArgs e)
         {
-            byte[] data = cmd.LeiJiaoShi();
+            byte[] data = cmd.GetDateTimeSyncCmd();
             SendData(data);
             Thread.Sleep(1000);
             byte[] data2 = cmd.LeiJiaoShiTwo();
@@ -295,7 +295,7 @@ namespace HF_WSD
         }
         private void btnOldTiming_Click(object sender, RoutedEventArgs e)
         {
-            byte[] data = cmd.JiaoShi(App.DeviceTargetAddress);
+            byte[] data = cmd.GetCalibrationCmd(App.DeviceTargetAddress);
             SendData(data);
         }
         private void btnNewTiming_Click(object sender, RoutedEventArgs e)

@@ -127,7 +127,7 @@ namespace CommandHelper
         public byte[] NewJiaoShi(uint TargetAddress,uint LocalAddress)
         {
             DateTime dt = System.DateTime.Now;
-            int cks = (int)(0x3a + TargetAddress + LocalAddress + 0x01+0x74+0x09 + 0x01) + int.Parse(dt.Year.ToString().Substring(0, 2)) + int.Parse(dt.Year.ToString().Substring(2, 2)) + dt.Month + dt.Day + Weeks(dt) + dt.Hour + dt.Minute + dt.Second;
+            int cks = (int)(0x3a + TargetAddress / 256 % 256 + TargetAddress % 256 + LocalAddress / 256 % 256 + LocalAddress % 256 + 0x01+0x74+0x09 + 0x01) + int.Parse(dt.Year.ToString().Substring(0, 2)) + int.Parse(dt.Year.ToString().Substring(2, 2)) + dt.Month + dt.Day + Weeks(dt) + dt.Hour + dt.Minute + dt.Second;
             byte[] spothigh_assress_buffer = BitConverter.GetBytes(TargetAddress);
             byte[] spotsend_ok1 = spothigh_assress_buffer.Take(2).Reverse().ToArray();
             byte[] spothigh_assress_buffer2 = BitConverter.GetBytes(LocalAddress);
