@@ -1,7 +1,5 @@
 using CommandHelper;
 using CommandHelper.MessageData;
-using CommandHelper.Util;
-using DataConstraintParser.Lib.Dao;
 using System;
 using System.Windows;
 using System.Windows.Controls;
