@@ -153,6 +153,7 @@ namespace CommandHelper
         /// <returns></returns>
         public uint HandleReadStateResponse(byte[] data, uint TargetAddress)
         {
+            var check = Crc16(data.Take(5).ToArray());
             if (data[0] != (byte)TargetAddress)
             {
                 return 99991;
@@ -161,7 +162,7 @@ namespace CommandHelper
             {
                 return 99992;
             }
-            else if (data[5] != 132 || data[6] != 0x0A)
+            else if (data[5] != check[1] || data[6] != check[0])
             {
                 return 99993;
             }
