@@ -127,10 +127,11 @@ namespace CommandHelper
         //3A LL LL RR RR RR RR 44 01 ND CH CL SU
         public byte[] GetReadCardParaCmd(uint AimAdress, uint LocalAdress, uint XuHao)
         {
-            string hexString = "3A             03 44 00 01 01      ";
+            string hexString = "3A             03 44 00 01         ";
             List<byte> lbs = HexStringToByte(hexString).ToList();
             lbs.InsertRange(1, ULongToByte(AimAdress, 2));
             lbs.InsertRange(3, ULongToByte(LocalAdress, 2));
+            lbs.InsertRange(9, ULongToByte(XuHao, 1));
             lbs.AddRange(Crc16(lbs.ToArray()));
             return lbs.ToArray();
         }

@@ -13,7 +13,7 @@ namespace SPCARD
     public partial class MainPage : TestToolMain.BasePage
     {
         private SPCARDCmd cmd = new SPCARDCmd();
-        private uint Cardxh = 0;
+        private uint Cardxh = 1;
         private int index = 0;
         public MainPage()
             : base() //调用BasePage无参数构造函数
