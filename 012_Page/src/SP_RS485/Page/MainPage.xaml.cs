@@ -4,7 +4,7 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using TestToolMain;
-using TestToolMain.LogEntity;
+using static TestToolMain.LogEntity;
 
 namespace SP_MHT2RS485
 {
