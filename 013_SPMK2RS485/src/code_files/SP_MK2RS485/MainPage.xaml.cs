@@ -7,7 +7,6 @@ using System.Net;
 // 添加公共库和命令的的引用
 using CommandHelper;
 using TestToolMain;
-using TestToolMain.LogEntity;
 
 namespace SP_MK2RS485
 {
@@ -235,7 +234,7 @@ namespace SP_MK2RS485
             App.SerialPortHelper?.SendData(cmd.GetReadLocalAdress());
             App.TcpHelper?.SendDataSync(cmd.GetReadLocalAdress());
 
-            App.TcpServerSendData(cmd.GetReadAddressCmd(0xFF));
+            App.TcpServerSendData(cmd.GetReadLocalAdress());
 
             panDuanByte = 0x00;
             panDuanByte2 = 0x00;
