@@ -7,7 +7,6 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using TestToolMain;
-using TestToolMain.Utility;
 
 namespace SP_SK100B
 {
