@@ -60,11 +60,8 @@ namespace CommandHelper
         {
             string handleOrderCmd = "3A"             //起始字"3A"
                 + "03"                 //产品代码
-                + "00"                  //目标地址
-                + "01"                     //本地地址
                 + "00"                     //信息长度
-                + ACTION_READ_CARD.ToString("X2")     //命令代码(读卡功能)
-                + "01";                   //序号
+                + "01";                   //信息长度
             List<byte> temp = HexStringToByte(handleOrderCmd).ToList();
             temp.InsertRange(1, ULongToByte(TargetAddress, 2));
             temp.InsertRange(3, ULongToByte(LocalAddress, 2));
@@ -119,12 +116,9 @@ namespace CommandHelper
         {
             string handleOrderCmd = "3A"             //起始字"3A"
                 + "03"                 //产品代码
-                + "00"                  //目标地址
-                + "01"                     //本地地址
-                + "00"                     //信息长度
                 + ACTION_READ_CountParam.ToString("X2")     //命令代码(读计数值功能)
-                + "00"                                      //功能码
-                + "01";                   //序号
+                + "00"                                      //信息长度
+                + "01";                   //信息长度
             List<byte> temp = HexStringToByte(handleOrderCmd).ToList();
             temp.InsertRange(1, ULongToByte(TargetAddress, 2));
             temp.InsertRange(3, ULongToByte(LocalAddress, 2));
@@ -277,13 +271,7 @@ namespace CommandHelper
         {
             string handleOrderCmd = "3A"             //起始字"3A"
                 + "03"                 //产品代码
-                + "00"                  //目标地址
-                + "01"                     //本地地址
-                + "00"                     //信息长度
-                + ACTION_WRITE_COUNTParam.ToString("X2")     //命令代码(写计数参数功能)
-                + "00"                                       //功能码
-                + "01"                                       //序号
-                + "00000000";           //参数值Hi Lo Hi Lo  重叠时间 合计数
+                + "00";                    //信息长度
             List<byte> temp = HexStringToByte(handleOrderCmd).ToList();
             temp.InsertRange(1, ULongToByte(TargetAddress, 2));
             temp.InsertRange(3, ULongToByte(LocalAddress, 2));
@@ -337,13 +325,7 @@ namespace CommandHelper
             }
             string handleOrderCmd = "3A"             //起始字"3A"
                 + "03"                 //产品代码
-                + "00"                  //目标地址
-                + "01"                     //本地地址
-                + "00"                     //信息长度
-                + ACTION_WRITE_COUNTParam.ToString("X2")     //命令代码(写计数参数功能)
-                + "00"                                       //功能码
-                + "01"                                       //序号
-                + "00000000";           //参数值Hi Lo Hi Lo  重叠时间 合计数
+                + "00";                    //信息长度
             List<byte> temp = HexStringToByte(handleOrderCmd).ToList();
             temp.InsertRange(1, ULongToByte(TargetAddress, 2));
             temp.InsertRange(3, ULongToByte(LocalAddress, 2));
@@ -401,11 +383,8 @@ namespace CommandHelper
         {
             string handleOrderCmd = "3A"             //起始字"3A"
                 + "03"                 //产品代码
-                + "00"                  //目标地址
-                + "01"                     //本地地址
                 + "00"                     //信息长度
-                + ACTION_READ_INPUTSTATE.ToString("X2")     //命令代码(读输入状态)
-                + "01";                   //序号
+                + "01";                   //信息长度
             List<byte> temp = HexStringToByte(handleOrderCmd).ToList();
             temp.InsertRange(1, ULongToByte(TargetAddress, 2));
             temp.InsertRange(3, ULongToByte(LocalAddress, 2));
@@ -468,11 +447,8 @@ namespace CommandHelper
         {
             string handleOrderCmd = "3A"             //起始字"3A"
                 + "03"                 //产品代码
-                + "00"                  //目标地址
-                + "01"                     //本地地址
                 + "00"                     //信息长度
-                + ACTION_READ_OUTPUTSTATE.ToString("X2")     //命令代码(读输出状态功能)
-                + "01";                   //序号
+                + "01";                   //信息长度
             List<byte> temp = HexStringToByte(handleOrderCmd).ToList();
             temp.InsertRange(1, ULongToByte(TargetAddress, 2));
             temp.InsertRange(3, ULongToByte(LocalAddress, 2));
@@ -593,13 +569,7 @@ namespace CommandHelper
         {
             string handleOrderCmd = "3A"             //起始字"3A"
                 + "03"                 //产品代码
-                + "00"                  //目标地址
-                + "01"                     //本地地址
-                + "00"                     //信息长度
-                + ACTION_WRITE_OUTPUTSTATE.ToString("X2")     //命令代码(写输出状态功能)
-                + "00"                                       //功能码
-                + "01"                                       //序号
-                + "00000000";           //参数值H L H L
+                + "00";                    //信息长度
             List<byte> temp = HexStringToByte(handleOrderCmd).ToList();
             temp.InsertRange(1, ULongToByte(TargetAddress, 2));
             temp.InsertRange(3, ULongToByte(LocalAddress, 2));
@@ -651,13 +621,7 @@ namespace CommandHelper
             }
             string handleOrderCmd = "3A"             //起始字"3A"
                 + "03"                 //产品代码
-                + "00"                  //目标地址
-                + "01"                     //本地地址
-                + "00"                     //信息长度
-                + ACTION_WRITE_OUTPUTSTATE.ToString("X2")     //命令代码(写输出参数功能)
-                + "00"                                       //功能码
-                + "01"                                       //序号
-                + "00000000";           //参数值
+                + "00";                    //信息长度
             List<byte> temp = HexStringToByte(handleOrderCmd).ToList();
             temp.InsertRange(1, ULongToByte(TargetAddress, 2));
             temp.InsertRange(3, ULongToByte(LocalAddress, 2));
@@ -715,10 +679,9 @@ namespace CommandHelper
         {
             string handleOrderCmd = "3A"             //起始字"3A"
                 + "03"                 //产品代码
-                + "00"                  //目标地址
-                + "01"                     //本地地址
-                + "07"                     //信息长度
-                + ACTION_READ_RFPARAM.ToString("X2");     //命令代码(读射频参数) 
+                + "00"                  //信息长度
+                + "01"                     //信息长度
+                + "07";                    //序号
             List<byte> temp = HexStringToByte(handleOrderCmd).ToList();
             temp.InsertRange(1, ULongToByte(TargetAddress, 2));
             temp.InsertRange(3, ULongToByte(LocalAddress, 2));
@@ -770,14 +733,9 @@ namespace CommandHelper
         {
             string handleOrderCmd = "3A"             //起始字"3A"
                 + "03"                 //产品代码
-                + "00"                  //目标地址
-                + "01"                     //本地地址
+                + "00"                  //信息长度
                 + "04"                     //信息长度
-                + "07"                    //功能码
-                + ACTION_WRITE_RFPARAM.ToString("X2")     //命令代码
-                +"00"                                      //射频开关
-                +"00"                                      //射频信道
-                +"00";                                     //射频功率
+                + "07";                   //序号
             List<byte> temp = HexStringToByte(handleOrderCmd).ToList();
             temp.InsertRange(1, ULongToByte(TargetAddress, 2));
             temp.InsertRange(3, ULongToByte(LocalAddress, 2));
@@ -802,10 +760,9 @@ namespace CommandHelper
         {
             string handleOrderCmd = "3A"             //起始字"3A"
                 + "03"                 //产品代码
-                + "00"                  //目标地址
-                + "01"                     //本地地址
-                + "08"                     //信息长度
-                + ACTION_READ_RFPARAM.ToString("X2");     //命令代码(读安装参数) 
+                + "00"                  //信息长度
+                + "01"                     //信息长度
+                + "08";                    //序号
             List<byte> temp = HexStringToByte(handleOrderCmd).ToList();
             temp.InsertRange(1, ULongToByte(TargetAddress, 2));
             temp.InsertRange(3, ULongToByte(LocalAddress, 2));
@@ -869,24 +826,9 @@ namespace CommandHelper
         {
             string handleOrderCmd = "3A"             //起始字"3A"
                 + "03"                 //产品代码
-                + "00"                  //目标地址
-                + "01"                     //本地地址
+                + "00"                  //信息长度
                 + "0E"                     //信息长度
-                + ACTION_WRITE_RFPARAM.ToString("X2")     //命令代码
-                + "08"                    //功能码
-                + "00"                                        //协议
-                + "00"                                      //定时上报时间
-                + "00"                                      //位置相关设置
-                + "00"                                      //版本号
-                + "00"                                      //设备号
-                + "00"                                      //通讯接口
-                + "00"                                      //通讯方式
-                + "00"                                      //通讯连接延迟
-                + "00"                                      //轮询时间监控  
-                + "00"                                      //波特率
-                + "00"                                      //校验
-                + "00"                                      //数据位
-                + "00";                                     //停止位
+                + "08";                   //序号
             List<byte> temp = HexStringToByte(handleOrderCmd).ToList();
             temp.InsertRange(1, ULongToByte(TargetAddress, 2));
             temp.InsertRange(3, ULongToByte(LocalAddress, 2));
@@ -922,10 +864,8 @@ namespace CommandHelper
         {
             string handleOrderCmd = "3A"             //起始字"3A"
                 + "03"                 //产品代码
-                + "00"                  //目标地址
-                + "01"                     //本地地址
-                + "01"                     //信息长度
-                + ACTION_READ_TEST.ToString("X2");     //命令代码(读动作次数) 
+                + "00"                  //信息长度
+                + "01";                    //信息长度
                  //序号
             List<byte> temp = HexStringToByte(handleOrderCmd).ToList();
             temp.InsertRange(1, ULongToByte(TargetAddress, 2));
