@@ -1,5 +1,4 @@
 using CommandHelper;
-using Microsoft.Runtime.CompilerServices;
 using System;
 using System.Collections.Generic;
 using System.Linq;

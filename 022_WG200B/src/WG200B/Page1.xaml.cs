@@ -10,6 +10,7 @@ using System.Windows.Interop;
 using System.Windows.Shapes;
 using TestToolMain;
 using CommandHelper;
+using CYNOREL200A;
 using System.Windows.Input;
 using System.Timers;
 using System.Windows.Threading;
@@ -216,7 +217,7 @@ namespace WG200B
                         App.AddSystemLog(LogEntity.LogLevelEnum.Error, "写AD参数成功");
                         break;
                     case 0x55:
-                        if (bytes[9] == 0x05)
+                        if (bytes[9] == 0x11)
                         {
                             HandleAd(bytes);
                         }
@@ -292,13 +293,13 @@ namespace WG200B
         /// 取产品对象的协议识别码
         /// </summary>
         /// <returns></returns>
-        public byte GetProductCode()
+        public override byte GetProductCode()
         {
             return this.cmd.PRODUCT_CODE;
         }
 
         //页面隐藏
-        public void OnPageHide()
+        public override void OnPageHide()
         {
             IsReadInputState = false;
             IsReadOutputState = false;
@@ -306,7 +307,7 @@ namespace WG200B
             OutputState = false;
         }
         //页面显示
-        public void OnPageShow()
+        public override void OnPageShow()
         {
 
         }
@@ -1348,7 +1349,7 @@ namespace WG200B
             {
                 if (Test[Intkey])
                 {
-                    if (mo.PortArray.Count() <= data[9])
+                    if (data[9] < 1 || mo.PortArray.Count() < data[9])
                         return;
                     mo.PortArray[data[9] - 1].State = true;
                     TestXh = data[9] - 1;

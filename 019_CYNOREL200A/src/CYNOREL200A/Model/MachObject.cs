@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using TestToolMain;
 
 namespace CYNOREL200A
 {

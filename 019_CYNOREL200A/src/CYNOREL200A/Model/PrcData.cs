@@ -139,4 +139,33 @@ namespace CYNOREL200A
         public string xhName { get; set; }
         public List<WuxianXin> WuxianXinList { get; set; }
     }
+    /// <summary>
+    /// 挂载设备类型
+    /// </summary>
+    public class EqupmentFlagClass
+    {
+        public uint values { get; set; }
+        public string name { get; set; }
+    }
+    /// <summary>
+    /// 挂载设备型号
+    /// </summary>
+    public class EqupmentVersionClass
+    {
+        /// <summary>
+        /// 所属设备类型
+        /// </summary>
+        public uint EqupmentFlagId { get; set; }
+        public uint values { get; set; }
+        public string name { get; set; }
+    }
+    /// <summary>
+    /// 输出状态：0灭，1亮，2闪烁
+    /// </summary>
+    public enum StateEnum
+    {
+        state0 = 0,
+        state1 = 1,
+        state2 = 2
+    }
 }
