@@ -773,12 +773,12 @@ namespace TALNEBEX
                 return true;
             }
         }
-        public byte GetProductCode()
+        public override byte GetProductCode()
         {
             return cmd.PRODUCT_CODE;
         }
 
-        public void OnPageHide()
+        public override void OnPageHide()
         {
             IsReadInputState = false;
             IsReadOutputState = false;
@@ -787,7 +787,7 @@ namespace TALNEBEX
             OutputState = false;
         }
 
-        public void OnPageShow()
+        public override void OnPageShow()
         {
 
         }

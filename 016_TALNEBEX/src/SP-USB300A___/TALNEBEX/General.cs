@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using System.IO.Ports;
+using TestToolMain;
 
 namespace TALNEBEX
 {

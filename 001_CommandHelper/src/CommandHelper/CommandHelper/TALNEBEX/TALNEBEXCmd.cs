@@ -92,7 +92,7 @@ namespace CommandHelper
                 string Delay = "";
                 string Close = "";
                 byte[] bytes = null;
-                if (data[9] == 0x19)
+                if (data[9] == 0x13)
                 {
                     bytes = data.Skip(10).Take(48).ToArray();
                 }
@@ -169,11 +169,11 @@ namespace CommandHelper
             #region *100
             for (int i = 0; i < DelayValues?.Count(); i++)
             {
-                DelayValues[i] *= 100;
+                DelayValues[i] = Math.Round(DelayValues[i] * 100); //四舍五入，否则0.29*100转uint为28
             }
             for (int i = 0; i < CloseValues?.Count(); i++)
             {
-                CloseValues[i] *= 100;
+                CloseValues[i] = Math.Round(CloseValues[i] * 100);
             }
             #endregion
             //写入计数参数指令
@@ -409,11 +409,11 @@ namespace CommandHelper
             #region *10
             for (int i = 0; i < TwinkONValues?.Count(); i++)
             {
-                TwinkONValues[i] *= 10;
+                TwinkONValues[i] = Math.Round(TwinkONValues[i] * 10); //四舍五入，否则0.29*10转uint为2
             }
             for (int i = 0; i < TwinkOFFValues?.Count(); i++)
             {
-                TwinkOFFValues[i] *= 10;
+                TwinkOFFValues[i] = Math.Round(TwinkOFFValues[i] * 10);
             }
             #endregion
             //写入输出状态参数指令
