@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO.Ports;
 using System.Linq;
+using System.Net;
 using System.Net.NetworkInformation;
 using System.Text;
 using System.Threading;
@@ -15,14 +16,12 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using TestToolMain;
 using TestToolMain.Action_Code;
-using TestToolMain.LogEntity;
 using static CommandHelper.BaseCmd;
-using static CommandHelper.SPYJZDW100BCmd;
 
 
 namespace DORDAFEN
 {
-    public partial class MainPage : Page
+    public partial class MainPage : BasePage
     {
         private SerialPort sp;
         private SerialPort sp2;
@@ -124,11 +123,15 @@ namespace DORDAFEN
             }
         }
 
-        public void OnSerialPortDataReceive(byte[] bytes)
+        public override void OnSerialPortDataReceive(byte[] bytes)
         {
             ReceiveByte(bytes);
         }
-        public void OnTcpDataReceive(byte[] bytes)
+        public override void OnTcpClientDataReceive(byte[] bytes)
+        {
+            ReceiveByte(bytes);
+        }
+        public override void OnTcpServerDataReceive(IPEndPoint endPoint, byte[] bytes)
         {
             ReceiveByte(bytes);
         }
@@ -189,10 +192,11 @@ namespace DORDAFEN
         {
             App.SerialPortHelper?.SendData(redata);
             App.TcpHelper?.SendDataSync(redata);
+            App.TcpServerSendData(redata);
         }
 
 
-        public byte GetProductCode()
+        public override byte GetProductCode()
         {
             return cmd.PRODUCT_CODE;
         }
@@ -202,7 +206,7 @@ namespace DORDAFEN
         /// <summary>
         /// 页面切换时，关闭相关事件
         /// </summary>
-        public void OnPageHide()
+        public override void OnPageHide()
         {
             IsReadInputState = false;
             IsReadOutputState = false;
@@ -215,7 +219,7 @@ namespace DORDAFEN
             
         }
 
-        public void OnPageShow()
+        public override void OnPageShow()
         {
            
         }
@@ -566,7 +570,7 @@ namespace DORDAFEN
 
             for (int j = 0; j < 3; j++)
             {
-                for (int i = 1; i <= mo.OutputStateArray.Count(); i++)
+                for (int i = 1; i < mo.OutputStateArray.Count(); i++)
                 {
                     for (int k = 0; k < 2; k++)
                     {
@@ -1041,7 +1045,7 @@ namespace DORDAFEN
         {
             if (isYzCK)
             {
-                if (App.SerialPortHelper == null && App.TcpHelper == null)
+                if (App.SerialPortHelper == null && App.TcpHelper == null && !App.IsTcpServerHasSession())
                 {
                     App.AddSystemLog(LogEntity.LogLevelEnum.DEBUG, "未打开串口或TCP!");
                     return false;

@@ -1,4 +1,3 @@
-using Module.Models;
 using System;
 using System.Collections.Generic;
 
