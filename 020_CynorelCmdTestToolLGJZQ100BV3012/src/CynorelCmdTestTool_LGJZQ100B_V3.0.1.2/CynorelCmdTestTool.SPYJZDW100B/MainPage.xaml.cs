@@ -13,7 +13,9 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using TestToolMain;
-using TestToolMain.CommandHelper;
+using DORDAFEN;
+using WuxianVersion = CYNOREL200A.WuxianVersion;
+using WuxianXin = CYNOREL200A.WuxianXin;
 
 namespace SPYJZDW100B
 {
@@ -191,6 +193,7 @@ namespace SPYJZDW100B
                 switch (bytes[6])
                 {
                     case 0x44://读产品参数
+                        HandleReadCard(bytes);
                         break;
 
                     case 0x51://读计数值/参数
@@ -261,12 +264,12 @@ namespace SPYJZDW100B
             App.TcpHelper?.SendDataSync(redata);
             App.TcpServerSendData(redata);
         }
-        public byte GetProductCode()
+        public override byte GetProductCode()
         {
             return cmd.PRODUCT_CODE;
         }
 
-        public void OnPageHide()
+        public override void OnPageHide()
         {
             IsReadInputState = false;
             IsReadOutputState = false;
@@ -276,7 +279,7 @@ namespace SPYJZDW100B
             IsReadADValues = false;
         }
 
-        public void OnPageShow()
+        public override void OnPageShow()
         {
 
         }
@@ -750,7 +753,7 @@ namespace SPYJZDW100B
 
             for (int j = 0; j < 3; j++)
             {
-                for (int i = 1; i <= mo.OutputStateArray.Count(); i++)//循环8个
+                for (int i = 1; i < mo.OutputStateArray.Count(); i++)//循环8个
                 {
                     for (int k = 0; k < 2; k++)
                     {

@@ -46,7 +46,7 @@ namespace CommandHelper
         public Dictionary<string, string> HandleReadFxCountResponse(byte[] data, string jinCountKey, string chuCountKey)
         {
             var res = new Dictionary<string, string>();
-            if (CheckReceiceData(data, 0x51)[KEY_DATA_IS_CORRECT] == "true")
+            if (CheckReceiceData(data, ACTION_READ_FxCount)[KEY_DATA_IS_CORRECT] == "true")
             {
                 string jinCount = "";
                 string chuCount = "";

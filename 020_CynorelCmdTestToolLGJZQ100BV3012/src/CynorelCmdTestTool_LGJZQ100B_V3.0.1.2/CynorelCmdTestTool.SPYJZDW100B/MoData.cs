@@ -1,0 +1,78 @@
+using System.ComponentModel;
+using DORDAFEN;
+
+namespace SPYJZDW100B
+{
+    /// <summary>
+    /// SPYJZDW100B页面数据：16路输入，8路输出（[0]为全部），8路计数，4组带方向计数，4路AD
+    /// </summary>
+    public class MoData : INotifyPropertyChanged
+    {
+        private StateModel[] _InputStateArray { get; set; } = new StateModel[16];
+        public StateModel[] InputStateArray
+        {
+            get { return _InputStateArray; }
+            set
+            {
+                _InputStateArray = value;
+                OnPropertyChanged("InputStateArray");
+            }
+        }
+
+        private StateModel[] _OutputStateArray { get; set; } = new StateModel[9];
+        public StateModel[] OutputStateArray
+        {
+            get { return _OutputStateArray; }
+            set
+            {
+                _OutputStateArray = value;
+                OnPropertyChanged("OutputStateArray");
+            }
+        }
+
+        private CountModel[] _CountArray { get; set; } = new CountModel[8];
+        public CountModel[] CountArray
+        {
+            get { return _CountArray; }
+            set
+            {
+                _CountArray = value;
+                OnPropertyChanged("CountArray");
+            }
+        }
+
+        private CountModel[] _CountFxArray { get; set; } = new CountModel[4];
+        public CountModel[] CountFxArray
+        {
+            get { return _CountFxArray; }
+            set
+            {
+                _CountFxArray = value;
+                OnPropertyChanged("CountFxArray");
+            }
+        }
+
+        private ADModel[] _ADArray { get; set; } = new ADModel[4];
+        public ADModel[] ADArray
+        {
+            get { return _ADArray; }
+            set
+            {
+                _ADArray = value;
+                OnPropertyChanged("ADArray");
+            }
+        }
+
+        /// <summary>
+        /// 客户端属性改变
+        /// </summary>
+        public event PropertyChangedEventHandler PropertyChanged;
+        private void OnPropertyChanged(string propertyName)
+        {
+            if (PropertyChanged != null)
+            {
+                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+            }
+        }
+    }
+}
