@@ -102,17 +102,14 @@ namespace CommandHelper.Tests
             Assert.Equal(Hex("3A 01 02 00 01 03 75 00 02 23 02 DD"), cmd.GetWriteADParamCmd(0x0102, 1, 2));
         }
 
+        // 应答检查由 BaseCmd 做（见 BaseCmdTests）；这里是 TALNEBEXCmd 自己的：功能码、产品代码 03、读全部时长度不足
         [Theory]
-        [InlineData("2A 00 01 01 02 03 49 00 05 01 00 00 00 07", 0)]  // 功能码不是 0x51
-        [InlineData("3A 00 01 01 02 03 51 00 05 01 00 00 00 07", 0)]  // 首字节不是 0x2A
-        [InlineData("2A 00 01 01 02 05 51 00 05 01 00 00 00 07", 0)]  // 其他产品
-        [InlineData("2A 00 01 01 02 03 51 00 05 01 00 00 00 07", 1)]  // 校验和错
-        [InlineData("2A 00 01 01 02 03 51 00 05 09 00 00 00 07", 0)]  // 读全部却只有 1 组
-        public void CountAnswer_Rejected(string frame, int sumOffset)
+        [InlineData("2A 00 01 01 02 03 49 00 05 01 00 00 00 07")]  // 功能码不是 0x51
+        [InlineData("2A 00 01 01 02 05 51 00 05 01 00 00 00 07")]  // 其他产品
+        [InlineData("2A 00 01 01 02 03 51 00 05 09 00 00 00 07")]  // 读全部却只有 1 组
+        public void CountAnswer_Rejected(string frame)
         {
-            var answer = Answer(frame);
-            answer[^1] += (byte)sumOffset;
-            Assert.Null(cmd.HandleReadCountResponse(answer, "K"));
+            Assert.Null(cmd.HandleReadCountResponse(Answer(frame), "K"));
         }
     }
 }
