@@ -316,12 +316,12 @@ namespace CommandHelper
         {
             for (int i = 0; DelayValues != null && i < DelayValues.Count(); i++)
             {
-                DelayValues[i] = DelayValues[i]*100;
+                DelayValues[i] = Math.Round(DelayValues[i]*100); //四舍五入，否则0.29*100转uint为28
             }
 
             for (int i = 0; CloseValues != null && i < CloseValues.Count(); i++)
             {
-                CloseValues[i] = CloseValues[i]*100;
+                CloseValues[i] = Math.Round(CloseValues[i]*100);
             }
             string handleOrderCmd = "3A"             //起始字"3A"
                 + "03"                 //产品代码
@@ -612,12 +612,12 @@ namespace CommandHelper
         {
             for (int i = 0; TwinkONValues != null && i < TwinkONValues.Count(); i++)
             {
-                TwinkONValues[i] = TwinkONValues[i] * 10;
+                TwinkONValues[i] = Math.Round(TwinkONValues[i] * 10); //四舍五入，否则0.29*10转uint为2
             }
 
             for (int i = 0; TwinkOFFValues != null && i < TwinkOFFValues.Count(); i++)
             {
-                TwinkOFFValues[i] = TwinkOFFValues[i] * 10;
+                TwinkOFFValues[i] = Math.Round(TwinkOFFValues[i] * 10);
             }
             string handleOrderCmd = "3A"             //起始字"3A"
                 + "03"                 //产品代码
