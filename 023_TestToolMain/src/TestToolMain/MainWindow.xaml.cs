@@ -101,7 +101,7 @@ namespace TestToolMain
             {
                 try
                 {
-                    var address = baseCmd.HandleReadAddressResponse(data, TARGET_ADDRESS_KEY, LOCAL_ADDRESS_KEY);
+                    var address = data.Length >= 14 ? baseCmd.HandleReadAddressResponse(data, TARGET_ADDRESS_KEY, LOCAL_ADDRESS_KEY) : null;
                     if (address != null)
                     {
                         tbLocalAddress.Text = address[LOCAL_ADDRESS_KEY].ToString();
@@ -167,7 +167,6 @@ namespace TestToolMain
                 tcpHelper = null;
                 App.TcpHelper = null;
                 btnTcpClient.Content = "连接";
-                tbTcpStatus.Text = "";
                 return;
             }
             if (!int.TryParse(tbPort.Text, out int port))
@@ -217,11 +216,11 @@ namespace TestToolMain
             }
             var server = new TcpServer();
             server.NewSessionConnected += session => Dispatcher.BeginInvoke(new Action(() => sessions.Add(session)));
-            server.SessionClosed += (session, reason) =>
+            server.SessionClosed += (session, reason) => Dispatcher.BeginInvoke(new Action(() =>
             {
+                sessions.Remove(session);
                 App.SelectedTcpSession.TryRemove(session.SessionID, out _);
-                Dispatcher.BeginInvoke(new Action(() => sessions.Remove(session)));
-            };
+            }));
             server.NewRequestReceived += (session, request) => OnDataReceive(session.MySessionName, request.body, page => page.OnTcpServerDataReceive(session.RemoteEndPoint, request.body));
             server.DateSended += (session, isSuccess, data) =>
             {
@@ -280,6 +279,15 @@ namespace TestToolMain
             App.TcpServerSendData(data);
         }
         #endregion
+
+        /// <summary>
+        /// 不保留导航记录，换页后旧页面不再留在Frame中
+        /// </summary>
+        private void frmMain_Navigated(object sender, System.Windows.Navigation.NavigationEventArgs e)
+        {
+            while (frmMain.CanGoBack)
+                frmMain.RemoveBackEntry();
+        }
 
         private void Window_Closed(object sender, EventArgs e)
         {
