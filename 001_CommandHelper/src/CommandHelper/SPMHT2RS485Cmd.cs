@@ -36,11 +36,11 @@ namespace CommandHelper
         public const int ACTION_READ_WSD_VALUE = 0x48;
 
         /// <summary>
-        /// 校验收到的数据
+        /// 校验收到的数据（产品代码为推断值，不比较返回帧的产品代码，同SPAD8TRS485Cmd）
         /// </summary>
         public Dictionary<string, string> CheckReceiceData(byte[] data, byte? expectFuntionCode = null)
         {
-            return base.CheckReceiceData(data, expectFuntionCode, PRODUCT_CODE);
+            return base.CheckReceiceData(data, expectFuntionCode);
         }
 
         /// <summary>

@@ -20,7 +20,8 @@ namespace CommandHelper
         public const int ACTION_READ_CARD = 0x44; //读卡
 
         /// <summary>
-        /// 校验收到的数据：应答帧以2A开头，组网式IDIC主动上送的帧以3A开头，两者按同样规则检查
+        /// 校验收到的数据：应答帧以2A开头，组网式IDIC主动上送的帧以3A开头，两者按同样规则检查；
+        /// 产品代码为推断值，不比较返回帧的产品代码（同SPAD8TRS485Cmd）
         /// </summary>
         public Dictionary<string, string> CheckReceiceData(byte[] data, byte? expectFuntionCode = null)
         {
@@ -31,7 +32,7 @@ namespace CommandHelper
                 data[0] = 0x2A;
                 data[data.Length - 1] -= 0x10;
             }
-            return base.CheckReceiceData(data, expectFuntionCode, PRODUCT_CODE);
+            return base.CheckReceiceData(data, expectFuntionCode);
         }
 
         #region 设备参数 0x50 / 0x70（同SPJD01ACmd）
