@@ -36,14 +36,6 @@ namespace CommandHelper
         public const int ACTION_READ_WSD_VALUE = 0x48;
 
         /// <summary>
-        /// 校验收到的数据（产品代码为推断值，不比较返回帧的产品代码，同SPAD8TRS485Cmd）
-        /// </summary>
-        public Dictionary<string, string> CheckReceiceData(byte[] data, byte? expectFuntionCode = null)
-        {
-            return base.CheckReceiceData(data, expectFuntionCode);
-        }
-
-        /// <summary>
         /// 生成无数据的命令：3A + 目标地址 + 本机地址 + 产品代码 + 功能码 + 00 01 + 序号 + 累加和
         /// </summary>
         private byte[] GetCmd(uint TargetAddress, uint LocalAddress, int FunctionCode, uint xh)

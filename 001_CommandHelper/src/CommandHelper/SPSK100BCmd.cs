@@ -16,7 +16,6 @@ namespace CommandHelper
         public readonly byte PRODUCT_CODE = 0xFF;
 
         public const int ACTION_READ_DEVICE_PARAM = 0x50; //读设备参数
-        public const int ACTION_WRITE_DEVICE_PARAM = 0x70; //写设备参数
         public const int ACTION_READ_CARD = 0x44; //读卡
 
         /// <summary>

@@ -391,7 +391,7 @@ namespace CollectionBox24
 
         public bool CommValidate(string key = "")
         {
-            if (App.SerialPortHelper == null && App.TcpHelper == null)
+            if (App.SerialPortHelper == null && App.TcpHelper == null && !App.IsTcpServerHasSession())
             {
                 App.AddSystemLog(LogEntity.LogLevelEnum.Info, "未打开串口或TCP!");
                 return false;

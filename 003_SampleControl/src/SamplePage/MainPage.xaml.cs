@@ -36,6 +36,11 @@ namespace HF_WSD
             return 0xff;
         }
 
+        public override void OnPageHide()
+        {
+            IsOpen = false;
+        }
+
         /// <summary>
         /// 串口接受的数据
         /// </summary>
