@@ -38,6 +38,7 @@ namespace CommandHelper.Tests
         [InlineData(new byte[] { 0x02, 0x03, 0x02, 0x00, 0x01, 0x79, 0x84 }, 99991u)]
         [InlineData(new byte[] { 0x01, 0x04, 0x02, 0x00, 0x01, 0x79, 0x84 }, 99992u)]
         [InlineData(new byte[] { 0x01, 0x03, 0x02, 0x00, 0x01, 0x84, 0x0A }, 99993u)]
+        [InlineData(new byte[] { 0x01, 0x03, 0x02, 0x00, 0x01 }, 99993u)] // 应答不完整
         public void ReadState_Modbus_RejectsAddressFunctionAndCrc(byte[] answer, uint code)
         {
             Assert.Equal(code, cmd.HandleReadStateResponse(answer, 1));

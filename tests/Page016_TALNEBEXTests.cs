@@ -42,10 +42,11 @@ namespace CommandHelper.Tests
         [Fact]
         public void WriteCountParams_SecondsTimes100Rounded()
         {
-            // 0.29 s → 29，0.57 s → 57（截断会得 28、56）
-            Assert.Equal(Hex("3A 01 02 00 01 03 71 00 31 13 00 01 00 1D 00 39 00 02 00 1D 00 39 00 03 00 1D 00 39 00 04 00 1D 00 39 00 05 00 1D 00 39 00 06 00 1D 00 39 00 07 00 1D 00 39 00 08 00 1D 00 39 CA"),
-                cmd.GetWriteCountParamCmd(0x0102, 1, 19, new uint[] { 1, 2, 3, 4, 5, 6, 7, 8 },
-                    Enumerable.Repeat(0.29, 8).ToArray(), Enumerable.Repeat(0.57, 8).ToArray()));
+            // 0.29 s → 29，0.57 s → 57（截断会得 28、56）；同一组数组再次组帧（如重发）结果不变
+            double[] delays = Enumerable.Repeat(0.29, 8).ToArray(), closes = Enumerable.Repeat(0.57, 8).ToArray();
+            for (int n = 0; n < 2; n++)
+                Assert.Equal(Hex("3A 01 02 00 01 03 71 00 31 13 00 01 00 1D 00 39 00 02 00 1D 00 39 00 03 00 1D 00 39 00 04 00 1D 00 39 00 05 00 1D 00 39 00 06 00 1D 00 39 00 07 00 1D 00 39 00 08 00 1D 00 39 CA"),
+                    cmd.GetWriteCountParamCmd(0x0102, 1, 19, new uint[] { 1, 2, 3, 4, 5, 6, 7, 8 }, delays, closes));
         }
 
         [Fact]
@@ -82,10 +83,11 @@ namespace CommandHelper.Tests
         [Fact]
         public void WriteOutputParams_SecondsTimes10Rounded()
         {
-            // 0.29 s → 3（截断会得 2）
-            Assert.Equal(Hex("3A 01 02 00 01 03 6F 00 19 13" + Rep(" 01 03 07", 8) + " 34"),
-                cmd.GetWriteOutputParamCmd(0x0102, 1, 19, Enumerable.Repeat(1u, 8).ToArray(),
-                    Enumerable.Repeat(0.29, 8).ToArray(), Enumerable.Repeat(0.7, 8).ToArray()));
+            // 0.29 s → 3（截断会得 2）；同一组数组再次组帧结果不变
+            double[] ons = Enumerable.Repeat(0.29, 8).ToArray(), offs = Enumerable.Repeat(0.7, 8).ToArray();
+            for (int n = 0; n < 2; n++)
+                Assert.Equal(Hex("3A 01 02 00 01 03 6F 00 19 13" + Rep(" 01 03 07", 8) + " 34"),
+                    cmd.GetWriteOutputParamCmd(0x0102, 1, 19, Enumerable.Repeat(1u, 8).ToArray(), ons, offs));
         }
 
         [Fact]

@@ -28,7 +28,7 @@ namespace CommandHelper.Tests
 
         [Theory]
         [InlineData("00 FD", "25.3")]   // 13字节应答：温度 = 数据/10
-        [InlineData("00 FD 00", "0")]   // 长度不符
+        [InlineData("00 FD 00", null)]  // 长度不符
         public void ReadTemperatureAnswer_GivesTenths(string data, string temperature)
         {
             Assert.Equal(temperature, cmd.ReadTemperatureResponse(Answer(0x48, 1, Hex(data)), "K"));

@@ -26,10 +26,10 @@ namespace CommandHelper
                 res.Add(KEY_DATA_NOT_CORRECT_REASON, "数据首字节不为0x2A");
                 return res;
             }
-            else if (data.Length < 6)
+            else if (data.Length < 7)
             {
                 res.Add(KEY_DATA_IS_CORRECT, "false");
-                res.Add(KEY_DATA_NOT_CORRECT_REASON, "数据长度不匹配，数据长度不小于6");
+                res.Add(KEY_DATA_NOT_CORRECT_REASON, "数据长度不匹配，数据长度不小于7");
                 return res;
             }
             else if (expectFuntionCode.HasValue && data[6] != expectFuntionCode)

@@ -56,7 +56,7 @@ namespace CommandHelper
         {
             Dictionary<string, uint> RET = new Dictionary<string, uint>();
 
-            if (CheckReceiceData(data, ACTION_READ_ADDRESS)[KEY_DATA_IS_CORRECT] == "true")
+            if (CheckReceiceData(data, ACTION_READ_ADDRESS)[KEY_DATA_IS_CORRECT] == "true" && data.Length > 13)
             {
                 uint targetAddress = BytesToUInt(0, 0, data[10], data[11]);
                 uint localAddress = BytesToUInt(0, 0, data[12], data[13]);
@@ -117,10 +117,10 @@ namespace CommandHelper
                 return ret;
             }
             //#2 Check Length
-            if (data.Length < 6)
+            if (data.Length < 7)
             {
                 ret.Add(KEY_DATA_IS_CORRECT, Boolean.FalseString.ToLower());
-                ret.Add(KEY_DATA_NOT_CORRECT_REASON, "数据长度不匹配，数据长度不小于6");
+                ret.Add(KEY_DATA_NOT_CORRECT_REASON, "数据长度不匹配，数据长度不小于7");
                 return ret;
             }
             //#3 Check Function Code

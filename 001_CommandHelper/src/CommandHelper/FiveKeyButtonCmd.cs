@@ -53,10 +53,10 @@ namespace CommandHelper
                 return ret;
             }
             //#2 Check Length
-            if (data.Length < 6)
+            if (data.Length < 7)
             {
                 ret.Add(KEY_DATA_IS_CORRECT, Boolean.FalseString.ToLower());
-                ret.Add(KEY_DATA_NOT_CORRECT_REASON, "数据长度不匹配，数据长度不小于6");
+                ret.Add(KEY_DATA_NOT_CORRECT_REASON, "数据长度不匹配，数据长度不小于7");
                 return ret;
             }
             //#3 Check Function Code

@@ -162,7 +162,7 @@ namespace CommandHelper
             {
                 return 99992;
             }
-            else if (data[5] != check[1] || data[6] != check[0])
+            else if (data.Length < 7 || data[5] != check[1] || data[6] != check[0])
             {
                 return 99993;
             }

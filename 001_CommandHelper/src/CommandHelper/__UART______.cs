@@ -71,10 +71,10 @@ namespace CommandHelper
                 dic.Add(KEY_DATA_NOT_CORRECT_REASON, "数据首字节不为0x2A");
                 return dic;
             }
-            if (data.Length < 0x06)
+            if (data.Length < 0x07)
             {
                 dic.Add(KEY_DATA_IS_CORRECT, "false");
-                dic.Add(KEY_DATA_NOT_CORRECT_REASON, "数据长度不匹配，数据长度不小于6");
+                dic.Add(KEY_DATA_NOT_CORRECT_REASON, "数据长度不匹配，数据长度不小于7");
                 return dic;
             }
             if (expectFuntionCode != null

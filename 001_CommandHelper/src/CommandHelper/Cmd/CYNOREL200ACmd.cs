@@ -314,6 +314,8 @@ namespace CommandHelper
         /// <returns></returns>
         public byte[] GetWriteCountParamCmd(uint TargetAddress, uint LocalAddress, uint xh, uint[] StepValues, double[] DelayValues,double[] CloseValues)
         {
+            DelayValues = DelayValues?.ToArray(); //换算在副本上进行，不改动调用方的数组
+            CloseValues = CloseValues?.ToArray();
             for (int i = 0; DelayValues != null && i < DelayValues.Count(); i++)
             {
                 DelayValues[i] = Math.Round(DelayValues[i]*100); //四舍五入，否则0.29*100转uint为28
@@ -610,6 +612,8 @@ namespace CommandHelper
         /// <returns></returns>
         public byte[] GetWriteOutputParamCmd(uint TargetAddress, uint LocalAddress, uint xh, uint[] SaveFlagValues, double[] TwinkONValues, double[] TwinkOFFValues)
         {
+            TwinkONValues = TwinkONValues?.ToArray(); //换算在副本上进行，不改动调用方的数组
+            TwinkOFFValues = TwinkOFFValues?.ToArray();
             for (int i = 0; TwinkONValues != null && i < TwinkONValues.Count(); i++)
             {
                 TwinkONValues[i] = Math.Round(TwinkONValues[i] * 10); //四舍五入，否则0.29*10转uint为2

@@ -86,6 +86,7 @@ namespace TestToolMain.Helper
                         {
                             //SerialPort正在END的时候，从另外一个线程读取串口数据，会产生异常出来；
                             SerialPortError?.BeginInvoke(e, null, null);
+                            if (!(e is TimeoutException)) isReading = false;//串口已失效（如被拔出），停止读取，不再空转
                         }
                     }
                 });
@@ -118,7 +119,7 @@ namespace TestToolMain.Helper
             {
                 var readBuffer = new byte[this.sp.BytesToRead];
                 sp.ReadTimeout = readTimeout;
-                this.sp.Read(readBuffer, 0, this.sp.BytesToRead);
+                this.sp.Read(readBuffer, 0, readBuffer.Length);
                 return readBuffer;
             }
             catch (Exception ex)

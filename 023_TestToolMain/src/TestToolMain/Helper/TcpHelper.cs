@@ -86,6 +86,7 @@ namespace TestToolMain.Helper
         /// </summary>
         public void StartConnect() {
             SetTCPStatus(TCPStatusEnum.CONECTTING);
+            if (tcpClient?.Client == null) tcpClient = new TcpClient();//DestoryHelper已关闭上一个TcpClient
             tcpClient.BeginConnect(ip, port, ConnectDone, tcpClient);
         }
         /// <summary>
@@ -131,7 +132,7 @@ namespace TestToolMain.Helper
             tcpClient.ReceiveTimeout = 1800000;
             Task.Factory.StartNew(() =>
             {
-                while (IsConnected())
+                while (this.tcpClient == tcpClient && IsConnected())
                 {
                     try
                     {
@@ -155,7 +156,7 @@ namespace TestToolMain.Helper
                     }
                 }
                 App.AddSystemLog(LogEntity.LogLevelEnum.Other, $"tcpClient:{tcpClient},{tcpClient?.Connected},{tcpClient?.Client?.Connected}");
-                SetTCPStatus(TCPStatusEnum.CONECT_FAILD,167);
+                if (this.tcpClient == tcpClient) SetTCPStatus(TCPStatusEnum.CONECT_FAILD,167);//已重连时不改新连接的状态
                 tcpClient = null;
             });
         }
@@ -465,7 +466,7 @@ namespace TestToolMain.Helper
             {
                 if (t2 != null)
                 {
-                    var mInfo = t2.GetType().GetProperties().First(item => item.Name == pName);
+                    var mInfo = t2.GetType().GetProperties().FirstOrDefault(item => item.Name == pName);
                     if (mInfo != null)
                     {
                         mInfo.SetValue(t2, pares[1],  null);

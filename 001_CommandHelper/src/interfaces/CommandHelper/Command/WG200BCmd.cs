@@ -61,7 +61,7 @@ namespace CommandHelper
                 {
                     value = (BytesToUInt(0, 0, data[10], data[11])) / 10.0;
                 }
-                return value.ToString();
+                return data.Length == 13 ? value.ToString() : null;
             }
             catch (Exception)
             {

@@ -61,14 +61,14 @@ namespace CommandHelper
             }
 
             //校验和
-            int sum = this.CalcSum(data.Skip(1).Take(data.Length - 2).ToArray());
+            int sum = this.CalcSum(data.Skip(1).Take(data.Length - 3).ToArray());
             var dataSum = data.Skip(data.Length - 2).Take(1).ToArray();
 
             //校验和不匹配
             if (dataSum[0] != sum)
             {
                 result.Add(KEY_DATA_IS_CORRECT, "false");
-                result.Add(KEY_DATA_NOT_CORRECT_REASON, string.Format("校验和不匹配，预期校验和 - {0}，实际校验和 - {1}", sum, data.Last()));
+                result.Add(KEY_DATA_NOT_CORRECT_REASON, string.Format("校验和不匹配，预期校验和 - {0}，实际校验和 - {1}", sum, dataSum[0]));
 
                 return result;
             }
@@ -165,9 +165,10 @@ namespace CommandHelper
             var result = this.HexStringToByte(CmdData).ToList();
             result.Insert(1, (byte)BoxAdressKey);//Value
             result.Insert(2, (byte)BoardAdressKey);//Value
-            result.Insert(3, (byte)XuHao);//Value
-            var cs = CalcSum(result.Skip(1).Take(3).ToArray());
-            result.Insert(4, (byte)cs);
+            result.Insert(3, ACTION_READ_WSD_VALUE);//功能码，位置按读盒子地址命令推断
+            result.Insert(4, (byte)XuHao);//Value
+            var cs = CalcSum(result.Skip(1).Take(4).ToArray());
+            result.Insert(5, (byte)cs);
             return result.ToArray();
         }
 
