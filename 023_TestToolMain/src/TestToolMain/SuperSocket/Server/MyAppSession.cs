@@ -24,7 +24,7 @@ namespace TestToolMain.SuperSocket.Server
         }
         protected override void HandleException(Exception e)
         {
-
+            App.AddSystemLog(LogEntity.LogLevelEnum.OtherException, "TCP会话:" + e.Message);
         }
         protected override void OnSessionClosed(CloseReason reason)
         {
