@@ -44,6 +44,7 @@ namespace CollectionBox24
         private CommandHelper.CollectionBox24Cmd cmd = new CommandHelper.CollectionBox24Cmd();
         bool IsReadState = false;
         bool IsReadState_Modbus = false;
+        System.Threading.Thread readThread;
         private System.Collections.ObjectModel.ObservableCollection<Condition> conditionEntity
             = new System.Collections.ObjectModel.ObservableCollection<Condition>();
         public System.Collections.ObjectModel.ObservableCollection<Condition> ConditionEntity
@@ -78,12 +79,12 @@ namespace CollectionBox24
 
         private void BtnReadState_Click(object sender, RoutedEventArgs e)
         {
-            var validate = this.CommValidate("IsReadState");
+            var validate = IsReadState || this.CommValidate("IsReadState");
             if (!validate)
             {
                 return;
             }
-            else if (txtAddress.Text == "")
+            else if (txtAddress.Text == "" && !IsReadState)
             {
                 App.AddSystemLog(LogEntity.LogLevelEnum.Info, "读状态前请输入地址!");
             }
@@ -100,6 +101,7 @@ namespace CollectionBox24
                     btnReadState.DataContext = true;
                         System.Threading.Thread thread = new System.Threading.Thread(ReadState);
                     thread.IsBackground = true;
+                    readThread = thread;
                     thread.Start();
                 }
             }
@@ -107,12 +109,12 @@ namespace CollectionBox24
 
         private void BtnReadState_modbus_Click(object sender, RoutedEventArgs e)
         {
-            var validate = this.CommValidate("IsReadState_modbus");
+            var validate = IsReadState_Modbus || this.CommValidate("IsReadState_modbus");
             if (!validate)
             {
                 return;
             }
-            else if (txtAddress.Text == "")
+            else if (txtAddress.Text == "" && !IsReadState_Modbus)
             {
                 App.AddSystemLog(LogEntity.LogLevelEnum.Info, "读状态前请输入地址!");
             }
@@ -129,6 +131,7 @@ namespace CollectionBox24
                     btnReadState_modbus.DataContext = true;
                     System.Threading.Thread thread = new System.Threading.Thread(ReadState_Modbus);
                     thread.IsBackground = true;
+                    readThread = thread;
                     thread.Start();
                 }
             }
@@ -136,7 +139,7 @@ namespace CollectionBox24
 
         private void ReadState()
         {
-            while (IsReadState == true)
+            while (IsReadState == true && readThread == System.Threading.Thread.CurrentThread)
             {
                 this.IsNum();
                 this.Dispatcher.Invoke(new Action(()=>
@@ -147,6 +150,11 @@ namespace CollectionBox24
                         var data = cmd.ReadState(address);
                         this.SendData(data);
                     }
+                    else
+                    {
+                        IsReadState = false;
+                        btnReadState.DataContext = false;
+                    }
                 }));
                 System.Threading.Thread.Sleep(1000);
             }
@@ -154,7 +162,7 @@ namespace CollectionBox24
 
         private void ReadState_Modbus()
         {
-            while (IsReadState_Modbus == true)
+            while (IsReadState_Modbus == true && readThread == System.Threading.Thread.CurrentThread)
             {
                 this.IsNum();
                 this.Dispatcher.Invoke(new Action(() =>
@@ -164,6 +172,11 @@ namespace CollectionBox24
                     {
                         var data = cmd.ReadState_Modbus(address);
                         this.SendData(data);
+                    }
+                    else
+                    {
+                        IsReadState_Modbus = false;
+                        btnReadState_modbus.DataContext = false;
                     }
                 }));
                 System.Threading.Thread.Sleep(1000);
@@ -241,6 +254,10 @@ namespace CollectionBox24
                         this.txtAddress.Text = data[1].ToString();
                     }));
                     App.AddSystemLog(LogEntity.LogLevelEnum.Info, "读地址成功,地址为" + data[1]);
+                }
+                else
+                {
+                    App.AddSystemLog(LogEntity.LogLevelEnum.Info, "sunpn读地址失败,验证不通过");
                 }
 
             }
@@ -323,6 +340,8 @@ namespace CollectionBox24
         {
             this.IsReadState = false;
             this.IsReadState_Modbus = false;
+            this.btnReadState.DataContext = false;
+            this.btnReadState_modbus.DataContext = false;
         }
         public override void OnPageShow()
         {

@@ -115,7 +115,7 @@ namespace HF_WSD
             int yearhigh = int.Parse(BaseCmd.ByteToHexString(byte_yearhigh));
             byte[] byte_yearlow = { bytes[2] };
             int yearlow = int.Parse(BaseCmd.ByteToHexString(byte_yearlow));
-            sysParam.Year = yearhigh.ToString() + yearlow.ToString();
+            sysParam.Year = yearhigh.ToString() + yearlow.ToString("00");
             byte[] byte_month = { bytes[3] };
             sysParam.Month = int.Parse(BaseCmd.ByteToHexString(byte_month));
             byte[] byte_day = { bytes[4] };
@@ -219,7 +219,7 @@ namespace HF_WSD
         {
             this.Continue = false;
             double alarmone = 0;
-            if(!double.TryParse(txtTemperatureone.Text, out alarmone))
+            if(!double.TryParse(txtTemperatureone.Text, out alarmone) || alarmone < 0)
             {
                 MessageBox.Show("请输入正确的温度报警下限");
                 this.Continue = true;

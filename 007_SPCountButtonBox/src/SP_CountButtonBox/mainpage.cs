@@ -10,6 +10,7 @@ namespace SP_CountButtonBox
     {
         SPCountButtonBoxCmd cmd = new SPCountButtonBoxCmd();
         bool IsReadCountValues = false;
+        System.Threading.Thread readThread;
         public MainPage()
         {
             InitializeComponent();
@@ -73,6 +74,7 @@ namespace SP_CountButtonBox
         public override void OnPageHide()
         {
             IsReadCountValues = false;
+            btnRead.DataContext = false;
         }
 
         /// <summary>
@@ -759,8 +761,10 @@ namespace SP_CountButtonBox
                 }
                 Application.Current.Dispatcher.Invoke(() => { btnRead.IsEnabled = true; });
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Warning, "查询光电参数出错:" + ex.Message);
+                Application.Current.Dispatcher.BeginInvoke(new Action(() => { btnRead.IsEnabled = true; }));
             }
         }
         #endregion
@@ -1042,12 +1046,13 @@ namespace SP_CountButtonBox
                 btnRead.DataContext = true;
                 System.Threading.Thread thread = new System.Threading.Thread(ReadCountThread);
                 thread.IsBackground = true;
+                readThread = thread;
                 thread.Start();
             }
         }
         private void ReadCountThread()
         {
-            while (IsReadCountValues)
+            while (IsReadCountValues && readThread == System.Threading.Thread.CurrentThread)
             {
                 uint xuHao = 0xFF;
                 var data = cmd.GetReadDeviceValueCmd(App.DeviceLocalAddress, App.DeviceTargetAddress, xuHao);

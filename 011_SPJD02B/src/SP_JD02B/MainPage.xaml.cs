@@ -175,9 +175,19 @@ namespace SP_JD02B
             uint wirelessChannel = (uint)cbWirelessChannel.SelectedIndex;
             uint wirelessPower = 0u;
             decimal resistanceAlarmUpperLimit;
-            decimal.TryParse(TxtResistanceAlarmUpperLimit.Text, out resistanceAlarmUpperLimit);
+            if (!decimal.TryParse(TxtResistanceAlarmUpperLimit.Text, out resistanceAlarmUpperLimit))
+            {
+                App.AddSystemLog(LogEntity.LogLevelEnum.Info, "电阻报警上限值格式错误");
+                TxtResistanceAlarmUpperLimit.Focus();
+                return;
+            }
             decimal resistanceAlarmLowerLimit;
-            decimal.TryParse(TxtResistanceAlarmLowerLimit.Text, out resistanceAlarmLowerLimit);
+            if (!decimal.TryParse(TxtResistanceAlarmLowerLimit.Text, out resistanceAlarmLowerLimit))
+            {
+                App.AddSystemLog(LogEntity.LogLevelEnum.Info, "电阻报警下限值格式错误");
+                TxtResistanceAlarmLowerLimit.Focus();
+                return;
+            }
 
             App.SerialPortHelper?.SendData(cmd.GetWriteConfigurationParamCmd(App.DeviceLocalAddress, 1u, wirelessSwitch, wirelessChannel, wirelessPower, resistanceAlarmUpperLimit, resistanceAlarmLowerLimit));
             App.TcpHelper?.SendDataSync(cmd.GetWriteConfigurationParamCmd(App.DeviceLocalAddress, 1u, wirelessSwitch, wirelessChannel, wirelessPower, resistanceAlarmUpperLimit, resistanceAlarmLowerLimit));

@@ -106,7 +106,7 @@ namespace SP_SK100B
         {
             //地址码+功能码+几位数据长度+{数据体}+CRC[2]
 
-            if (bytes.Length > 7)//最小数据长度
+            if (bytes.Length > 7 && cmd.CheckReceiceData(bytes)["DataCorrect"] != "true")//最小数据长度，且不是自定义协议的帧
             {
                 byte addrCode = bytes[0];
                 byte funCode = bytes[1];
@@ -219,8 +219,12 @@ namespace SP_SK100B
             uint modbusDeviceAddress = 0;
             uint registerStartAddress = 0;
 
-            UInt32.TryParse(tbModbusDeviceAddress.Text, out modbusDeviceAddress);                                   //设备地址
-            UInt32.TryParse(tbRegisterStartAddress.Text, out registerStartAddress);                                //寄存器起始地址
+            if (!UInt32.TryParse(tbModbusDeviceAddress.Text, out modbusDeviceAddress)                               //设备地址
+                || !UInt32.TryParse(tbRegisterStartAddress.Text, out registerStartAddress))                         //寄存器起始地址
+            {
+                MessageBox.Show("设备地址和寄存器起始地址格式错误");
+                return;
+            }
 
 
            
@@ -232,6 +236,8 @@ namespace SP_SK100B
 
             if (redata != null)
                 SendData(redata);
+            else
+                MessageBox.Show("设备地址不可大于255，寄存器起始地址不可大于65535");
 
 
         }

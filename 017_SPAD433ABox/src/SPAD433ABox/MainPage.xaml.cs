@@ -146,9 +146,11 @@ namespace SPAD433ABox
                         HandleBox(bytes[4], bytes[5]);
                     }
                 }
-            }else{
+                else
+                {
                    App.AddSystemLog(LogEntity.LogLevelEnum.Fail, System.Text.Encoding.GetEncoding("gb2312").GetString(bytes));
                 }
+            }
         }
 
         private void BoxResponseSunpn(byte[] bytes)
@@ -506,6 +508,7 @@ namespace SPAD433ABox
 
                 byte[] cmdBytes = cmd.GetWriteParaCmd(numTwo, numOne, cboXiDao.SelectedIndex, int.Parse(cboKeyState.SelectedItem.ToString()), cboIsCancel.SelectedIndex);
                 SendData(cmdBytes);
+                jianzhi = cboIsCancel.SelectedIndex;
             }
         }
 

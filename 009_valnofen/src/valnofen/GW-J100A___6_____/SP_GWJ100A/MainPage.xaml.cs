@@ -27,6 +27,7 @@ namespace SP_GWJ100A
         private int index = 0;
         private bool IsReadInputState = false;
         private bool IsReadCountValues = false;
+        private Thread readThread;
         private bool OutputState = true;
 
         List<Storyboard> sbs = new List<Storyboard>();
@@ -552,8 +553,10 @@ namespace SP_GWJ100A
             List<uint> zstates = new List<uint>() { 1, 1, 1, 1 };
             List<byte[]> zs = cmd.GetWriteShuChuStateCmd(App.DeviceLocalAddress, 1, zstates);
 
+            CaoZuo = 0;
             for (int j = 0; j < zs.Count; j++)
             {
+                scstate[j] = zstates[j];
                 SendData(zs[j]);
                 Thread.Sleep(250);
             }
@@ -590,13 +593,14 @@ namespace SP_GWJ100A
 
                 Thread thread = new Thread(new ThreadStart(ReadCountThread));
                 thread.IsBackground = true;
+                readThread = thread;
                 thread.Start();
             }
         }
 
         private void ReadCountThread()
         {
-            while (IsReadCountValues)
+            while (IsReadCountValues && readThread == Thread.CurrentThread)
             {
                 List<byte[]> cmds = cmd.GetReadCountContentCmd(App.DeviceLocalAddress, 1);
                 for (int i = 0; i < cmds.Count; i++)
@@ -758,8 +762,8 @@ namespace SP_GWJ100A
                 }
 
                 bucs.Add(buc);
-                jians.Add(uint.Parse((jianGe*100).ToString()));
-                bihes.Add(uint.Parse((biHe*100).ToString()));               
+                jians.Add(Convert.ToUInt32(Math.Round(jianGe*100)));
+                bihes.Add(Convert.ToUInt32(Math.Round(biHe*100)));               
             }
 
             List<byte[]> cmds = cmd.GetWriteJiShuParamsCmd(App.DeviceLocalAddress, 1, bucs, jians, bihes);
@@ -968,8 +972,8 @@ namespace SP_GWJ100A
                
                 uint open = cmd.strTouints(ckDdTemp.IsChecked == true ? "1" : "0");
                 statessss.Add(open);
-                openTimes.Add(cmd.strTouints((breakTimess*10).ToString()));
-                breakTimes.Add(cmd.strTouints((openTimess * 10).ToString()));
+                openTimes.Add(cmd.strTouints(Math.Round(breakTimess*10).ToString()));
+                breakTimes.Add(cmd.strTouints(Math.Round(openTimess * 10).ToString()));
             }
 
             List<byte[]> cmds = cmd.GetWriteShuChuParamsCmd(App.DeviceLocalAddress, 1, statessss, breakTimes, openTimes);
@@ -1108,7 +1112,7 @@ namespace SP_GWJ100A
 
         private void HandleReadWRITECallState(byte[] bytes)
         {
-            bool res = CommValidate("");
+            bool res = CommValidate("IsReadCountValues");
             if (!res)
             {
                 return;
