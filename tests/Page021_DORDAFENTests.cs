@@ -32,5 +32,13 @@ namespace CommandHelper.Tests
         {
             Assert.Equal(Hex(frame), build(cmd));
         }
+
+        // 232 测试与互通测试：串口打不开时收到的是 null，转换结果为 null，页面按测试失败处理
+        [Fact]
+        public void ByteToAsc_NothingReceived_Null()
+        {
+            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
+            Assert.Null(cmd.byteToasc(null));
+        }
     }
 }

@@ -120,35 +120,35 @@ namespace SP_AD8TRS485
                     {
                         case 1:
                             var inRange1 = (InRange)AD1Cb.SelectedItem;
-                            AD1Tb.Text = $"{((result[ADValueKey][0]) / (inRange1.Rate))}{inRange1.Unint}";
+                            AD1Tb.Text = $"{((result[ADValueKey][0]) / (inRange1?.Rate))}{inRange1?.Unint}";
                             break;
                         case 2:
                             var inRange2 = (InRange)AD2Cb.SelectedItem;
-                            AD2Tb.Text = $"{((result[ADValueKey][0]) / (inRange2.Rate))}{inRange2.Unint}";
+                            AD2Tb.Text = $"{((result[ADValueKey][0]) / (inRange2?.Rate))}{inRange2?.Unint}";
                             break;
                         case 3:
                             var inRange3 = (InRange)AD3Cb.SelectedItem;
-                            AD3Tb.Text = $"{((result[ADValueKey][0]) / (inRange3.Rate))}{inRange3.Unint}";
+                            AD3Tb.Text = $"{((result[ADValueKey][0]) / (inRange3?.Rate))}{inRange3?.Unint}";
                             break;
                         case 4:
                             var inRange4 = (InRange)AD4Cb.SelectedItem;
-                            AD4Tb.Text = $"{((result[ADValueKey][0]) / (inRange4.Rate))}{inRange4.Unint}";
+                            AD4Tb.Text = $"{((result[ADValueKey][0]) / (inRange4?.Rate))}{inRange4?.Unint}";
                             break;
                         case 5:
                             var inRange5 = (InRange)AD5Cb.SelectedItem;
-                            AD5Tb.Text = $"{((result[ADValueKey][0]) / (inRange5.Rate))}{inRange5.Unint}";
+                            AD5Tb.Text = $"{((result[ADValueKey][0]) / (inRange5?.Rate))}{inRange5?.Unint}";
                             break;
                         case 6:
                             var inRange6 = (InRange)AD6Cb.SelectedItem;
-                            AD6Tb.Text = $"{((result[ADValueKey][0]) / (inRange6.Rate))}{inRange6.Unint}";
+                            AD6Tb.Text = $"{((result[ADValueKey][0]) / (inRange6?.Rate))}{inRange6?.Unint}";
                             break;
                         case 7:
                             var inRange7 = (InRange)AD7Cb.SelectedItem;
-                            AD7Tb.Text = $"{((result[ADValueKey][0]) / (inRange7.Rate))}{inRange7.Unint}";
+                            AD7Tb.Text = $"{((result[ADValueKey][0]) / (inRange7?.Rate))}{inRange7?.Unint}";
                             break;
                         case 8:
                             var inRange8 = (InRange)AD8Cb.SelectedItem;
-                            AD8Tb.Text = $"{((result[ADValueKey][0]) / (inRange8.Rate))}{inRange8.Unint}";
+                            AD8Tb.Text = $"{((result[ADValueKey][0]) / (inRange8?.Rate))}{inRange8?.Unint}";
                             break;
                         case 0x0a:
                             AD1Cb.SelectedItem = InRanges.Where(item => item.RangeValue == result[ADValueKey][0]).FirstOrDefault();

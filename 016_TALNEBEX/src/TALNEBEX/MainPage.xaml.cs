@@ -497,6 +497,11 @@ namespace TALNEBEX
 
         private void btnWriteOutputState_Click(object sender, RoutedEventArgs e)
         {
+            var result = CommValidate();
+            if (!result)
+            {
+                return;
+            }
             new Thread(WriteOutputStateThread) { IsBackground = true }.Start();
         }
         private void WriteOutputStateThread()
@@ -789,7 +794,7 @@ namespace TALNEBEX
 
         public override void OnPageShow()
         {
-
+            if (!OutputState) { OutputState = true; new Thread(OutputStateThread) { IsBackground = true }.Start(); }
         }
 
         private void btnReduct_Click(object sender, RoutedEventArgs e)

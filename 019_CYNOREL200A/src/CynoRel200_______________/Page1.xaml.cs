@@ -748,6 +748,8 @@ namespace CYNOREL200A
 
         private void btnWriteOutputState_Click(object sender, RoutedEventArgs e)
         {
+            var flag = CommValidate();
+            if (!flag) return;
             Thread oThread = new Thread(new ThreadStart(WriteOutputStateThread)); // Âª∫Á´ãÊñ∞Á∫øÁ®ã
             oThread.IsBackground = true;   //ÊåáÂÆöÂÆÉ‰∏∫ÂêéÂè∞Á∫øÁ®ã
             oThread.Start();    // ÂêØÂä®Á∫øÁ®ã
@@ -1182,18 +1184,18 @@ namespace CYNOREL200A
 
                     mo.PortArray[data[9] - 1].State = true;
                     TestXh = data[9] - 1;
-
-                    Thread oThread = new Thread(new ThreadStart(ReadTestThread)); // Âª∫Á´ãÊñ∞Á∫øÁ®ã
+                    int xh = TestXh;
+                    Thread oThread = new Thread(() => ReadTestThread(xh)); // Âª∫Á´ãÊñ∞Á∫øÁ®ã
                     oThread.IsBackground = true;   //ÊåáÂÆöÂÆÉ‰∏∫ÂêéÂè∞Á∫øÁ®ã
                     oThread.Start();    // ÂêØÂä®Á∫øÁ®ã
                 }
             }
         }
 
-        private void ReadTestThread()
+        private void ReadTestThread(int xh)
         {
             Thread.Sleep(5000);
-            mo.PortArray[TestXh].State = false;
+            mo.PortArray[xh].State = false;
         }
 
         private void Page_Unloaded(object sender, RoutedEventArgs e)
@@ -1260,7 +1262,7 @@ namespace CYNOREL200A
 
         public override void OnPageShow()
         {
-
+            if (!IsOutputState) { IsOutputState = true; new Thread(OutputStateThread) { IsBackground = true }.Start(); }
         }
 
         /// <summary>
@@ -1391,10 +1393,10 @@ namespace CYNOREL200A
             {
                 uint deviceAddress = App.DeviceLocalAddress;
                 uint xh = 1;
-                for (; xh < mo.OutputStateArray?.Count() - 2; xh++)
+                for (; xh < mo.OutputStateArray?.Count() - 2 && IsOneTest; xh++)
                 {
 
-                    for (var a = 0; a < 2; a++)
+                    for (var a = 0; a < 2 && IsOneTest; a++)
                     {
                         //ÂÜôËæìÂá∫ÂºÄÂÖ≥ÈáèÔºåÊâìÂºÄÊàñÂÖ≥Èó≠ 
                         uint[] outputState1 = new uint[1];
@@ -1489,7 +1491,7 @@ namespace CYNOREL200A
                     }
                 }
 
-                if (failIndex == 0)
+                if (IsOneTest && failIndex == 0)
                 {
                     App.AddSystemLog(LogLevelEnum.Info, "一键测试成功!");
                     Application.Current.Dispatcher.Invoke(new Action(() =>
@@ -1498,7 +1500,7 @@ namespace CYNOREL200A
                     }));
                     IsOneTest = false;
                 }
-                else
+                else if (IsOneTest)
                 {
                     App.AddSystemLog(LogLevelEnum.Info, "一键测试失败!");
                 }
@@ -1514,6 +1516,7 @@ namespace CYNOREL200A
             catch (Exception msg)
             {
                 MessageBox.Show(msg.StackTrace);
+                if (App.TcpHelper != null) await App.TcpHelper.StartAutoRead();
             }
 
         }

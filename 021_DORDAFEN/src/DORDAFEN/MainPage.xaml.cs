@@ -221,7 +221,7 @@ namespace DORDAFEN
 
         public override void OnPageShow()
         {
-           
+            if (!IsOutputState) { IsOutputState = true; new Thread(OutputStateThread) { IsBackground = true }.Start(); }
         }
 
 
@@ -555,6 +555,10 @@ namespace DORDAFEN
 
         private void btnWriteOutputState_Click(object sender, RoutedEventArgs e)
         {
+            if (!CommValidate())
+            {
+                return;
+            }
             new Thread(WriteOutputStateThread)//轮询写输出状态
             {
                 IsBackground = true
@@ -862,9 +866,9 @@ namespace DORDAFEN
         private void OneTestThread2()
         {
             uint localpoint = App.DeviceLocalAddress;
-            for (uint i = 1; i < mo.OutputStateArray.Count(); i++)
+            for (uint i = 1; i < mo.OutputStateArray.Count() && IsOneTest; i++)
             {
-                for (int j = 0; j < 2; j++)
+                for (int j = 0; j < 2 && IsOneTest; j++)
                 {
                     uint[] states = new uint[1];
                     if (j == 0)
@@ -940,6 +944,10 @@ namespace DORDAFEN
                     }
                     Thread.Sleep(500);
                 }
+            }
+            if (!IsOneTest)
+            {
+                return;
             }
 
             var log4 = "COM1==>COM2互通测试";
@@ -1167,44 +1175,54 @@ namespace DORDAFEN
         }
         public byte[] HuTong(string str, bool isok, int delayTime = 300)
         {
-            if (sp == null)
+            try
             {
-                sp = new SerialPort();
-                sp.PortName = PortName1;//com1
-            }
-            if (!sp.IsOpen)
-            {
-                sp.Open();
-            }
-            if (sp2 == null)
-            {
-                sp2 = new SerialPort();
-                sp2.PortName = PortName2;//com2
-            }
-            if (!sp2.IsOpen)
-            {
-                sp2.Open();
-            }
-            var redata = cmd.ascTobyte(str);
-            byte[] temp = null;
-            if (isok)
-            {
-                sp.Write(redata, 0, redata.Length);
-                Thread.Sleep(delayTime);
-                temp = new byte[sp2.BytesToRead];
-                sp2.Read(temp, 0, temp.Length);
+                if (sp == null)
+                {
+                    sp = new SerialPort();
+                    sp.PortName = PortName1;//com1
+                }
+                if (!sp.IsOpen)
+                {
+                    sp.Open();
+                }
+                if (sp2 == null)
+                {
+                    sp2 = new SerialPort();
+                    sp2.PortName = PortName2;//com2
+                }
+                if (!sp2.IsOpen)
+                {
+                    sp2.Open();
+                }
+                var redata = cmd.ascTobyte(str);
+                byte[] temp = null;
+                if (isok)
+                {
+                    sp.Write(redata, 0, redata.Length);
+                    Thread.Sleep(delayTime);
+                    temp = new byte[sp2.BytesToRead];
+                    sp2.Read(temp, 0, temp.Length);
 
+                }
+                else
+                {
+                    sp2.Write(redata, 0, redata.Length);
+                    Thread.Sleep(delayTime);
+                    temp = new byte[sp.BytesToRead];
+                    sp.Read(temp, 0, temp.Length);
+                }
+                sp.Close();
+                sp2.Close();
+                return temp;
             }
-            else
+            catch (Exception ex)
             {
-                sp2.Write(redata, 0, redata.Length);
-                Thread.Sleep(delayTime);
-                temp = new byte[sp.BytesToRead];
-                sp.Read(temp, 0, temp.Length);
+                App.AddSystemLog(LogEntity.LogLevelEnum.DEBUG, "HuTong 错误:" + ex.Message);
+                sp?.Close();
+                sp2?.Close();
+                return null;
             }
-            sp.Close();
-            sp2.Close();
-            return temp;
         }
     }
 }

@@ -305,11 +305,13 @@ namespace WG200B
             IsReadOutputState = false;
             IsReadCountValues = false;
             OutputState = false;
+            IsReadAD = false;
         }
         //页面显示
         public override void OnPageShow()
         {
-
+            if (!OutputState) { OutputState = true; new Thread(OutputStateThread) { IsBackground = true }.Start(); }
+            if (!IsReadAD && true.Equals(btn_ReadAd.DataContext)) { IsReadAD = true; new Thread(ReadAD) { IsBackground = true }.Start(); }
         }
         #region 复位
 
@@ -876,6 +878,11 @@ namespace WG200B
 
         private void btnWriteOutputState_Click(object sender, RoutedEventArgs e)
         {
+            bool IsSuccess = CommValidate();
+            if (!IsSuccess)
+            {
+                return;
+            }
             Thread thr = new Thread(WriteOutputStateThread);
             thr.IsBackground = true;
             thr.Start();
@@ -1244,7 +1251,11 @@ namespace WG200B
 
         private void BtnReadTemp_Click(object sender, RoutedEventArgs e)
         {
-            CommValidate();
+            bool IsSuccess = CommValidate();
+            if (!IsSuccess)
+            {
+                return;
+            }
             byte[] redata = cmd.GetReadTemperatureCmd(App.DeviceLocalAddress, 1);
             SendData(redata);
         }
@@ -1291,7 +1302,11 @@ namespace WG200B
         #region 读卡
         private void btnReadCard_Click(object sender, RoutedEventArgs e)
         {
-            CommValidate();
+            bool IsSuccess = CommValidate();
+            if (!IsSuccess)
+            {
+                return;
+            }
             byte[] redata = cmd.GetReadCardCmd(App.DeviceLocalAddress, 1, Cardxh);
             SendData(redata);
         }
@@ -1353,7 +1368,8 @@ namespace WG200B
                         return;
                     mo.PortArray[data[9] - 1].State = true;
                     TestXh = data[9] - 1;
-                    Thread thr = new Thread(ReadTestThread);
+                    int xh = TestXh;
+                    Thread thr = new Thread(() => ReadTestThread(xh));
                     thr.IsBackground = true;
                     thr.Start();
                 }
@@ -1361,10 +1377,10 @@ namespace WG200B
         }
 
         int TestXh = 0;
-        private void ReadTestThread()
+        private void ReadTestThread(int xh)
         {
             Thread.Sleep(5000);
-            mo.PortArray[TestXh].State = false;
+            mo.PortArray[xh].State = false;
         }
 
 

@@ -955,7 +955,7 @@ namespace CommandHelper
         //字节转字符 
         public string byteToasc(byte[] data)
         {
-            return Encoding.GetEncoding("gb2312").GetString(data);
+            return data == null ? null : Encoding.GetEncoding("gb2312").GetString(data);
         }
 
         //字符转字节

@@ -59,7 +59,7 @@ namespace SP_BP375YRWRP
             }
             byte[] redata = null;
             uint m_Address = 1;
-            uint.TryParse(mo.M_Address, out m_Address);
+            if (!uint.TryParse(mo.M_Address, out m_Address)) m_Address = 1;
             switch (mo.ProtocolCoding)
             {
                 case 1:
@@ -88,7 +88,7 @@ namespace SP_BP375YRWRP
                 return;
             }
             uint m_Address = 1;
-            uint.TryParse(mo.M_Address, out m_Address);
+            if (!uint.TryParse(mo.M_Address, out m_Address)) m_Address = 1;
             switch (mo.ProtocolCoding)
             {
                 case 1:
@@ -149,7 +149,7 @@ namespace SP_BP375YRWRP
                     break;
                 case 2:
                     uint m_Address = 1;
-                    uint.TryParse(mo.M_Address, out m_Address);
+                    if (!uint.TryParse(mo.M_Address, out m_Address)) m_Address = 1;
                     if (bytes == null || bytes.Length == 0)
                     {
                         App.AddSerialPortLog(LogEntity.LogLevelEnum.OtherException, "数据为空");

@@ -281,7 +281,7 @@ namespace SPYJZDW100B
 
         public override void OnPageShow()
         {
-
+            if (!IsOutputState) { IsOutputState = true; new Thread(OutputStateThread) { IsBackground = true }.Start(); }
         }
 
         #region 计数值
@@ -736,6 +736,11 @@ namespace SPYJZDW100B
         }
         private void btnWriteOutputState_Click(object sender, RoutedEventArgs e)
         {
+            bool isjix = CommValidate();
+            if (!isjix)
+            {
+                return;
+            }
             Thread outputThread = new Thread(WriteOutputStateThread)
             {
                 IsBackground = true
@@ -1171,6 +1176,10 @@ namespace SPYJZDW100B
         private void btnReadCard_Click(object sender, RoutedEventArgs e)
         {
             bool isjix = CommValidate();
+            if (!isjix)
+            {
+                return;
+            }
             byte[] cmdCode = cmd.GetReadCardCmd(App.DeviceLocalAddress, 1, Cardxh);
             SendData(cmdCode);
         }
@@ -1395,9 +1404,9 @@ namespace SPYJZDW100B
 
             PortName1 = "COM1";
             //写输出状态，并读输入状态
-            for (uint i = 1; i < mo.OutputStateArray.Count(); i++)//循环8个
+            for (uint i = 1; i < mo.OutputStateArray.Count() && IsOneTest; i++)//循环8个
             {
-                for (int k = 0; k < 2; k++)
+                for (int k = 0; k < 2 && IsOneTest; k++)
                 {
                     uint[] OutputValues = new uint[1];
                     if (k == 0)
@@ -1480,6 +1489,10 @@ namespace SPYJZDW100B
                     }
                      Thread.Sleep(500);//暂停
                 }
+            }
+            if (!IsOneTest)
+            {
+                return;
             }
             sp = null;
             sp2 = null;
@@ -1658,45 +1671,57 @@ namespace SPYJZDW100B
         /// <returns></returns>
         public byte[] HuTong(string str,bool isok,int delayTime= 300)
         {
-            if (sp == null)
+            try
             {
-                sp = new SerialPort();
-                sp.PortName = PortName1;
+                if (sp == null)
+                {
+                    sp = new SerialPort();
+                    sp.PortName = PortName1;
+                }
+                if (!sp.IsOpen)
+                {
+                    sp.Open();
+                }
+                if (sp2 == null)
+                {
+                    sp2 = new SerialPort();
+                    sp2.PortName = PortName2;
+                }
+                if (!sp2.IsOpen)
+                {
+                    sp2.Open();
+                }
+                byte[] data = cmd.ascTobyte(str);
+                byte[] Bytes = null;
+                if (isok)
+                {
+                    sp.Write(data, 0, data.Length);
+                    Thread.Sleep(delayTime);
+                    Bytes = new byte[sp2.BytesToRead];
+                    sp2.Read(Bytes, 0, Bytes.Length);
+                }
+                else
+                {
+                    sp2.Write(data, 0, data.Length);
+                    Thread.Sleep(delayTime);
+                    Bytes = new byte[sp.BytesToRead];
+                    sp.Read(Bytes, 0, Bytes.Length);
+                }
+                sp.Close();
+                sp2.Close();
+                sp = null;
+                sp2 = null;
+                return Bytes;
             }
-            if (!sp.IsOpen)
+            catch (Exception ex)
             {
-                sp.Open();
+                App.AddSystemLog(LogEntity.LogLevelEnum.Fail, "HuTong 错误:" + ex.Message);
+                sp?.Close();
+                sp2?.Close();
+                sp = null;
+                sp2 = null;
+                return null;
             }
-            if (sp2 == null)
-            {
-                sp2 = new SerialPort();
-                sp2.PortName = PortName2;
-            }
-            if (!sp2.IsOpen)
-            {
-                sp2.Open();
-            }
-            byte[] data = cmd.ascTobyte(str);
-            byte[] Bytes = null;
-            if (isok)
-            {
-                sp.Write(data, 0, data.Length);
-                Thread.Sleep(delayTime);
-                Bytes = new byte[sp2.BytesToRead];
-                sp2.Read(Bytes, 0, Bytes.Length);
-            }
-            else
-            {
-                sp2.Write(data, 0, data.Length);
-                Thread.Sleep(delayTime);
-                Bytes = new byte[sp.BytesToRead];
-                sp.Read(Bytes, 0, Bytes.Length);
-            }
-            sp.Close();
-            sp2.Close();
-            sp = null;
-            sp2 = null;
-            return Bytes;
         }
         #endregion
 
