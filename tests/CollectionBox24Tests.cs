@@ -3,8 +3,8 @@ using Xunit;
 
 namespace CommandHelper.Tests
 {
-    // 002 24路采集盒：页面 CollectionBox24.Page1 发出的指令，以及页面用 Cmd 的校验方法判断设备返回
-    public class Page002_CollectionBox24Tests
+    // 24路采集盒：页面 CollectionBox24.Page1 发出的指令，以及页面用 Cmd 的校验方法判断设备返回
+    public class CollectionBox24Tests
     {
         readonly CollectionBox24Cmd cmd = new CollectionBox24Cmd();
 
