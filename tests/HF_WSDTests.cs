@@ -4,8 +4,8 @@ using Xunit;
 
 namespace CommandHelper.Tests
 {
-    // 003 温湿度采集（HF_WSD.MainPage）：校时指令取当前时间，轮询、写地址、报警范围由页面用 BaseCmd 方法拼出
-    public class Page003_SampleControlTests
+    // 温湿度采集（HF_WSD.MainPage）：校时指令取当前时间，轮询、写地址、报警范围由页面用 BaseCmd 方法拼出
+    public class HF_WSDTests
     {
         readonly HF_WSDCmd cmd = new HF_WSDCmd();
 
