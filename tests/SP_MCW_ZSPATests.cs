@@ -3,8 +3,8 @@ using Xunit;
 
 namespace CommandHelper.Tests
 {
-    // 005 M-Bus通讯测控模块（SP_MCW_ZSPA.MainPage）：返回按 (CmdType)bytes[2] 分发
-    public class Page005_SPMCWZSPATests
+    // M-Bus通讯测控模块（SP_MCW_ZSPA.MainPage）：返回按 (CmdType)bytes[2] 分发
+    public class SP_MCW_ZSPATests
     {
         readonly SPMCWZSPACmd cmd = new SPMCWZSPACmd();
 
