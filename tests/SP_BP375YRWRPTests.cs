@@ -2,8 +2,8 @@ using Xunit;
 
 namespace CommandHelper.Tests
 {
-    // 006 开合闸（SP_BP375YRWRP.MainPage）：协议1 为自定义协议（和校验），协议2 为 Modbus（CRC）
-    public class Page006_SPBP375YRWRPTests
+    // 开合闸（SP_BP375YRWRP.MainPage）：协议1 为自定义协议（和校验），协议2 为 Modbus（CRC）
+    public class SP_BP375YRWRPTests
     {
         readonly SPBP375YRWRPCmd cmd = new SPBP375YRWRPCmd();
 
