@@ -2,8 +2,8 @@ using Xunit;
 
 namespace CommandHelper.Tests
 {
-    // 007 计数按钮盒页面：SPCountButtonBoxCmd，页面以 (App.DeviceLocalAddress, App.DeviceTargetAddress, 序号) 组帧
-    public class Page007_SPCountButtonBoxTests
+    // 计数按钮盒页面：SPCountButtonBoxCmd，页面以 (App.DeviceLocalAddress, App.DeviceTargetAddress, 序号) 组帧
+    public class SP_CountButtonBoxTests
     {
         readonly SPCountButtonBoxCmd cmd = new SPCountButtonBoxCmd();
         const uint Local = 0x0102, Target = 0x0003;
