@@ -2,8 +2,8 @@ using Xunit;
 
 namespace CommandHelper.Tests
 {
-    // 008 计次仪页面：SP_CW_JGGYCmd，页面以 (App.DeviceLocalAddress, App.DeviceTargetAddress) 组帧，产品标识符 0x0E
-    public class Page008_SP_CW_JGGYTests
+    // 计次仪页面：SP_CW_JGGYCmd，页面以 (App.DeviceLocalAddress, App.DeviceTargetAddress) 组帧，产品标识符 0x0E
+    public class SP_CW_JGGYTests
     {
         readonly SP_CW_JGGYCmd cmd = new SP_CW_JGGYCmd();
         const uint Local = 0x0102, Target = 0x0003;
