@@ -6,8 +6,8 @@ using Xunit;
 
 namespace CommandHelper.Tests
 {
-    // 009 SP_GWJ100A：页面发往设备地址 5（App.DeviceLocalAddress），本机地址 1；帧以累加和结尾
-    public class Page009_SP_GWJ100ATests
+    // SP_GWJ100A：页面发往设备地址 5（App.DeviceLocalAddress），本机地址 1；帧以累加和结尾
+    public class SP_GWJ100ATests
     {
         readonly SPGWJ100ACmd cmd = new SPGWJ100ACmd();
 
