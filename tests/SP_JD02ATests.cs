@@ -2,8 +2,8 @@ using Xunit;
 
 namespace CommandHelper.Tests
 {
-    // 010 交流监控模块页面：SPJD02ACmd，页面以 (App.DeviceLocalAddress, 1) 组帧，产品标识符 0x0A
-    public class Page010_SPJD02ATests
+    // 交流监控模块页面：SPJD02ACmd，页面以 (App.DeviceLocalAddress, 1) 组帧，产品标识符 0x0A
+    public class SP_JD02ATests
     {
         readonly SPJD02ACmd cmd = new SPJD02ACmd();
 
