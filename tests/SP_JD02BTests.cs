@@ -2,8 +2,8 @@ using Xunit;
 
 namespace CommandHelper.Tests
 {
-    // 011 静电监控模块页面：SPJD02BCmd，页面以 (App.DeviceLocalAddress, 1) 组帧，产品标识符 0x0A
-    public class Page011_SPJD02BTests
+    // 静电监控模块页面：SPJD02BCmd，页面以 (App.DeviceLocalAddress, 1) 组帧，产品标识符 0x0A
+    public class SP_JD02BTests
     {
         readonly SPJD02BCmd cmd = new SPJD02BCmd();
         const uint Local = 0x0102;
