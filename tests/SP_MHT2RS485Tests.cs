@@ -4,8 +4,8 @@ using Xunit;
 
 namespace CommandHelper.Tests
 {
-    // 012_Page（SP_MHT2RS485）：复位/联机、读设备1/2信息、读温湿度，页面以 (设备地址, 1) 调用
-    public class Page012_SPMHT2RS485Tests
+    // SP_MHT2RS485：复位/联机、读设备1/2信息、读温湿度，页面以 (设备地址, 1) 调用
+    public class SP_MHT2RS485Tests
     {
         readonly SPMHT2RS485Cmd cmd = new SPMHT2RS485Cmd();
 
