@@ -3,8 +3,8 @@ using Xunit;
 
 namespace CommandHelper.Tests
 {
-    // 013_SPMK2RS485（SP_MK2RS485）：Modbus RTU 读/写本机地址、读开关1/2
-    public class Page013_SPMK2RS485Tests
+    // SP_MK2RS485：Modbus RTU 读/写本机地址、读开关1/2
+    public class SP_MK2RS485Tests
     {
         readonly SPMK2RS485Cmd cmd = new SPMK2RS485Cmd();
 
