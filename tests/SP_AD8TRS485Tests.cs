@@ -3,7 +3,7 @@ using Xunit;
 
 namespace CommandHelper.Tests
 {
-    // SP-AD8TRS485：复位、联机、读版本号、读/写通道输入类型与AD值（复位/联机/版本号/读AD 也是 014 用的共用部分）
+    // SP-AD8TRS485：复位、联机、读版本号、读/写通道输入类型与AD值（复位/联机/版本号/读AD 也是 SP_MPT2RS485 用的共用部分）
     public class SP_AD8TRS485Tests
     {
         readonly SPAD8TRS485Cmd cmd = new SPAD8TRS485Cmd();

@@ -3,8 +3,8 @@ using Xunit;
 
 namespace CommandHelper.Tests
 {
-    // 014 SP-MPT2RS485（洗碗机）：读温湿度、读AD通道1-6、AD校准（复位/联机/版本号继承自 SPAD8TRS485Cmd，见 Page004 的测试）
-    public class Page014_DishwasherTests
+    // SP-MPT2RS485（洗碗机）：读温湿度、读AD通道1-6、AD校准（复位/联机/版本号继承自 SPAD8TRS485Cmd，见 SP_AD8TRS485Tests）
+    public class SP_MPT2RS485Tests
     {
         readonly SPMPT2RS485Cmd cmd = new SPMPT2RS485Cmd();
 
