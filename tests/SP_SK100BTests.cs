@@ -3,8 +3,8 @@ using Xunit;
 
 namespace CommandHelper.Tests
 {
-    // 015_SK100B（SP_SK100B）：读/写设备参数、读卡、读卡器主动上送卡号（3A 帧与 Modbus FC16）的应答
-    public class Page015_SK100BTests
+    // SP_SK100B：读/写设备参数、读卡、读卡器主动上送卡号（3A 帧与 Modbus FC16）的应答
+    public class SP_SK100BTests
     {
         readonly SPSK100BCmd cmd = new SPSK100BCmd();
 
