@@ -4,8 +4,8 @@ using Xunit;
 
 namespace CommandHelper.Tests
 {
-    // 016 TALNEBEX 页面：TALNEBEXCmd 的指令帧与返回解析，参数同页面（目标地址 App.DeviceLocalAddress = 0x0102，本地地址 1）
-    public class Page016_TALNEBEXTests
+    // TALNEBEX 页面：TALNEBEXCmd 的指令帧与返回解析，参数同页面（目标地址 App.DeviceLocalAddress = 0x0102，本地地址 1）
+    public class TALNEBEXTests
     {
         readonly TALNEBEXCmd cmd = new TALNEBEXCmd();
 
