@@ -4,8 +4,8 @@ using Xunit;
 
 namespace CommandHelper.Tests
 {
-    // 017 SPAD433ABox：看板地址 1、按钮盒地址 2；帧以累加和（不含首字节）加 0A 结尾
-    public class Page017_SPAD433ABoxTests
+    // SPAD433ABox：看板地址 1、按钮盒地址 2；帧以累加和（不含首字节）加 0A 结尾
+    public class SPAD433ABoxTests
     {
         readonly SPAD433ABoxCmd cmd = new SPAD433ABoxCmd();
 
