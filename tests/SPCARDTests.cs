@@ -3,8 +3,8 @@ using Xunit;
 
 namespace CommandHelper.Tests
 {
-    // 018 SPCARD 读卡器：读写地址、选卡类型读卡（发送帧 CRC 高字节在前；返回帧 CRC 不含首字节、低字节在前）
-    public class Page018_SPCARDTests
+    // SPCARD 读卡器：读写地址、选卡类型读卡（发送帧 CRC 高字节在前；返回帧 CRC 不含首字节、低字节在前）
+    public class SPCARDTests
     {
         readonly SPCARDCmd cmd = new SPCARDCmd();
 
