@@ -6,8 +6,8 @@ using Xunit;
 
 namespace CommandHelper.Tests
 {
-    // CYNOREL200ACmd：3A | 目标(2) | 本地(2) | 03 | 命令 | 长度(2)=1+数据 | 序号 | 数据 | 累加和（页面 019/020/021/022 共用）
-    public class Page019_CYNOREL200ATests
+    // CYNOREL200ACmd：3A | 目标(2) | 本地(2) | 03 | 命令 | 长度(2)=1+数据 | 序号 | 数据 | 累加和（页面 CYNOREL200A、SPYJZDW100B、DORDAFEN、WG200B 共用）
+    public class CYNOREL200ATests
     {
         readonly CYNOREL200ACmd cmd = new CYNOREL200ACmd();
 
@@ -22,7 +22,7 @@ namespace CommandHelper.Tests
             return frame.ToArray();
         }
 
-        // 019 页面发送的参数（目标 = App.DeviceLocalAddress 取 0x0102，本地 1）
+        // CYNOREL200A 页面发送的参数（目标 = App.DeviceLocalAddress 取 0x0102，本地 1）
         public static TheoryData<string, Func<CYNOREL200ACmd, byte[]>, string> Frames => new TheoryData<string, Func<CYNOREL200ACmd, byte[]>, string>
         {
             { "读卡(ID)", c => c.GetReadCardCmd(0x0102, 1, 1), "3A 01 02 00 01 03 44 00 01 01 87" },
