@@ -4,10 +4,10 @@ using Xunit;
 
 namespace CommandHelper.Tests
 {
-    // 020 SPYJZDW100B 页面：SPYJZDW100BCmd 自己的指令（带方向计数 0x43/0x63、AD 0x55/0x75），参数同页面：
+    // SPYJZDW100B 页面：SPYJZDW100BCmd 自己的指令（带方向计数 0x43/0x63、AD 0x55/0x75），参数同页面：
     // 目标 App.DeviceLocalAddress = 0x0102，本地 App.DeviceTargetAddress = 0x0203。
     // 计数、输入、输出、射频、读卡用继承的 CYNOREL200ACmd，参数与 CYNOREL200A 相同，见 CYNOREL200ATests
-    public class Page020_SPYJZDW100BTests
+    public class SPYJZDW100BTests
     {
         readonly SPYJZDW100BCmd cmd = new SPYJZDW100BCmd();
 
