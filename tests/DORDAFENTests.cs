@@ -4,9 +4,9 @@ using Xunit;
 
 namespace CommandHelper.Tests
 {
-    // 021 DORDAFEN 页面：SPYJZDW100BCmd 里只用继承的 CYNOREL200ACmd 指令，参数与 CYNOREL200A 相同的见 CYNOREL200ATests；
+    // DORDAFEN 页面：SPYJZDW100BCmd 里只用继承的 CYNOREL200ACmd 指令，参数与 CYNOREL200A 相同的见 CYNOREL200ATests；
     // 这里是它不同的参数：4 路计数、5 路输出，写入时补 0 到帧里的 8 组（目标 0x0102，本地 Cardxh = 1）
-    public class Page021_DORDAFENTests
+    public class DORDAFENTests
     {
         readonly SPYJZDW100BCmd cmd = new SPYJZDW100BCmd();
 
