@@ -6,8 +6,8 @@ using static CommandHelper.Tests.CYNOREL200ATests;
 
 namespace CommandHelper.Tests
 {
-    // WG200BCmd：页面 022 自有的指令（其余计数/输出/射频/读卡/端口测试指令继承 CYNOREL200ACmd，见 CYNOREL200ATests）
-    public class Page022_WG200BTests
+    // WG200BCmd：页面 WG200B 自有的指令（其余计数/输出/射频/读卡/端口测试指令继承 CYNOREL200ACmd，见 CYNOREL200ATests）
+    public class WG200BTests
     {
         readonly WG200BCmd cmd = new WG200BCmd();
 
