@@ -186,7 +186,7 @@ namespace CollectionBox24
         private void GetState(byte[] data)
         {
             int Sum = cmd.CalcSum(data.Skip(1).Take(data.Length - 3).ToArray());
-            if (data[0] == 0x2A && data[2] == 67 && data[data.Length - 1] == 10)
+            if (data[0] == 0x2A && data[2] == CollectionBox24Cmd.ACTION_READ_Data && data[data.Length - 1] == 10)
             {
                 if (Sum == data[data.Length - 2])
                 {
@@ -213,7 +213,7 @@ namespace CollectionBox24
             }
         }
 
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void BtnReadAdd_Click(object sender, RoutedEventArgs e)
         {
             this.ReadAdd();
         }
@@ -230,8 +230,7 @@ namespace CollectionBox24
         }
         private void ReadAdd()
         {
-            var validate = this.CommValidate();
-            if (!validate)
+            if (!this.CommValidate())
             {
                 return;
             }
@@ -286,15 +285,14 @@ namespace CollectionBox24
         }
 
 
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void BtnWriteAdd_Click(object sender, RoutedEventArgs e)
         {
             this.WriteAdd();
         }
         private void WriteAdd()
         {
             this.IsNum();
-            var validate = this.CommValidate();
-            if (!validate)
+            if (!this.CommValidate())
             {
                 return;
             }
@@ -364,15 +362,15 @@ namespace CollectionBox24
             }
             switch (identify)
             {
-                case 0x5A://5A读地址
+                case CollectionBox24Cmd.ACTION_Read_Address://5A读地址
                     {
                         this.GetAdd(bytes);
                         break;
                     }
-                case 0x03:
+                case CollectionBox24Cmd.ACTION_Read_Address_Modbus:
                     this.GetAdd_Modbus(bytes);
                     break;
-                case 0x7A://7A写地址
+                case CollectionBox24Cmd.ACTION_Write_Address://7A写地址
                     {
                         int Sum = this.cmd.CalcSum(bytes.Skip(1).Take(bytes.Length - 3).ToArray());
 
@@ -386,12 +384,12 @@ namespace CollectionBox24
                         }
                     }
                     break;
-                case 0x06:
+                case CollectionBox24Cmd.ACTION_Write_Address_Modbus:
                     break;
-                case 67:
+                case CollectionBox24Cmd.ACTION_READ_Data:
                     this.GetState(bytes);
                     break;
-                case 0x04:
+                case CollectionBox24Cmd.ACTION_READ_Data_Modbus:
                     this.GetState_Modbus(bytes);
                     break;
                 default:
@@ -436,8 +434,7 @@ namespace CollectionBox24
             int address = 0;
             this.Dispatcher.Invoke(new Action(() =>
             {
-                bool b = int.TryParse(txtAddress.Text, out address);
-                if (!b)
+                if (!int.TryParse(txtAddress.Text, out address))
                 {
                     MessageBox.Show("请输入数字");
                     txtAddress.Focus();
