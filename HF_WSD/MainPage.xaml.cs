@@ -92,10 +92,10 @@ namespace HF_WSD
                                 App.AddSystemLog(LogEntity.LogLevelEnum.info, "新校时成功");
                             }
                             break;
-                        case 0x41:
+                        case BaseCmd.ACTION_READ_ADDRESS:
                             HandleReadAddressResponse(data);
                             break;
-                        case 0x61:
+                        case BaseCmd.ACTION_WRITE_ADDRESS:
                             App.AddSystemLog(LogEntity.LogLevelEnum.info, "写地址成功");
                             break;
                     }
@@ -128,20 +128,20 @@ namespace HF_WSD
             int second = int.Parse(BaseCmd.ByteToHexString(byte_second));
             sysParam.Time = hour.ToString() + ":" + minute.ToString() + ":" + second.ToString();
             sysParam.Week =  baseCmd.BytesToUInt(0,0,0, bytes[8]);
-            byte[] byte_str = { bytes[9], bytes[10] };
-            string temperature = BaseCmd.ByteToHexString(byte_str);
+            byte[] byte_temperature = { bytes[9], bytes[10] };
+            string temperature = BaseCmd.ByteToHexString(byte_temperature);
             sysParam.Temperature = int.Parse (temperature)/10f;
-            byte[] byte_streight = { bytes[11], bytes[12] };
-            string humidity = BaseCmd.ByteToHexString(byte_streight);
+            byte[] byte_humidity = { bytes[11], bytes[12] };
+            string humidity = BaseCmd.ByteToHexString(byte_humidity);
             sysParam.Humidity = int.Parse(humidity)/10f;
-            byte[] byte_stringtem = { bytes[13] };
-            sysParam.Temperatureone = int.Parse(BaseCmd.ByteToHexString(byte_stringtem));
-            byte[] byte_stringtwo = { bytes[14] };
-            sysParam.Temperaturetwo = int.Parse(BaseCmd.ByteToHexString(byte_stringtwo)) ;
-            byte[] byte_stringhumidity = { bytes[15] };
-            sysParam.Humidityone = int.Parse(BaseCmd.ByteToHexString(byte_stringhumidity));
-            byte[] byte_stringhumiditytwo = { bytes[16] };
-            sysParam.Humiditytwo = int.Parse(BaseCmd.ByteToHexString(byte_stringhumiditytwo));
+            byte[] byte_temperatureone = { bytes[13] };
+            sysParam.Temperatureone = int.Parse(BaseCmd.ByteToHexString(byte_temperatureone));
+            byte[] byte_temperaturetwo = { bytes[14] };
+            sysParam.Temperaturetwo = int.Parse(BaseCmd.ByteToHexString(byte_temperaturetwo)) ;
+            byte[] byte_humidityone = { bytes[15] };
+            sysParam.Humidityone = int.Parse(BaseCmd.ByteToHexString(byte_humidityone));
+            byte[] byte_humiditytwo = { bytes[16] };
+            sysParam.Humiditytwo = int.Parse(BaseCmd.ByteToHexString(byte_humiditytwo));
 
             if (bytes[17] == 1)
             {
@@ -202,7 +202,6 @@ namespace HF_WSD
             this.Continue = false;
             
             byte[] data = baseCmd.HexStringToByte("AA FB 23 23 dc dc 00 AB");
-            string targetAddress =App.DeviceTargetAddress.ToString();
             
             byte[] targetAddressBytes = baseCmd.HexStringToByte(App.DeviceTargetAddress.ToString().PadLeft(4,'0'));
             byte XorResult = (byte)(0xff - targetAddressBytes[1]);
