@@ -67,21 +67,21 @@ namespace SP_AD8TRS485
             if (checkResult["DataCorrect"] == "true")
             {
                 byte funcCode = bytes[6];
-                byte senerNo = bytes[9];
+                byte number = bytes[9];
 
                 switch (funcCode)
                 {
-                    case 0x52:
+                    case SPAD8TRS485Cmd.ACTION_WRITE_DEVICE_RESET:
                         TestToolMain.App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Main, "写设备复位成功");
                         break;
                     case 0x21:
                         TestToolMain.App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Main, "写设备联机成功");
                         break;
-                    case 0x56:
+                    case SPAD8TRS485Cmd.ACTION_READ_DEVICE_INFO:
                         HandleReadDeviceInfoResponse(bytes);
                         break;
-                    case 0x49:
-                        HandleReadADValueResponse(bytes, senerNo);
+                    case SPAD8TRS485Cmd.ACTION_READ_ADValue:
+                        HandleReadADValueResponse(bytes, number);
                         break;
                     default:
 
@@ -193,9 +193,9 @@ namespace SP_AD8TRS485
         private void WriteADBtn_Click(object sender, RoutedEventArgs e)
         {
             var btn = sender as Button;
-            uint num = uint.Parse(btn.Tag.ToString());
+            uint number = uint.Parse(btn.Tag.ToString());
             InRange inRange = null;
-            switch (num)
+            switch (number)
             {
                 case 1:
                     inRange = AD1Cb.SelectedItem as InRange;
@@ -227,7 +227,7 @@ namespace SP_AD8TRS485
 
             if (inRange != null)
             {
-                var redata = cmd.GetWriteADCmd(TestToolMain.App.DeviceLocalAddress, 0x10, num, inRange.RangeValue);
+                var redata = cmd.GetWriteADCmd(TestToolMain.App.DeviceLocalAddress, 0x10, number, inRange.RangeValue);
                 SendData(redata);
             }
             else
