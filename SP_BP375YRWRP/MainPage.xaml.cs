@@ -52,8 +52,7 @@ namespace SP_BP375YRWRP
 
         private void Read_Click(object sender, RoutedEventArgs e)
         {
-            bool validateResult = CommValidate();
-            if (!validateResult)
+            if (!CommValidate())
             {
                 return;
             }
@@ -76,8 +75,7 @@ namespace SP_BP375YRWRP
 
         private void Write_Click(object sender, RoutedEventArgs e)
         {
-            bool validateResult = CommValidate();
-            if (!validateResult)
+            if (!CommValidate())
             {
                 return;
             }
@@ -134,10 +132,10 @@ namespace SP_BP375YRWRP
                     {
                         switch (bytes[2])
                         {
-                            case (byte)0x43://读状态
+                            case (byte)SPBP375YRWRPCmd.ACTION_READ_STATUS://读状态
                                 HandleReadStatus(bytes);
                                 break;
-                            case (byte)0x63://遥控指定蹲位状态
+                            case (byte)SPBP375YRWRPCmd.ACTION_WRITE_STATUS://遥控指定蹲位状态
                                 App.AddSystemLog(LogEntity.LogLevelEnum.OtherException, "写蹲位状态成功");
                                 break;
                         }
@@ -163,10 +161,10 @@ namespace SP_BP375YRWRP
 
                     switch (bytes[1])
                     {
-                        case 0x03://读状态
+                        case SPBP375YRWRPCmd.ACTION_READ_STATE://读状态
                             HandleReadState(bytes, m_Address);
                             break;
-                        case 0x06://遥控单个蹲位状态
+                        case SPBP375YRWRPCmd.ACTION_WRITE_STATE://遥控单个蹲位状态
                             App.AddSystemLog(LogEntity.LogLevelEnum.OtherException, "写单个寄存器成功");
                             break;
                     }
@@ -202,7 +200,7 @@ namespace SP_BP375YRWRP
             }
             else if (status == 99992)
             {
-                App.AddSerialPortLog(LogEntity.LogLevelEnum.OtherException, string.Format("功能码不匹配，预期功能码 - {0}，实际功能码 - {1}", 0x03, bytes[1]));
+                App.AddSerialPortLog(LogEntity.LogLevelEnum.OtherException, string.Format("功能码不匹配，预期功能码 - {0}，实际功能码 - {1}", SPBP375YRWRPCmd.ACTION_READ_STATE, bytes[1]));
             }
             else if (status == 99993)
             {
