@@ -130,22 +130,22 @@ namespace SP_CountButtonBox
             {
                 switch (bytes[6])
                 {
-                    case 0x41://读地址
+                    case SPCountButtonBoxCmd.ACTION_READ_DEVICE_ADRESS://读地址
                         HandleReadAddress(bytes);
                         break;
-                    case 0x43://读光电
+                    case SPCountButtonBoxCmd.ACTION_READ_DEVICE_VALUE://读光电
                         HandleReadValue(bytes);
                         break;
-                    case 0x50://查询光电参数
+                    case SPCountButtonBoxCmd.ACTION_READ_DEVICE_PARA://查询光电参数
                         HandleReadPara(bytes);
                         break;
-                    case 0x61://写地址
+                    case SPCountButtonBoxCmd.ACTION_WRITE_DEVICE_ADRESS://写地址
                         App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "写地址成功");
                         break;
-                    case 0x63:
+                    case SPCountButtonBoxCmd.ACTION_WRITE_DEVICE_VALUE:
                         App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "写光电成功");
                         break;
-                    case 0x70:
+                    case SPCountButtonBoxCmd.ACTION_WRITE_DEVICE_PARA:
                         App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "写光电参数成功");
                         break;
                     default:
@@ -176,35 +176,35 @@ namespace SP_CountButtonBox
             string valKey1 = "valKey1";  //步长
             string valKey2 = "valKey2";  //间隔时间
             string valKey3 = "valKey3";  //延迟时间
-            var hand1 = cmd.HandleReadDevicePara(bytes, xuHaoKey, valKey1, valKey2, valKey3);
-            if (hand1 != null)
+            var result = cmd.HandleReadDevicePara(bytes, xuHaoKey, valKey1, valKey2, valKey3);
+            if (result != null)
             {
                 Application.Current.Dispatcher.Invoke(() =>
                 {
-                    var xuHao = hand1[xuHaoKey].ToString();
+                    var xuHao = result[xuHaoKey].ToString();
                     if (xuHao == "1")
                     {
-                        txtStep1.Text = hand1[valKey1].ToString();
-                        txtJg1.Text = (int.Parse(hand1[valKey2].ToString()) * 0.01).ToString("f2");
-                        txtYc1.Text = (int.Parse(hand1[valKey3].ToString()) * 0.01).ToString("f2");
+                        txtStep1.Text = result[valKey1].ToString();
+                        txtJg1.Text = (int.Parse(result[valKey2].ToString()) * 0.01).ToString("f2");
+                        txtYc1.Text = (int.Parse(result[valKey3].ToString()) * 0.01).ToString("f2");
                     }
                     else if (xuHao == "2")
                     {
-                        txtStep2.Text = hand1[valKey1].ToString();
-                        txtJg2.Text = (int.Parse(hand1[valKey2].ToString()) * 0.01).ToString("f2");
-                        txtYc2.Text = (int.Parse(hand1[valKey3].ToString()) * 0.01).ToString("f2");
+                        txtStep2.Text = result[valKey1].ToString();
+                        txtJg2.Text = (int.Parse(result[valKey2].ToString()) * 0.01).ToString("f2");
+                        txtYc2.Text = (int.Parse(result[valKey3].ToString()) * 0.01).ToString("f2");
                     }
                     else if (xuHao == "3")
                     {
-                        txtStep3.Text = hand1[valKey1].ToString();
-                        txtJg3.Text = (int.Parse(hand1[valKey2].ToString()) * 0.01).ToString("f2");
-                        txtYc3.Text = (int.Parse(hand1[valKey3].ToString()) * 0.01).ToString("f2");
+                        txtStep3.Text = result[valKey1].ToString();
+                        txtJg3.Text = (int.Parse(result[valKey2].ToString()) * 0.01).ToString("f2");
+                        txtYc3.Text = (int.Parse(result[valKey3].ToString()) * 0.01).ToString("f2");
                     }
                     else if (xuHao == "4")
                     {
-                        txtStep4.Text = hand1[valKey1].ToString();
-                        txtJg4.Text = (int.Parse(hand1[valKey2].ToString()) * 0.01).ToString("f2");
-                        txtYc4.Text = (int.Parse(hand1[valKey3].ToString()) * 0.01).ToString("f2");
+                        txtStep4.Text = result[valKey1].ToString();
+                        txtJg4.Text = (int.Parse(result[valKey2].ToString()) * 0.01).ToString("f2");
+                        txtYc4.Text = (int.Parse(result[valKey3].ToString()) * 0.01).ToString("f2");
                     }
                 });
                 App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "读光电参数成功");
@@ -239,17 +239,17 @@ namespace SP_CountButtonBox
                 string valKey18 = "valKey18";
                 string valKey19 = "valKey19";
                 string valKey20 = "valKey20";
-                var hand1 = cmd.HandleReadDeviceValueAll(bytes, xuHaoKey, valKey1, valKey2, valKey3, valKey4, valKey5,
+                var result = cmd.HandleReadDeviceValueAll(bytes, xuHaoKey, valKey1, valKey2, valKey3, valKey4, valKey5,
                     valKey6, valKey7, valKey8, valKey9, valKey10, valKey11, valKey12, valKey13, valKey14,
                     valKey15, valKey16, valKey17, valKey18, valKey19, valKey20);
-                if (hand1 != null)
+                if (result != null)
                 {
                     Application.Current.Dispatcher.Invoke(() =>
                     {
-                        txtVal1.Text = hand1[valKey1].ToString();
-                        txtVal2.Text = hand1[valKey2].ToString();
-                        txtVal3.Text = hand1[valKey3].ToString();
-                        txtVal4.Text = hand1[valKey4].ToString();
+                        txtVal1.Text = result[valKey1].ToString();
+                        txtVal2.Text = result[valKey2].ToString();
+                        txtVal3.Text = result[valKey3].ToString();
+                        txtVal4.Text = result[valKey4].ToString();
                     });
                     App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "读光电成功");
                 }
@@ -258,15 +258,15 @@ namespace SP_CountButtonBox
             {
                 string xuHaoKey = "xuHaoKey";
                 string valKey = "valKey";
-                var hand1 = cmd.HandleReadDeviceValue(bytes, xuHaoKey, valKey);
-                if (hand1 != null)
+                var result = cmd.HandleReadDeviceValue(bytes, xuHaoKey, valKey);
+                if (result != null)
                 {
-                    var xuHao = hand1[xuHaoKey].ToString();
+                    var xuHao = result[xuHaoKey].ToString();
                     if (xuHao == "1")
                     {
                         Application.Current.Dispatcher.Invoke(() =>
                         {
-                            txtVal1.Text = hand1[valKey].ToString();
+                            txtVal1.Text = result[valKey].ToString();
                         });
                         App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "读光电成功");
                     }
@@ -274,7 +274,7 @@ namespace SP_CountButtonBox
                     {
                         Application.Current.Dispatcher.Invoke(() =>
                         {
-                            txtVal2.Text = hand1[valKey].ToString();
+                            txtVal2.Text = result[valKey].ToString();
                         });
                         App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "读光电成功");
                     }
@@ -282,7 +282,7 @@ namespace SP_CountButtonBox
                     {
                         Application.Current.Dispatcher.Invoke(() =>
                         {
-                            txtVal3.Text = hand1[valKey].ToString();
+                            txtVal3.Text = result[valKey].ToString();
                         });
                         App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "读光电成功");
                     }
@@ -290,7 +290,7 @@ namespace SP_CountButtonBox
                     {
                         Application.Current.Dispatcher.Invoke(() =>
                         {
-                            txtVal4.Text = hand1[valKey].ToString();
+                            txtVal4.Text = result[valKey].ToString();
                         });
                         App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "读光电成功");
                     }
@@ -298,7 +298,7 @@ namespace SP_CountButtonBox
                     {
                         Application.Current.Dispatcher.Invoke(() =>
                         {
-                            txtVal5.Text = hand1[valKey].ToString();
+                            txtVal5.Text = result[valKey].ToString();
                         });
                         App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "读光电成功");
                     }
@@ -306,7 +306,7 @@ namespace SP_CountButtonBox
                     {
                         Application.Current.Dispatcher.Invoke(() =>
                         {
-                            txtVal6.Text = hand1[valKey].ToString();
+                            txtVal6.Text = result[valKey].ToString();
                         });
                         App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "读光电成功");
                     }
@@ -314,7 +314,7 @@ namespace SP_CountButtonBox
                     {
                         Application.Current.Dispatcher.Invoke(() =>
                         {
-                            txtVal7.Text = hand1[valKey].ToString();
+                            txtVal7.Text = result[valKey].ToString();
                         });
                         App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "读光电成功");
                     }
@@ -322,7 +322,7 @@ namespace SP_CountButtonBox
                     {
                         Application.Current.Dispatcher.Invoke(() =>
                         {
-                            txtVal8.Text = hand1[valKey].ToString();
+                            txtVal8.Text = result[valKey].ToString();
                         });
                         App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "读光电成功");
                     }
@@ -330,7 +330,7 @@ namespace SP_CountButtonBox
                     {
                         Application.Current.Dispatcher.Invoke(() =>
                         {
-                            txtVal9.Text = hand1[valKey].ToString();
+                            txtVal9.Text = result[valKey].ToString();
                         });
                         App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "读光电成功");
                     }
@@ -338,7 +338,7 @@ namespace SP_CountButtonBox
                     {
                         Application.Current.Dispatcher.Invoke(() =>
                         {
-                            txtVal10.Text = hand1[valKey].ToString();
+                            txtVal10.Text = result[valKey].ToString();
                         });
                         App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "读光电成功");
                     }
@@ -346,7 +346,7 @@ namespace SP_CountButtonBox
                     {
                         Application.Current.Dispatcher.Invoke(() =>
                         {
-                            txtVal11.Text = hand1[valKey].ToString();
+                            txtVal11.Text = result[valKey].ToString();
                         });
                         App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "读光电成功");
                     }
@@ -354,7 +354,7 @@ namespace SP_CountButtonBox
                     {
                         Application.Current.Dispatcher.Invoke(() =>
                         {
-                            txtVal12.Text = hand1[valKey].ToString();
+                            txtVal12.Text = result[valKey].ToString();
                         });
                         App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "读光电成功");
                     }
@@ -362,7 +362,7 @@ namespace SP_CountButtonBox
                     {
                         Application.Current.Dispatcher.Invoke(() =>
                         {
-                            txtVal13.Text = hand1[valKey].ToString();
+                            txtVal13.Text = result[valKey].ToString();
                         });
                         App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "读光电成功");
                     }
@@ -370,7 +370,7 @@ namespace SP_CountButtonBox
                     {
                         Application.Current.Dispatcher.Invoke(() =>
                         {
-                            txtVal14.Text = hand1[valKey].ToString();
+                            txtVal14.Text = result[valKey].ToString();
                         });
                         App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "读光电成功");
                     }
@@ -378,7 +378,7 @@ namespace SP_CountButtonBox
                     {
                         Application.Current.Dispatcher.Invoke(() =>
                         {
-                            txtVal15.Text = hand1[valKey].ToString();
+                            txtVal15.Text = result[valKey].ToString();
                         });
                         App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "读光电成功");
                     }
@@ -386,7 +386,7 @@ namespace SP_CountButtonBox
                     {
                         Application.Current.Dispatcher.Invoke(() =>
                         {
-                            txtVal16.Text = hand1[valKey].ToString();
+                            txtVal16.Text = result[valKey].ToString();
                         });
                         App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "读光电成功");
                     }
@@ -394,7 +394,7 @@ namespace SP_CountButtonBox
                     {
                         Application.Current.Dispatcher.Invoke(() =>
                         {
-                            txtVal17.Text = hand1[valKey].ToString();
+                            txtVal17.Text = result[valKey].ToString();
                         });
                         App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "读光电成功");
                     }
@@ -402,7 +402,7 @@ namespace SP_CountButtonBox
                     {
                         Application.Current.Dispatcher.Invoke(() =>
                         {
-                            txtVal18.Text = hand1[valKey].ToString();
+                            txtVal18.Text = result[valKey].ToString();
                         });
                         App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "读光电成功");
                     }
@@ -410,7 +410,7 @@ namespace SP_CountButtonBox
                     {
                         Application.Current.Dispatcher.Invoke(() =>
                         {
-                            txtVal19.Text = hand1[valKey].ToString();
+                            txtVal19.Text = result[valKey].ToString();
                         });
                         App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "读光电成功");
                     }
@@ -418,7 +418,7 @@ namespace SP_CountButtonBox
                     {
                         Application.Current.Dispatcher.Invoke(() =>
                         {
-                            txtVal20.Text = hand1[valKey].ToString();
+                            txtVal20.Text = result[valKey].ToString();
                         });
                         App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "读光电成功");
                     }
@@ -437,13 +437,13 @@ namespace SP_CountButtonBox
         {
             string targetAddressKey = "targetAddressKey";//目的地址
             string localAddressKey = "localAddressKey";//本地地址
-            var hand1 = cmd.HandleReadAddressResponse(bytes, targetAddressKey, localAddressKey);
-            if (hand1 != null)
+            var result = cmd.HandleReadAddressResponse(bytes, targetAddressKey, localAddressKey);
+            if (result != null)
             {
                 Application.Current.Dispatcher.Invoke(() =>
                 {
-                    txtLocal.Text = hand1[localAddressKey].ToString();
-                    txtTarget.Text = hand1[targetAddressKey].ToString();
+                    txtLocal.Text = result[localAddressKey].ToString();
+                    txtTarget.Text = result[targetAddressKey].ToString();
                 });
                 App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Info, "读地址成功");
             }
@@ -738,7 +738,7 @@ namespace SP_CountButtonBox
             if (cboRoad2.SelectedItem.ToString() == "全部")
             {
                 xuHao = 0xFF;
-                System.Threading.Thread thread = new System.Threading.Thread(Baochun);
+                System.Threading.Thread thread = new System.Threading.Thread(ReadAllParaThread);
                 thread.Start();
             }
             else
@@ -748,7 +748,7 @@ namespace SP_CountButtonBox
                 SendData(data);
             }
         }
-        private void Baochun(object obj)
+        private void ReadAllParaThread(object obj)
         {
             try
             {
