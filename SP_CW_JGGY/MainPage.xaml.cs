@@ -53,27 +53,27 @@ namespace SP_CW_JGGY
             {
                 switch (bytes[6])
                 {
-                    case 0x52:
+                    case SP_CW_JGGYCmd.ACTION_WRITE_DEVICE_RESET:
                         {
                             App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Important, "设备复位成功");
                             break;
                         }
-                    case 0x21:
+                    case SP_CW_JGGYCmd.ACTION_RESPONSE_DEVICE_LINK:
                         {
                             App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.Important, "设备联机成功");
                             break;
                         }
-                    case 0x56:
+                    case SP_CW_JGGYCmd.ACTION_READ_DEVICE_INFO:
                         {
                             HandleReadInfo(bytes);
                             break;
                         }
-                    case 0x43:
+                    case SP_CW_JGGYCmd.ACTION_WRITE_DEVICE_STATE:
                         {
                             HandleReadState(bytes);
                             break;
                         }
-                    case 0x44:
+                    case SP_CW_JGGYCmd.ACTION_WRITE_DEVICE_CONTENT:
                         {
                             HandleReadDeviceContent(bytes);
                             break;
