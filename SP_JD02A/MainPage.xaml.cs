@@ -31,13 +31,13 @@ namespace SP_JD02A
         }
         private void OnDataReceive(byte[] bytes)
         {
-            var ok = cmd.CheckReceiceData(bytes);
-            if (ok["DataCorrect"] == "true")
+            var checkResult = cmd.CheckReceiceData(bytes);
+            if (checkResult["DataCorrect"] == "true")
             {
                 int funcCode = bytes[6];
                 switch (funcCode)
                 {
-                    case 82: // 读取设备状态
+                    case SPJD02ACmd.ACTION_READ_DEVICE_STATUS: // 读取设备状态
                         HandleReadDeviceStatus(bytes);
                         break;
                     default:
@@ -46,7 +46,7 @@ namespace SP_JD02A
             }
             else
             {
-                MessageBox.Show(ok["DataNotCorrectReason"]);
+                MessageBox.Show(checkResult["DataNotCorrectReason"]);
             }
         }
 
