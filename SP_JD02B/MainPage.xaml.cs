@@ -44,13 +44,13 @@ namespace SP_JD02B
             {
                 switch (bytes[6])
                 {
-                    case 0x50:
+                    case CommandHelper.SPJD02BCmd.ACTION_READ_CONFIGURATION_PARAM:
                         HandleReadConfigurationParam(bytes);
                         break;
-                    case 0x70:
+                    case CommandHelper.SPJD02BCmd.ACTION_WRITE_CONFIGURATION_PARAM:
                         App.AddSystemLog(LogEntity.LogLevelEnum.Info, "写配置参数成功");
                         break;
-                    case 0x52:
+                    case CommandHelper.SPJD02BCmd.ACTION_READ_ELECTROSTATIC_MONITOR:
                         HandleReadElectrostaticMonitor(bytes);
                         break;
                 }
