@@ -33,7 +33,7 @@ namespace SP_GWJ100A
         List<Storyboard> sbs = new List<Storyboard>();
 
         int huanyuan = 0;
-        int nums = 1;
+        int writeOutputStep = 1;
 
         uint[] scstate = new uint[4];
         uint[] scstate2=new uint[4];
@@ -197,10 +197,10 @@ namespace SP_GWJ100A
                 byte erji = bytes[9];
                 switch (funcIndex)
                 {
-                    case 0x44://读id/ic
+                    case SPGWJ100ACmd.ACTION_READ_CARD_NUMBER://读id/ic
                         HandleReadCardContent(bytes);
                         break;
-                    case 0x64://写id/ic/扫描枪
+                    case SPGWJ100ACmd.ACTION_WRITE_CARD_COUNT://写id/ic/扫描枪
                         if (erji == 0x04)//用于读写ID/IC卡计数值
                         {
                             App.AddSystemLog(LogEntity.LogLevelEnum.Error, "写ID/IC卡计数值成功");
@@ -210,7 +210,7 @@ namespace SP_GWJ100A
                             App.AddSystemLog(LogEntity.LogLevelEnum.Error, "写扫描枪计数值成功");
                         }                        
                         break;
-                    case 0x51://读计数区的
+                    case SPGWJ100ACmd.ACTION_READ_COUNT_VALUE://读计数区的
                         if (erji == 0x01 || erji == 0x02)
                         {
                             HandleReadCountContent(bytes);//获取两路计数值
@@ -220,7 +220,7 @@ namespace SP_GWJ100A
                             HandleReadJiShuParams(bytes);
                         }
                         break;
-                    case 0x71:
+                    case SPGWJ100ACmd.ACTION_WRITE_COUNT_VALUE:
                         if (bytes[9] == 0x01)
                         {
                             App.AddSystemLog(LogEntity.LogLevelEnum.Error, "写第一路计数值成功");
@@ -238,7 +238,7 @@ namespace SP_GWJ100A
                             App.AddSystemLog(LogEntity.LogLevelEnum.Error, "写第二路计数参数成功");
                         }
                         break;
-                    case 0x4F://读6路输出区
+                    case SPGWJ100ACmd.ACTION_READ_OUTPUT_STATE://读6路输出区
                         if (erji == 0x01 || erji == 0x02 || erji == 0x03 || erji == 0x04)
                         {
                             HandleReadShuChuState(bytes);
@@ -248,7 +248,7 @@ namespace SP_GWJ100A
                             HandleReadShuChuParams(bytes);
                         }
                         break;
-                    case 0x6F://写6路输出区
+                    case SPGWJ100ACmd.ACTION_WRITE_OUTPUT_STATE://写6路输出区
                         if (erji == 0x01 || erji == 0x02 || erji == 0x03 || erji == 0x04)
                         {
                             if (CaoZuo==1)
@@ -280,18 +280,18 @@ namespace SP_GWJ100A
                             }
                         }
                         break;
-                    case 0x53://读呼叫
+                    case SPGWJ100ACmd.ACTION_READ_CALL_STATE://读呼叫
                         HandleReadHuJiaoState(bytes);
                         break;
-                    case 0x72://写呼叫名称
+                    case SPGWJ100ACmd.ACTION_WRITE_CALL_PROJECT://写呼叫名称
                         int key = bytes[9];                     
                         App.AddSystemLog(LogEntity.LogLevelEnum.Error, "写第" + key + "路呼叫项目名称成功");
                         break;
-                    case 0x70://参数编辑
+                    case SPGWJ100ACmd.ACTION_WRITE_EDIT_SWITCH://参数编辑
                         App.AddSystemLog(LogEntity.LogLevelEnum.Error, "写编辑参数总开光成功");
                         break;
-                    case 0x73:
-                        HandleReadWRITECallState(bytes);
+                    case SPGWJ100ACmd.ACTION_WRITE_CALL_STATE:
+                        HandleWriteCallState(bytes);
                             break;
                     default:
                         App.AddSystemLog(LogEntity.LogLevelEnum.Error, "未找到相关产品");
@@ -515,7 +515,7 @@ namespace SP_GWJ100A
         }
 
         //两个路计数值清零
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void BtnReduct_Click(object sender, RoutedEventArgs e)
         {
             bool res = CommValidate("");
             if (!res)
@@ -541,12 +541,12 @@ namespace SP_GWJ100A
             }
 
             List<uint> buc = new List<uint>() { 1, 1};
-            List<uint> jiANG = new List<uint>() { cmd.strTouints(1.0.ToString()), cmd.strTouints(1.0.ToString()) };
+            List<uint> jiange = new List<uint>() { cmd.strTouints(1.0.ToString()), cmd.strTouints(1.0.ToString()) };
             List<uint> bihe = new List<uint>() { cmd.strTouints(1.0.ToString()), cmd.strTouints(1.0.ToString()) };
-            List<byte[]> nums = cmd.GetWriteJiShuParamsCmd(App.DeviceLocalAddress, 1, buc, jiANG, bihe);
-            for (int i = 0; i < nums.Count; i++)
+            List<byte[]> paramCmds = cmd.GetWriteJiShuParamsCmd(App.DeviceLocalAddress, 1, buc, jiange, bihe);
+            for (int i = 0; i < paramCmds.Count; i++)
             {
-                SendData(nums[i]);
+                SendData(paramCmds[i]);
                 Thread.Sleep(250);
             }
 
@@ -561,10 +561,10 @@ namespace SP_GWJ100A
                 Thread.Sleep(250);
             }
 
-            List<uint> statess = new List<uint>() { 0, 0, 0, 0 };
-            List<uint> daotongs = new List<uint>() { cmd.strTouints(1.0.ToString()), cmd.strTouints(1.0.ToString()), cmd.strTouints(1.0.ToString()), cmd.strTouints(1.0.ToString()) };
+            List<uint> saveIdents = new List<uint>() { 0, 0, 0, 0 };
             List<uint> duankais = new List<uint>() { cmd.strTouints(1.0.ToString()), cmd.strTouints(1.0.ToString()), cmd.strTouints(1.0.ToString()), cmd.strTouints(1.0.ToString()) };
-            List<byte[]> scs = cmd.GetWriteShuChuParamsCmd(App.DeviceLocalAddress, 1, statess, duankais, daotongs);
+            List<uint> daotongs = new List<uint>() { cmd.strTouints(1.0.ToString()), cmd.strTouints(1.0.ToString()), cmd.strTouints(1.0.ToString()), cmd.strTouints(1.0.ToString()) };
+            List<byte[]> scs = cmd.GetWriteShuChuParamsCmd(App.DeviceLocalAddress, 1, saveIdents, daotongs, duankais);
 
             for (int j = 0; j < scs.Count; j++)
             {
@@ -613,7 +613,7 @@ namespace SP_GWJ100A
         }
 
         //两个计数值般写
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void BtnWriteCount_Click(object sender, RoutedEventArgs e)
         {
             bool res = CommValidate("");
             if (!res)
@@ -653,7 +653,7 @@ namespace SP_GWJ100A
             }
         }
 
-        private void Button_Click_2(object sender, RoutedEventArgs e)
+        private void BtnReadCountParam_Click(object sender, RoutedEventArgs e)
         {
             bool res = CommValidate("");
             if (!res)
@@ -670,7 +670,7 @@ namespace SP_GWJ100A
             }
         }
 
-        private void Button_Click_3(object sender, RoutedEventArgs e)
+        private void BtnWriteCountParam_Click(object sender, RoutedEventArgs e)
         {
             bool res = CommValidate("");
             if (!res)
@@ -811,7 +811,7 @@ namespace SP_GWJ100A
 
 
             List<uint> onestates = null;
-            switch (nums)
+            switch (writeOutputStep)
             {
                 case 1:
                     onestates = new List<uint>() { 1, 1, 1, 1 };
@@ -822,7 +822,7 @@ namespace SP_GWJ100A
                         SendData(cmds[i]);
                         Thread.Sleep(250);
                     }
-                    nums++;
+                    writeOutputStep++;
                     break;
                 case 2:
                     onestates = new List<uint>() { 0, 0, 0, 0 };
@@ -833,11 +833,11 @@ namespace SP_GWJ100A
                         SendData(cmdss[i]);
                         Thread.Sleep(250);
                     }
-                    nums++;
+                    writeOutputStep++;
                     break;
                 case 3:
 
-                    nums = 1;
+                    writeOutputStep = 1;
 
 
                     Thread thread = new Thread(new ThreadStart(WriteOutputStateThread));
@@ -867,8 +867,8 @@ namespace SP_GWJ100A
                         }
                        
                         scstate[j - 1] = state;
-                        byte[] jishu = cmd.GetWriteShuChuStateOneCmd(App.DeviceLocalAddress, 1, cmd.strTouints(j.ToString()), state);
-                        SendData(jishu);
+                        byte[] stateCmd = cmd.GetWriteShuChuStateOneCmd(App.DeviceLocalAddress, 1, cmd.strTouints(j.ToString()), state);
+                        SendData(stateCmd);
                         Thread.Sleep(350);
                     }
 
@@ -902,13 +902,13 @@ namespace SP_GWJ100A
             }
 
 
-            List<uint> statessss = new List<uint>();
-            List<uint> openTimes = new List<uint>();
+            List<uint> saveIdents = new List<uint>();
             List<uint> breakTimes = new List<uint>();
+            List<uint> openTimes = new List<uint>();
             for (int i = 0; i < 4; i++)
             {
-                Double breakTimess = 0.0d;
-                Double openTimess = 0.0d;
+                Double breakTime = 0.0d;
+                Double openTime = 0.0d;
                 CheckBox ckDdTemp = new CheckBox();
                 ckDdTemp = (CheckBox)FindName("ckDd" + (i + 1).ToString());
 
@@ -931,7 +931,7 @@ namespace SP_GWJ100A
                     return;
                 }
 
-                bool parseOK = Double.TryParse(tbDaoTong.Text, out openTimess);
+                bool parseOK = Double.TryParse(tbDaoTong.Text, out openTime);
                 if (!parseOK)
                 {
                     App.AddSystemLog(LogEntity.LogLevelEnum.Error, "第"+ (i + 1).ToString() + "路导通时间请输入数字");
@@ -939,7 +939,7 @@ namespace SP_GWJ100A
                     return;
                 }
                 
-                parseOK = Double.TryParse(tbDuanKai.Text, out breakTimess);
+                parseOK = Double.TryParse(tbDuanKai.Text, out breakTime);
                 if (!parseOK)
                 {
                     App.AddSystemLog(LogEntity.LogLevelEnum.Error, "第"+ (i + 1).ToString() + "断开时间请输入数字");
@@ -970,13 +970,13 @@ namespace SP_GWJ100A
                     }
                 }
                
-                uint open = cmd.strTouints(ckDdTemp.IsChecked == true ? "1" : "0");
-                statessss.Add(open);
-                openTimes.Add(cmd.strTouints(Math.Round(breakTimess*10).ToString()));
-                breakTimes.Add(cmd.strTouints(Math.Round(openTimess * 10).ToString()));
+                uint saveIdent = cmd.strTouints(ckDdTemp.IsChecked == true ? "1" : "0");
+                saveIdents.Add(saveIdent);
+                breakTimes.Add(cmd.strTouints(Math.Round(breakTime*10).ToString()));
+                openTimes.Add(cmd.strTouints(Math.Round(openTime * 10).ToString()));
             }
 
-            List<byte[]> cmds = cmd.GetWriteShuChuParamsCmd(App.DeviceLocalAddress, 1, statessss, breakTimes, openTimes);
+            List<byte[]> cmds = cmd.GetWriteShuChuParamsCmd(App.DeviceLocalAddress, 1, saveIdents, openTimes, breakTimes);
             for (int i = 0; i < cmds.Count; i++)
             {
                 SendData(cmds[i]);
@@ -985,7 +985,7 @@ namespace SP_GWJ100A
         }
 
 
-        private void Ellipse_MouseLeftButtonDown1(object sender, MouseButtonEventArgs e)
+        private void ElOutState_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             bool res = CommValidate("");
             if (!res)
@@ -1083,20 +1083,20 @@ namespace SP_GWJ100A
             List<byte[]> XMNames = new List<byte[]>();
             for (int i = 0; i < 5; i++)
             {
-                TextBox tbXmNamee = new TextBox();
-                tbXmNamee = (TextBox)FindName("txtCallContent" + (i + 1).ToString());
-                if (string.IsNullOrWhiteSpace(tbXmNamee.Text))
+                TextBox tbXmName = new TextBox();
+                tbXmName = (TextBox)FindName("txtCallContent" + (i + 1).ToString());
+                if (string.IsNullOrWhiteSpace(tbXmName.Text))
                 {
                     App.AddSystemLog(LogEntity.LogLevelEnum.Error, "请填写第" + (i + 1).ToString() + "路的呼叫项目名称");
-                    tbXmNamee.Focus();
+                    tbXmName.Focus();
                     return;
                 }
 
-                byte[] chang = System.Text.Encoding.Default.GetBytes(tbXmNamee.Text);
+                byte[] chang = System.Text.Encoding.Default.GetBytes(tbXmName.Text);
                 if (chang.Length > 12)
                 {
                     App.AddSystemLog(LogEntity.LogLevelEnum.Error, "第" + (i + 1).ToString() + "路的呼叫项目名称最大为12字节");
-                    tbXmNamee.Focus();
+                    tbXmName.Focus();
                     return;
                 }
                 XMNames.Add(chang);
@@ -1110,7 +1110,7 @@ namespace SP_GWJ100A
             }
         }
 
-        private void HandleReadWRITECallState(byte[] bytes)
+        private void HandleWriteCallState(byte[] bytes)
         {
             bool res = CommValidate("IsReadCountValues");
             if (!res)
@@ -1118,9 +1118,9 @@ namespace SP_GWJ100A
                 return;
             }
 
-            byte[] names = bytes.Skip(1).Take(2).ToArray();
-            byte[] statess = bytes.Skip(3).Take(2).ToArray();
-            SendData(cmd.GetWriteCallStateCmd(statess, names, bytes[9]));
+            byte[] localAddress = bytes.Skip(1).Take(2).ToArray();
+            byte[] targetAddress = bytes.Skip(3).Take(2).ToArray();
+            SendData(cmd.GetWriteCallStateCmd(targetAddress, localAddress, bytes[9]));
 
         }
 
