@@ -14,7 +14,7 @@ namespace SP_MHT2RS485
     public partial class MainPage : BasePage
     {
         private SPMHT2RS485Cmd cmd = new SPMHT2RS485Cmd();
-        private uint Cardxh = 1;
+        private uint deviceOperate = 1;
         private int index = 0;
         public MainPage()
         {
@@ -65,10 +65,10 @@ namespace SP_MHT2RS485
 
             if (result["DataCorrect"] == "true")//校验通过才做处理
             {
-                byte getCmd = bytes[6];//获取命令位的值
+                byte funCode = bytes[6];//获取命令位的值
                 byte Xh = bytes[9];//序号,0x01(主控端,设备1)、0x02(设备2)、0x03(设备3)、0x04(设备4)
 
-                switch (getCmd)
+                switch (funCode)
                 {
                     case (byte)'S'://设备1复位
                         App.AddSystemLog(LogLevelEnum.Message, "设备复位成功");
@@ -160,11 +160,11 @@ namespace SP_MHT2RS485
                 {
                     if (rb.Name == "rbReset")
                     {
-                        Cardxh = 0x01;
+                        deviceOperate = 0x01;
                     }
                     else if (rb.Name == "rbConnec")
                     {
-                        Cardxh = 0x02;
+                        deviceOperate = 0x02;
                     }
                 }
             }
@@ -178,13 +178,13 @@ namespace SP_MHT2RS485
                 return;
             }
 
-            if (Cardxh == 0x01)
+            if (deviceOperate == 0x01)
             {
                 //复位
                 byte[] senddata = cmd.GetWriteDeviceResetCmd(App.DeviceLocalAddress, 0x01);
                 SendData(senddata);
             }
-            else if (Cardxh == 0x02)
+            else if (deviceOperate == 0x02)
             {
                 //联机
                 byte[] senddata = cmd.GetWriteDeviceConnectCmd(App.DeviceLocalAddress, 0x01);
