@@ -62,21 +62,21 @@ namespace SP_MK2RS485
 
                 switch (bytes[1])
                 {
-                    case 0x03:
+                    case SPMK2RS485Cmd.ACTION_READ:
                         switch (panDuanByte)
                         {
-                            case 0x00:
+                            case SPMK2RS485Cmd.REGISTER_LOCAL_ADRESS:
                                 HandleReadLocalAdress(bytes);
                                 break;
-                            case 0x02:
+                            case SPMK2RS485Cmd.REGISTER_SWITCH_ONE:
                                 HandleReadSwitchOne(bytes);
                                 break;
-                            case 0x03:
+                            case SPMK2RS485Cmd.REGISTER_SWITCH_TWO:
                                 HandleReadSwitchTwo(bytes);
                                 break;
                         }
                         break;
-                    case 0x06:
+                    case SPMK2RS485Cmd.ACTION_WRITE:
                         App.AddSystemLog(LogEntity.LogLevelEnum.Debug, $"写本机地址成功");
                         break;
                 } 
@@ -157,21 +157,21 @@ namespace SP_MK2RS485
             {
                 switch (bytes[1])
                 {
-                    case 0x03:
+                    case SPMK2RS485Cmd.ACTION_READ:
                         switch (panDuanByte2)
                         {
-                            case 0x00:
+                            case SPMK2RS485Cmd.REGISTER_LOCAL_ADRESS:
                                 HandleReadLocalAdress(bytes);
                                 break;
-                            case 0x02:
+                            case SPMK2RS485Cmd.REGISTER_SWITCH_ONE:
                                 HandleReadSwitchOne(bytes);
                                 break;
-                            case 0x03:
+                            case SPMK2RS485Cmd.REGISTER_SWITCH_TWO:
                                 HandleReadSwitchTwo(bytes);
                                 break;
                         }
                         break;
-                    case 0x06:
+                    case SPMK2RS485Cmd.ACTION_WRITE:
                         App.AddSystemLog(LogEntity.LogLevelEnum.Debug, $"写本机地址成功");
                         break;
                 } 
@@ -199,21 +199,21 @@ namespace SP_MK2RS485
             {
                 switch (bytes[1])
                 {
-                    case 0x03:
+                    case SPMK2RS485Cmd.ACTION_READ:
                         switch (panDuanByte2)
                         {
-                            case 0x00:
+                            case SPMK2RS485Cmd.REGISTER_LOCAL_ADRESS:
                                 HandleReadLocalAdress(bytes);
                                 break;
-                            case 0x02:
+                            case SPMK2RS485Cmd.REGISTER_SWITCH_ONE:
                                 HandleReadSwitchOne(bytes);
                                 break;
-                            case 0x03:
+                            case SPMK2RS485Cmd.REGISTER_SWITCH_TWO:
                                 HandleReadSwitchTwo(bytes);
                                 break;
                         }
                         break;
-                    case 0x06:
+                    case SPMK2RS485Cmd.ACTION_WRITE:
                         App.AddSystemLog(LogEntity.LogLevelEnum.Debug, $"写本机地址成功");
                         break;
                 } 
@@ -236,8 +236,8 @@ namespace SP_MK2RS485
 
             App.TcpServerSendData(cmd.GetReadLocalAdress());
 
-            panDuanByte = 0x00;
-            panDuanByte2 = 0x00;
+            panDuanByte = SPMK2RS485Cmd.REGISTER_LOCAL_ADRESS;
+            panDuanByte2 = SPMK2RS485Cmd.REGISTER_LOCAL_ADRESS;
         }
 
         private void WriteLocalAdressBtn_Click(object sender, RoutedEventArgs e)
@@ -323,8 +323,8 @@ namespace SP_MK2RS485
 
             App.TcpServerSendData(cmd.GetReadSwitchOneCmd(localAdress));
 
-            panDuanByte = 0x02;
-            panDuanByte2 = 0x02;
+            panDuanByte = SPMK2RS485Cmd.REGISTER_SWITCH_ONE;
+            panDuanByte2 = SPMK2RS485Cmd.REGISTER_SWITCH_ONE;
         }
 
         private void ReadSwitchTwoBtn_Click(object sender, RoutedEventArgs e)
@@ -357,8 +357,8 @@ namespace SP_MK2RS485
 
             App.TcpServerSendData(cmd.GetReadSwitchTwoCmd(localAdress));
 
-            panDuanByte = 0x03;
-            panDuanByte2 = 0x03;
+            panDuanByte = SPMK2RS485Cmd.REGISTER_SWITCH_TWO;
+            panDuanByte2 = SPMK2RS485Cmd.REGISTER_SWITCH_TWO;
         }
     }
 }
