@@ -49,19 +49,19 @@ namespace SP_MPT2RS485
                 var number=bytes[9];
                 switch (command)
                 {
-                    case 0x52:
+                    case SPMPT2RS485Cmd.ACTION_WRITE_DEVICE_RESET:
                         App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.INFO, "写设备复位成功");
                         return;
                     case 0x21:
                         App.AddSystemLog(TestToolMain.LogEntity.LogLevelEnum.INFO, "写设备联机成功");
                         return;
-                    case 0x56:
+                    case SPMPT2RS485Cmd.ACTION_READ_DEVICE_INFO:
                         HandleReadDeviceInfoResponse(bytes);
                         return;
-                    case 0x48:
+                    case SPMPT2RS485Cmd.ACTION_READ_THValue:
                         HandleReadTHValueResponse(bytes);
                         break;
-                    case 0x49:
+                    case SPMPT2RS485Cmd.ACTION_READ_ADValue:
                         HandleReadADValueResponse(bytes,number);
                         break;
                 }
@@ -148,26 +148,26 @@ namespace SP_MPT2RS485
 
         private void ResetBtn_Click(object sender, RoutedEventArgs e)
         {
-            byte[] demo = cmd.GetWriteDeviceResetCmd(App.DeviceLocalAddress, 1);
-           SendData(demo);
+            byte[] sendBytes = cmd.GetWriteDeviceResetCmd(App.DeviceLocalAddress, 1);
+           SendData(sendBytes);
         }
 
         private void LinkBtn_Click(object sender, RoutedEventArgs e)
         {
-            byte[] demo = cmd.GetWriteDeviceOnlineCmd(App.DeviceLocalAddress, 1);
-            SendData(demo);
+            byte[] sendBytes = cmd.GetWriteDeviceOnlineCmd(App.DeviceLocalAddress, 1);
+            SendData(sendBytes);
         }
 
         private void DeviceInfoBtn_Click(object sender, RoutedEventArgs e)
         {
-            byte[] demo = cmd.GetReadDeviceInfoCmd(App.DeviceLocalAddress, 1,1);
-            SendData(demo);
+            byte[] sendBytes = cmd.GetReadDeviceInfoCmd(App.DeviceLocalAddress, 1,1);
+            SendData(sendBytes);
         }
 
         private void THBtn_Click(object sender, RoutedEventArgs e)
         {
-            byte[] demo = cmd.GetReadTHValueCmd(App.DeviceLocalAddress, 1, 3);
-            SendData(demo);
+            byte[] sendBytes = cmd.GetReadTHValueCmd(App.DeviceLocalAddress, 1, 3);
+            SendData(sendBytes);
         }
 
         private void BtnReadADValue_Click(object sender, RoutedEventArgs e)
@@ -175,8 +175,8 @@ namespace SP_MPT2RS485
             Task.Factory.StartNew(()=> { 
             for(uint i=1;i<=6;i++)
             {
-                byte[] demo = cmd.GetReadADValueCmd(App.DeviceLocalAddress, 1, i);
-                    SendData(demo);
+                byte[] sendBytes = cmd.GetReadADValueCmd(App.DeviceLocalAddress, 1, i);
+                    SendData(sendBytes);
                     System.Threading.Thread.Sleep(200);
             }});
             
@@ -185,8 +185,8 @@ namespace SP_MPT2RS485
         {
             var btn = sender as Button;
             var number = uint.Parse(btn.Tag.ToString());
-            byte[] demo = cmd.GetWriteADCmd(App.DeviceLocalAddress, 1,number);
-            SendData(demo);
+            byte[] sendBytes = cmd.GetWriteADCmd(App.DeviceLocalAddress, 1,number);
+            SendData(sendBytes);
         }
     }
 }
