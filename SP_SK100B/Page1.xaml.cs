@@ -60,7 +60,7 @@ namespace SP_SK100B
                 switch (funCode)
                 {
                     //设备参数查询应答
-                    case 0x50:
+                    case SPSK100BCmd.ACTION_READ_DEVICE_PARAM:
                         this.HandleReadDeviceParam(bytes);
                         break;
 
@@ -70,7 +70,7 @@ namespace SP_SK100B
                         break;
 
                     //连续读卡应答
-                    case 0x44:
+                    case SPSK100BCmd.ACTION_READ_CARD:
                         this.HandleReadCard(bytes);
                         break;
 
