@@ -25,7 +25,7 @@ namespace TALNEBEX
         private bool OutputState = true;
         MoData mo = new MoData();
         int AllOutputState = -1;
-        int nums = 1;
+        int writeOutputStep = 1;
         public MainPage()
         {
             InitializeComponent();
@@ -142,31 +142,31 @@ namespace TALNEBEX
                 var cmdKey = bytes[6];
                 switch (cmdKey)
                 {
-                    case 81:
+                    case TALNEBEXCmd.ACTION_READ_CountParam:
                         HandleReadCountParam(bytes);
                         break;
-                    case 113:
+                    case TALNEBEXCmd.ACTION_WRITE_COUNTParam:
                         App.AddSystemLog(LogEntity.LogLevelEnum.信息, "写计数值/参数成功");
                         break;
-                    case 73:
+                    case TALNEBEXCmd.ACTION_READ_INPUTSTATE:
                         HandleReadInputState(bytes);
                         break;
-                    case 79:
+                    case TALNEBEXCmd.ACTION_READ_OUTPUTSTATE:
                         HandleReadOutputStateParam(bytes);
                         break;
-                    case 111:
+                    case TALNEBEXCmd.ACTION_WRITE_OUTPUTSTATE:
                         HandleWriteOutputStateParam(bytes);
                         break;
-                    case 85:
+                    case TALNEBEXCmd.ACTION_READ_ADVALUES:
                         HandleReadADValues(bytes);
                         break;
-                    case 117:
+                    case TALNEBEXCmd.ACTION_WRITE_ADParam:
                         App.AddSystemLog(LogEntity.LogLevelEnum.信息, "写AD参数成功");
                         break;
-                    case 65:
+                    case BaseCmd.ACTION_READ_ADDRESS:
                         App.AddSystemLog(LogEntity.LogLevelEnum.信息, "读地址成功");
                         break;
-                    case 97:
+                    case BaseCmd.ACTION_WRITE_ADDRESS:
                         App.AddSystemLog(LogEntity.LogLevelEnum.信息, "写地址成功");
                         break;
                     default:
@@ -188,8 +188,7 @@ namespace TALNEBEX
         }
         private void btnReadCount_Click(object sender, RoutedEventArgs e)
         {
-            var result = CommValidate("IsReadCountValues");
-            if (!result)
+            if (!CommValidate("IsReadCountValues"))
             {
                 return;
             }
@@ -216,8 +215,7 @@ namespace TALNEBEX
         }
         private void btnWriteCount_Click(object sender, RoutedEventArgs e)
         {
-            var result = CommValidate();
-            if (!result)
+            if (!CommValidate())
             {
                 return;
             }
@@ -232,8 +230,7 @@ namespace TALNEBEX
 
         private void btnReadCountParam_Click(object sender, RoutedEventArgs e)
         {
-            var result = CommValidate();
-            if (!result)
+            if (!CommValidate())
             {
                 return;
             }
@@ -242,8 +239,7 @@ namespace TALNEBEX
         }
         private void btnWriteCountParam_Click(object sender, RoutedEventArgs e)
         {
-            var result = CommValidate();
-            if (!result)
+            if (!CommValidate())
             {
                 return;
             }
@@ -313,8 +309,7 @@ namespace TALNEBEX
         }
         private void btnReadInputState_Click(object sender, RoutedEventArgs e)
         {
-            var result = CommValidate("IsReadInputState");
-            if (!result)
+            if (!CommValidate("IsReadInputState"))
             {
                 return;
             }
@@ -352,8 +347,7 @@ namespace TALNEBEX
         }
         private void btnReadOutputState_Click(object sender, RoutedEventArgs e)
         {
-            var result = CommValidate("IsReadOutputState");
-            if (!result)
+            if (!CommValidate("IsReadOutputState"))
             {
                 return;
             }
@@ -363,8 +357,7 @@ namespace TALNEBEX
 
         private void btnReadOutputParam_Click(object sender, RoutedEventArgs e)
         {
-            var result = CommValidate();
-            if (!result)
+            if (!CommValidate())
             {
                 return;
             }
@@ -373,8 +366,7 @@ namespace TALNEBEX
         }
         private void btnWriteOutputParam_Click(object sender, RoutedEventArgs e)
         {
-            var result = CommValidate();
-            if (!result)
+            if (!CommValidate())
             {
                 return;
             }
@@ -384,32 +376,31 @@ namespace TALNEBEX
                 if (i + 1 >= mo.OutputStateArray.Count()) continue;
                 saveFlags[i] = mo.OutputStateArray[i + 1].SaveFlag;
             }
-            double[] twinkONs = new double[mo.OutputStateArray.Count() - 1];
-            for (int i = 0; i < mo.OutputStateArray.Count(); i++)
-            {
-                if (i + 1 >= mo.OutputStateArray.Count()) continue;
-                twinkONs[i] = mo.OutputStateArray[i + 1].TwinkOFF;
-            }
             double[] twinkOFFs = new double[mo.OutputStateArray.Count() - 1];
             for (int i = 0; i < mo.OutputStateArray.Count(); i++)
             {
                 if (i + 1 >= mo.OutputStateArray.Count()) continue;
-                twinkOFFs[i] = mo.OutputStateArray[i + 1].TwinkON;
+                twinkOFFs[i] = mo.OutputStateArray[i + 1].TwinkOFF;
             }
-            var redata = cmd.GetWriteOutputParamCmd(App.DeviceLocalAddress, 1, 19, saveFlags, twinkOFFs, twinkONs);
+            double[] twinkONs = new double[mo.OutputStateArray.Count() - 1];
+            for (int i = 0; i < mo.OutputStateArray.Count(); i++)
+            {
+                if (i + 1 >= mo.OutputStateArray.Count()) continue;
+                twinkONs[i] = mo.OutputStateArray[i + 1].TwinkON;
+            }
+            var redata = cmd.GetWriteOutputParamCmd(App.DeviceLocalAddress, 1, 19, saveFlags, twinkONs, twinkOFFs);
             SendData(redata);
         }
 
         private void btnWriteOutputState2_Click(object sender, RoutedEventArgs e)
         {
-            var result = CommValidate();
-            if (!result)
+            if (!CommValidate())
             {
                 return;
             }
             uint[] bit = new uint[8];
             byte[] redata = null;
-            switch (nums)
+            switch (writeOutputStep)
             {
                 case 1:
                     AllOutputState = 1;
@@ -419,7 +410,7 @@ namespace TALNEBEX
                     }
                     redata = cmd.GetWriteOutputStateCmd(App.DeviceLocalAddress, 1, 9, bit);
                     SendData(redata);
-                    nums++;
+                    writeOutputStep++;
                     break;
                 case 2:
                     AllOutputState = 0;
@@ -429,10 +420,10 @@ namespace TALNEBEX
                     }
                     redata = cmd.GetWriteOutputStateCmd(App.DeviceLocalAddress, 1, 9, bit);
                     SendData(redata);
-                    nums++;
+                    writeOutputStep++;
                     break;
                 case 3:
-                    nums = 1;
+                    writeOutputStep = 1;
                     new Thread(WriteOutputStateThread) { IsBackground = true }.Start();
                     break;
                 default:
@@ -442,8 +433,7 @@ namespace TALNEBEX
 
         private void Ellipse_MouseLeftButtonDown1(object sender, MouseButtonEventArgs e)
         {
-            var result = CommValidate();
-            if (!result)
+            if (!CommValidate())
             {
                 return;
             }
@@ -457,35 +447,35 @@ namespace TALNEBEX
             switch (el.Name)
             {
                 case "elOutState1":
-                    bit[0] = (uint)ChangeOutputState2(mo.OutputStateArray[1].State);
+                    bit[0] = (uint)ToggleOutputState(mo.OutputStateArray[1].State);
                     address = 1;
                     break;
                 case "elOutState2":
-                    bit[0] = (uint)ChangeOutputState2(mo.OutputStateArray[2].State);
+                    bit[0] = (uint)ToggleOutputState(mo.OutputStateArray[2].State);
                     address = 2;
                     break;
                 case "elOutState3":
-                    bit[0] = (uint)ChangeOutputState2(mo.OutputStateArray[3].State);
+                    bit[0] = (uint)ToggleOutputState(mo.OutputStateArray[3].State);
                     address = 3;
                     break;
                 case "elOutState4":
-                    bit[0] = (uint)ChangeOutputState2(mo.OutputStateArray[4].State);
+                    bit[0] = (uint)ToggleOutputState(mo.OutputStateArray[4].State);
                     address = 4;
                     break;
                 case "elOutState5":
-                    bit[0] = (uint)ChangeOutputState2(mo.OutputStateArray[5].State);
+                    bit[0] = (uint)ToggleOutputState(mo.OutputStateArray[5].State);
                     address = 5;
                     break;
                 case "elOutState6":
-                    bit[0] = (uint)ChangeOutputState2(mo.OutputStateArray[6].State);
+                    bit[0] = (uint)ToggleOutputState(mo.OutputStateArray[6].State);
                     address = 6;
                     break;
                 case "elOutState7":
-                    bit[0] = (uint)ChangeOutputState2(mo.OutputStateArray[7].State);
+                    bit[0] = (uint)ToggleOutputState(mo.OutputStateArray[7].State);
                     address = 7;
                     break;
                 case "elOutState8":
-                    bit[0] = (uint)ChangeOutputState2(mo.OutputStateArray[8].State);
+                    bit[0] = (uint)ToggleOutputState(mo.OutputStateArray[8].State);
                     address = 8;
                     break;
                 default:
@@ -497,8 +487,7 @@ namespace TALNEBEX
 
         private void btnWriteOutputState_Click(object sender, RoutedEventArgs e)
         {
-            var result = CommValidate();
-            if (!result)
+            if (!CommValidate())
             {
                 return;
             }
@@ -536,7 +525,7 @@ namespace TALNEBEX
                 btnWriteOutputState.Content = "轮询写输出状态";
             }));
         }
-        public int ChangeOutputState2(int State)
+        public int ToggleOutputState(int State)
         {
             if (State == 1)
             {
@@ -558,28 +547,28 @@ namespace TALNEBEX
                         OutputStateChange(AllOutputState);
                         break;
                     case 1:
-                        mo.OutputStateArray[1].State = ChangeOutputState2(mo.OutputStateArray[1].State);
+                        mo.OutputStateArray[1].State = ToggleOutputState(mo.OutputStateArray[1].State);
                         break;
                     case 2:
-                        mo.OutputStateArray[2].State = ChangeOutputState2(mo.OutputStateArray[2].State);
+                        mo.OutputStateArray[2].State = ToggleOutputState(mo.OutputStateArray[2].State);
                         break;
                     case 3:
-                        mo.OutputStateArray[3].State = ChangeOutputState2(mo.OutputStateArray[3].State);
+                        mo.OutputStateArray[3].State = ToggleOutputState(mo.OutputStateArray[3].State);
                         break;
                     case 4:
-                        mo.OutputStateArray[4].State = ChangeOutputState2(mo.OutputStateArray[4].State);
+                        mo.OutputStateArray[4].State = ToggleOutputState(mo.OutputStateArray[4].State);
                         break;
                     case 5:
-                        mo.OutputStateArray[5].State = ChangeOutputState2(mo.OutputStateArray[5].State);
+                        mo.OutputStateArray[5].State = ToggleOutputState(mo.OutputStateArray[5].State);
                         break;
                     case 6:
-                        mo.OutputStateArray[6].State = ChangeOutputState2(mo.OutputStateArray[6].State);
+                        mo.OutputStateArray[6].State = ToggleOutputState(mo.OutputStateArray[6].State);
                         break;
                     case 7:
-                        mo.OutputStateArray[7].State = ChangeOutputState2(mo.OutputStateArray[7].State);
+                        mo.OutputStateArray[7].State = ToggleOutputState(mo.OutputStateArray[7].State);
                         break;
                     case 8:
-                        mo.OutputStateArray[8].State = ChangeOutputState2(mo.OutputStateArray[8].State);
+                        mo.OutputStateArray[8].State = ToggleOutputState(mo.OutputStateArray[8].State);
                         break;
 
                 }
@@ -667,8 +656,7 @@ namespace TALNEBEX
 
         private void btnReadADValues_Click(object sender, RoutedEventArgs e)
         {
-            var result = CommValidate("IsReadADValues");
-            if (!result)
+            if (!CommValidate("IsReadADValues"))
             {
                 return;
             }
@@ -695,8 +683,7 @@ namespace TALNEBEX
         }
         private void btnReadADParam_Click(object sender, RoutedEventArgs e)
         {
-            var result = CommValidate();
-            if (!result)
+            if (!CommValidate())
             {
                 return;
             }
@@ -726,8 +713,7 @@ namespace TALNEBEX
 
         private void btnWriteADParam_Click(object sender, RoutedEventArgs e)
         {
-            var result = CommValidate();
-            if (!result)
+            if (!CommValidate())
             {
                 return;
             }
@@ -799,8 +785,7 @@ namespace TALNEBEX
 
         private void btnReduct_Click(object sender, RoutedEventArgs e)
         {
-            var result = CommValidate();
-            if (!result)
+            if (!CommValidate())
             {
                 return;
             }
@@ -852,19 +837,19 @@ namespace TALNEBEX
                 if (i + 1 >= mo.OutputStateArray.Count()) continue;
                 saveFlags[i] = 0;
             }
-            double[] twinkONs = new double[mo.OutputStateArray.Count() - 1];
-            for (int i = 0; i < mo.OutputStateArray.Count(); i++)
-            {
-                if (i + 1 >= mo.OutputStateArray.Count()) continue;
-                twinkONs[i] = 0.1;
-            }
             double[] twinkOFFs = new double[mo.OutputStateArray.Count() - 1];
             for (int i = 0; i < mo.OutputStateArray.Count(); i++)
             {
                 if (i + 1 >= mo.OutputStateArray.Count()) continue;
                 twinkOFFs[i] = 0.1;
             }
-            redata = cmd.GetWriteOutputParamCmd(App.DeviceLocalAddress, 1, 19, saveFlags, twinkOFFs, twinkONs);
+            double[] twinkONs = new double[mo.OutputStateArray.Count() - 1];
+            for (int i = 0; i < mo.OutputStateArray.Count(); i++)
+            {
+                if (i + 1 >= mo.OutputStateArray.Count()) continue;
+                twinkONs[i] = 0.1;
+            }
+            redata = cmd.GetWriteOutputParamCmd(App.DeviceLocalAddress, 1, 19, saveFlags, twinkONs, twinkOFFs);
             SendData(redata);
         }
     }
