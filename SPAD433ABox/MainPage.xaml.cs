@@ -97,42 +97,42 @@ namespace SPAD433ABox
             if (bytes != null && bytes.Length > 0)
             {
                 if (bytes.Length >= 6 && bytes[0] == 0x2A && bytes[2] == 0x5A
-                    && bytes[4] == (byte)cmd.CalcSum(bytes.Skip(1).Take(3).ToArray())
+                    && bytes[4] == cmd.CalcSum(bytes.Skip(1).Take(3).ToArray())
                     && bytes[5] == 0x0A)//读看板地址和按钮盒地址
                 {
                     ReadAdressResponse(bytes[1], bytes[3]);
                 }
                 else if (bytes.Length >= 6 && bytes[0] == 0x2A && bytes[2] == 0x7A
-                    && bytes[4] == (byte)cmd.CalcSum(bytes.Skip(1).Take(3).ToArray())
+                    && bytes[4] == cmd.CalcSum(bytes.Skip(1).Take(3).ToArray())
                     && bytes[5] == 0x0A)//写看板地址和按钮盒地址
                 {
                     App.AddSystemLog(LogEntity.LogLevelEnum.Fail, "写地址成功");
                 }
                 else if (bytes.Length >= 10 && bytes[0] == 0x2A && bytes[2] == 0x9A && bytes[3] == 0x04
-                    && bytes[8] == (byte)cmd.CalcSum(bytes.Skip(1).Take(7).ToArray())
+                    && bytes[8] == cmd.CalcSum(bytes.Skip(1).Take(7).ToArray())
                     && bytes[9] == 0x0A)//读信道、键值数、有无取消
                 {
                     ReadParaResponse(bytes[5], bytes[6], bytes[7]);
                 }
                 else if (bytes.Length >= 6 && bytes[0] == 0x2A && bytes[2] == 0x8A
-                    && bytes[4] == (byte)cmd.CalcSum(bytes.Skip(1).Take(3).ToArray())
+                    && bytes[4] == cmd.CalcSum(bytes.Skip(1).Take(3).ToArray())
                     && bytes[5] == 0x0A)//写信道、键值数、有无取消
                 {
                     App.AddSystemLog(LogEntity.LogLevelEnum.Fail, "写参数成功");
                 }
                 else if (bytes.Length >= 11 && bytes[0] == 0x2A && bytes[2] == 0xBA && bytes[3] == 0x05
-                    && bytes[9] == (byte)cmd.CalcSum(bytes.Skip(1).Take(8).ToArray())
+                    && bytes[9] == cmd.CalcSum(bytes.Skip(1).Take(8).ToArray())
                     && bytes[10] == 0x0A)//读MODBUS信息
                 {
                     ReadMODBUSResponse(bytes[5], bytes[6], bytes[7], bytes[8]);
                 }
                 else if (bytes.Length >= 6 && bytes[0] == 0x2A && bytes[2] == 0xAA
-                    && bytes[4] == (byte)cmd.CalcSum(bytes.Skip(1).Take(3).ToArray())
+                    && bytes[4] == cmd.CalcSum(bytes.Skip(1).Take(3).ToArray())
                     && bytes[5] == 0x0A)//写MODBUS信息
                 {
                     App.AddSystemLog(LogEntity.LogLevelEnum.Fail, "写MODBUS 设备、寄存器地址成功");
                 }
-                else if (bytes.Length >= 9 && bytes[0] == 0x2A && bytes[2] == 0x63 && bytes[3] == 0x03 && bytes[7] == (byte)cmd.CalcSum(bytes.Skip(1).Take(6).ToArray())
+                else if (bytes.Length >= 9 && bytes[0] == 0x2A && bytes[2] == 0x63 && bytes[3] == 0x03 && bytes[7] == cmd.CalcSum(bytes.Skip(1).Take(6).ToArray())
                     && bytes[8] == 0x0A) //响应指令
                 {
                     BoxResponseSunpn(bytes);
@@ -311,8 +311,7 @@ namespace SPAD433ABox
 
         private void ReadLocalAdressBtn_Click(object sender, RoutedEventArgs e)
         {
-            var isValidate = CommValidate();
-            if (isValidate)
+            if (CommValidate())
             {
                 byte[] cmdBytes = cmd.GetReadAdressCmd();
                 SendData(cmdBytes);
@@ -321,11 +320,10 @@ namespace SPAD433ABox
 
         private void WriteLocalAdressBtn_Click(object sender, RoutedEventArgs e)
         {
-            var isValidate = CommValidate();
-            if (isValidate)
+            if (CommValidate())
             {
-                uint numOne = 0x00;
-                uint numTwo = 0x00;
+                uint borderAdress = 0x00;
+                uint boxAdress = 0x00;
 
                 if (string.IsNullOrWhiteSpace(txtBorderAdress.Text))
                 {
@@ -341,48 +339,45 @@ namespace SPAD433ABox
                     return;
                 }
 
-                var d1 = uint.TryParse(txtBorderAdress.Text, out numOne);
-                if (!d1)
+                if (!uint.TryParse(txtBorderAdress.Text, out borderAdress))
                 {
                     App.AddSystemLog(LogEntity.LogLevelEnum.Fail, "填写有效的看板地址");
                     txtBorderAdress.Focus();
                     return;
                 }
 
-                var d2 = uint.TryParse(txtBoxAdress.Text, out numTwo);
-                if (!d2)
+                if (!uint.TryParse(txtBoxAdress.Text, out boxAdress))
                 {
                     App.AddSystemLog(LogEntity.LogLevelEnum.Fail, "填写有效的按钮盒地址");
                     txtBoxAdress.Focus();
                     return;
                 }
 
-                if (numOne < 1 || numOne > 255)
+                if (borderAdress < 1 || borderAdress > 255)
                 {
                     App.AddSystemLog(LogEntity.LogLevelEnum.Fail, "填写有效的看板地址");
                     txtBorderAdress.Focus();
                     return;
                 }
 
-                if (numTwo < 1 || numTwo > 255)
+                if (boxAdress < 1 || boxAdress > 255)
                 {
                     App.AddSystemLog(LogEntity.LogLevelEnum.Fail, "填写有效的按钮盒地址");
                     txtBoxAdress.Focus();
                     return;
                 }
 
-                byte[] cmdBytes = cmd.GetWriteAdressCmd(numTwo, numOne);
+                byte[] cmdBytes = cmd.GetWriteAdressCmd(boxAdress, borderAdress);
                 SendData(cmdBytes);
             }
         }
 
         private void ReadPara_Click(object sender, RoutedEventArgs e)
         {
-            var isValidate = CommValidate();
-            if (isValidate)
+            if (CommValidate())
             {
-                uint numOne = 0x00;
-                uint numTwo = 0x00;
+                uint borderAdress = 0x00;
+                uint boxAdress = 0x00;
 
                 if (string.IsNullOrWhiteSpace(txtBorderAdress.Text))
                 {
@@ -398,48 +393,45 @@ namespace SPAD433ABox
                     return;
                 }
 
-                var d1 = uint.TryParse(txtBorderAdress.Text, out numOne);
-                if (!d1)
+                if (!uint.TryParse(txtBorderAdress.Text, out borderAdress))
                 {
                     App.AddSystemLog(LogEntity.LogLevelEnum.Fail, "填写有效的看板地址");
                     txtBorderAdress.Focus();
                     return;
                 }
 
-                var d2 = uint.TryParse(txtBoxAdress.Text, out numTwo);
-                if (!d2)
+                if (!uint.TryParse(txtBoxAdress.Text, out boxAdress))
                 {
                     App.AddSystemLog(LogEntity.LogLevelEnum.Fail, "填写有效的按钮盒地址");
                     txtBoxAdress.Focus();
                     return;
                 }
 
-                if (numOne < 1 || numOne > 255)
+                if (borderAdress < 1 || borderAdress > 255)
                 {
                     App.AddSystemLog(LogEntity.LogLevelEnum.Fail, "填写有效的看板地址");
                     txtBorderAdress.Focus();
                     return;
                 }
 
-                if (numTwo < 1 || numTwo > 255)
+                if (boxAdress < 1 || boxAdress > 255)
                 {
                     App.AddSystemLog(LogEntity.LogLevelEnum.Fail, "填写有效的按钮盒地址");
                     txtBoxAdress.Focus();
                     return;
                 }
 
-                byte[] cmdBytes = cmd.GetReadParaCmd(numTwo, numOne);
+                byte[] cmdBytes = cmd.GetReadParaCmd(boxAdress, borderAdress);
                 SendData(cmdBytes);
             }
         }
 
         private void WritePara_Click(object sender, RoutedEventArgs e)
         {
-            var isValidate = CommValidate();
-            if (isValidate)
+            if (CommValidate())
             {
-                uint numOne = 0x00;
-                uint numTwo = 0x00;
+                uint borderAdress = 0x00;
+                uint boxAdress = 0x00;
 
                 if (string.IsNullOrWhiteSpace(txtBorderAdress.Text))
                 {
@@ -455,30 +447,28 @@ namespace SPAD433ABox
                     return;
                 }
 
-                var d1 = uint.TryParse(txtBorderAdress.Text, out numOne);
-                if (!d1)
+                if (!uint.TryParse(txtBorderAdress.Text, out borderAdress))
                 {
                     App.AddSystemLog(LogEntity.LogLevelEnum.Fail, "填写有效的看板地址");
                     txtBorderAdress.Focus();
                     return;
                 }
 
-                var d2 = uint.TryParse(txtBoxAdress.Text, out numTwo);
-                if (!d2)
+                if (!uint.TryParse(txtBoxAdress.Text, out boxAdress))
                 {
                     App.AddSystemLog(LogEntity.LogLevelEnum.Fail, "填写有效的按钮盒地址");
                     txtBoxAdress.Focus();
                     return;
                 }
 
-                if (numOne < 1 || numOne > 255)
+                if (borderAdress < 1 || borderAdress > 255)
                 {
                     App.AddSystemLog(LogEntity.LogLevelEnum.Fail, "填写有效的看板地址");
                     txtBorderAdress.Focus();
                     return;
                 }
 
-                if (numTwo < 1 || numTwo > 255)
+                if (boxAdress < 1 || boxAdress > 255)
                 {
                     App.AddSystemLog(LogEntity.LogLevelEnum.Fail, "填写有效的按钮盒地址");
                     txtBoxAdress.Focus();
@@ -506,7 +496,7 @@ namespace SPAD433ABox
                     return;
                 }
 
-                byte[] cmdBytes = cmd.GetWriteParaCmd(numTwo, numOne, cboXiDao.SelectedIndex, int.Parse(cboKeyState.SelectedItem.ToString()), cboIsCancel.SelectedIndex);
+                byte[] cmdBytes = cmd.GetWriteParaCmd(boxAdress, borderAdress, cboXiDao.SelectedIndex, int.Parse(cboKeyState.SelectedItem.ToString()), cboIsCancel.SelectedIndex);
                 SendData(cmdBytes);
                 jianzhi = cboIsCancel.SelectedIndex;
             }
@@ -514,11 +504,10 @@ namespace SPAD433ABox
 
         private void ReadModusDev_Click(object sender, RoutedEventArgs e)
         {
-            var isValidate = CommValidate();
-            if (isValidate)
+            if (CommValidate())
             {
-                uint numOne = 0x00;
-                uint numTwo = 0x00;
+                uint borderAdress = 0x00;
+                uint boxAdress = 0x00;
 
                 if (string.IsNullOrWhiteSpace(txtBorderAdress.Text))
                 {
@@ -534,48 +523,45 @@ namespace SPAD433ABox
                     return;
                 }
 
-                var d1 = uint.TryParse(txtBorderAdress.Text, out numOne);
-                if (!d1)
+                if (!uint.TryParse(txtBorderAdress.Text, out borderAdress))
                 {
                     App.AddSystemLog(LogEntity.LogLevelEnum.Fail, "填写有效的看板地址");
                     txtBorderAdress.Focus();
                     return;
                 }
 
-                var d2 = uint.TryParse(txtBoxAdress.Text, out numTwo);
-                if (!d2)
+                if (!uint.TryParse(txtBoxAdress.Text, out boxAdress))
                 {
                     App.AddSystemLog(LogEntity.LogLevelEnum.Fail, "填写有效的按钮盒地址");
                     txtBoxAdress.Focus();
                     return;
                 }
 
-                if (numOne < 1 || numOne > 255)
+                if (borderAdress < 1 || borderAdress > 255)
                 {
                     App.AddSystemLog(LogEntity.LogLevelEnum.Fail, "填写有效的看板地址");
                     txtBorderAdress.Focus();
                     return;
                 }
 
-                if (numTwo < 1 || numTwo > 255)
+                if (boxAdress < 1 || boxAdress > 255)
                 {
                     App.AddSystemLog(LogEntity.LogLevelEnum.Fail, "填写有效的按钮盒地址");
                     txtBoxAdress.Focus();
                     return;
                 }
 
-                byte[] cmdBytes = cmd.GetReadModnusAdressCmd(numTwo, numOne);
+                byte[] cmdBytes = cmd.GetReadModnusAdressCmd(boxAdress, borderAdress);
                 SendData(cmdBytes);
             }
         }
 
         private void WriteModusDev_Click(object sender, RoutedEventArgs e)
         {
-            var isValidate = CommValidate();
-            if (isValidate)
+            if (CommValidate())
             {
-                uint numOne = 0x00;
-                uint numTwo = 0x00;
+                uint borderAdress = 0x00;
+                uint boxAdress = 0x00;
 
                 if (string.IsNullOrWhiteSpace(txtBorderAdress.Text))
                 {
@@ -591,30 +577,28 @@ namespace SPAD433ABox
                     return;
                 }
 
-                var d1 = uint.TryParse(txtBorderAdress.Text, out numOne);
-                if (!d1)
+                if (!uint.TryParse(txtBorderAdress.Text, out borderAdress))
                 {
                     App.AddSystemLog(LogEntity.LogLevelEnum.Fail, "填写有效的看板地址");
                     txtBorderAdress.Focus();
                     return;
                 }
 
-                var d2 = uint.TryParse(txtBoxAdress.Text, out numTwo);
-                if (!d2)
+                if (!uint.TryParse(txtBoxAdress.Text, out boxAdress))
                 {
                     App.AddSystemLog(LogEntity.LogLevelEnum.Fail, "填写有效的按钮盒地址");
                     txtBoxAdress.Focus();
                     return;
                 }
 
-                if (numOne < 1 || numOne > 255)
+                if (borderAdress < 1 || borderAdress > 255)
                 {
                     App.AddSystemLog(LogEntity.LogLevelEnum.Fail, "填写有效的看板地址");
                     txtBorderAdress.Focus();
                     return;
                 }
 
-                if (numTwo < 1 || numTwo > 255)
+                if (boxAdress < 1 || boxAdress > 255)
                 {
                     App.AddSystemLog(LogEntity.LogLevelEnum.Fail, "填写有效的按钮盒地址");
                     txtBoxAdress.Focus();
@@ -645,17 +629,17 @@ namespace SPAD433ABox
                     return;
                 }
 
-                bool k1 = uint.TryParse(txtModAdre.Text, out DevAdre);
-                bool k2 = uint.TryParse(txtQiCunAdres.Text, out QiCunAdres);
+                bool devAdreValid = uint.TryParse(txtModAdre.Text, out DevAdre);
+                bool qiCunAdresValid = uint.TryParse(txtQiCunAdres.Text, out QiCunAdres);
 
-                if (!k1)
+                if (!devAdreValid)
                 {
                     App.AddSystemLog(LogEntity.LogLevelEnum.Fail, "请填写有效的MODBUS设备地址");
                     txtModAdre.Focus();
                     return;
                 }
 
-                if (!k2)
+                if (!qiCunAdresValid)
                 {
                     App.AddSystemLog(LogEntity.LogLevelEnum.Fail, "请填写有效的MODBUS寄存器地址");
                     txtQiCunAdres.Focus();
@@ -669,7 +653,7 @@ namespace SPAD433ABox
                     return;
                 }
 
-                byte[] cmdBytes = cmd.GetWriteModnusAdressCmd(numTwo, numOne, cboModIsOpen.SelectedIndex, DevAdre, QiCunAdres);
+                byte[] cmdBytes = cmd.GetWriteModnusAdressCmd(boxAdress, borderAdress, cboModIsOpen.SelectedIndex, DevAdre, QiCunAdres);
                 SendData(cmdBytes);
             }
         }
