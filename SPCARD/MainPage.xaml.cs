@@ -14,7 +14,7 @@ namespace SPCARD
     {
         private SPCARDCmd cmd = new SPCARDCmd();
         private uint Cardxh = 1;
-        private int index = 0;
+        private int checkedCount = 0;
         public MainPage()
             : base() //调用BasePage无参数构造函数
         {
@@ -82,13 +82,13 @@ namespace SPCARD
             {
                 switch (bytes[6])
                 {
-                    case 0x41:
+                    case SPCARDCmd.ACTION_READ_ADRESS_DATA:
                         HandleReadAdress(bytes);//处理读地址
                         break;
-                    case 0x44:
+                    case SPCARDCmd.ACTION_READ_CARD_DATA:
                         HandleReadIDIC(bytes);//处理读身份证和IC卡参数信息
                         break;
-                    case 0x61:
+                    case SPCARDCmd.ACTION_WRITE_ADRESS_DATA:
                         App.AddSystemLog(LogEntity.LogLevelEnum.Error, "写地址成功");
                         break;
                     default:
@@ -168,17 +168,17 @@ namespace SPCARD
             int aimAdress = 0;
             int localAdress = 0;
             //目标地址检查
-            bool suc1 = int.TryParse(txtAimAdress.Text, out aimAdress);
+            bool aimAdressValid = int.TryParse(txtAimAdress.Text, out aimAdress);
             //本机地址检查
-            bool suc2 = int.TryParse(txtLocalAdress.Text, out localAdress);
+            bool localAdressValid = int.TryParse(txtLocalAdress.Text, out localAdress);
 
-            if (!suc1)
+            if (!aimAdressValid)
             {
                 App.AddSystemLog(LogEntity.LogLevelEnum.Error, "请填写有效的目标地址");
                 txtAimAdress.Focus();
                 return;
             }
-            else if (!suc2)
+            else if (!localAdressValid)
             {
                 App.AddSystemLog(LogEntity.LogLevelEnum.Error, "请填写有效的本机地址");
                 txtLocalAdress.Focus();
@@ -207,9 +207,9 @@ namespace SPCARD
         /// <param name="e"></param>
         private void RbIDCard_Checked(object sender, RoutedEventArgs e)
         {
-            if (index == 0)
+            if (checkedCount == 0)
             {
-                index = 1;
+                checkedCount = 1;
             }
             else
             {
