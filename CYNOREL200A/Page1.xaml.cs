@@ -65,14 +65,14 @@ namespace CYNOREL200A
 
 
 
-            double WuxianMaxMHz = 427.5;
+            double WuxianBaseMHz = 427.5;
             //Êó†Á∫øÈ¢ëÊÆµ
             for (var i = 0; i < 3; i++)
             {
                 WuxianVersion Wuxians = new WuxianVersion();
                 Wuxians.xh = i + 1;
-                var start = WuxianMaxMHz + (i * 3.5 + 0.5 * i);
-                Wuxians.xhName = $"{start}M-{WuxianMaxMHz + ((i + 1) * 3.5 + 0.5 * i)}M";
+                var start = WuxianBaseMHz + (i * 3.5 + 0.5 * i);
+                Wuxians.xhName = $"{start}M-{WuxianBaseMHz + ((i + 1) * 3.5 + 0.5 * i)}M";
                 Wuxians.WuxianXinList = new List<WuxianXin>();
                 for (int j = 0; j <= 7; j++)
                 {
@@ -122,14 +122,14 @@ namespace CYNOREL200A
 
 
 
-            tbEqupmentFlag.ItemsSource = EqupmentFlagList;
-            tbEqupmentFlag.SelectedValue = 10;
+            cbEqupmentFlag.ItemsSource = EqupmentFlagList;
+            cbEqupmentFlag.SelectedValue = 10;
 
             //0Ë°®Á§∫ÈÄè‰º†+TORMEBEX1Ë°®Á§∫JSON
-            var WuxianArray1 = new List<WuxianXin>();
-            WuxianArray1.Add(new WuxianXin() { xh = 0, xhName = "透传+TORMEBEX" });
-            WuxianArray1.Add(new WuxianXin() { xh = 1, xhName = "JSON" });
-            cbProtocol.ItemsSource = WuxianArray1;
+            var ProtocolList = new List<WuxianXin>();
+            ProtocolList.Add(new WuxianXin() { xh = 0, xhName = "透传+TORMEBEX" });
+            ProtocolList.Add(new WuxianXin() { xh = 1, xhName = "JSON" });
+            cbProtocol.ItemsSource = ProtocolList;
             cbProtocol.SelectedValue = 0; //Â°´ÂÖÖcbÈÄè‰º†+TORMEBEX
 
 
@@ -137,62 +137,62 @@ namespace CYNOREL200A
 
 
 
-            var WuxianArray2 = new List<WuxianXin>();
-            WuxianArray2.Add(new WuxianXin() { xh = 0, xhName = "RS485" });
-            WuxianArray2.Add(new WuxianXin() { xh = 1, xhName = "RF433" });
-            cbCommInterface.ItemsSource = WuxianArray2;
+            var CommInterfaceList = new List<WuxianXin>();
+            CommInterfaceList.Add(new WuxianXin() { xh = 0, xhName = "RS485" });
+            CommInterfaceList.Add(new WuxianXin() { xh = 1, xhName = "RF433" });
+            cbCommInterface.ItemsSource = CommInterfaceList;
             cbCommInterface.SelectedValue = 0; //Â°´ÂÖÖcbCommInterface
 
-            var WuxianArray3 = new List<WuxianXin>();
+            var CommMothedList = new List<WuxianXin>();
             //ÈÄö‰ø°ÊñπÂºèÔºà0Ë°®Á§∫‰∏ªÂä®ËΩÆËØ¢Ôºå1Ë°®Á§∫Ë¢´Âä®Êé•Êî∂Ôºâ
-            WuxianArray3.Add(new WuxianXin() { xh = 0, xhName = "主动轮询" });
-            WuxianArray3.Add(new WuxianXin() { xh = 1, xhName = "被动接收" });
-            cbCommMothed.ItemsSource = WuxianArray3;
+            CommMothedList.Add(new WuxianXin() { xh = 0, xhName = "主动轮询" });
+            CommMothedList.Add(new WuxianXin() { xh = 1, xhName = "被动接收" });
+            cbCommMothed.ItemsSource = CommMothedList;
             cbCommMothed.SelectedValue = 0; //Â°´ÂÖÖcbCommMothed
 
 
 
-            var WuxianArray4 = new List<WuxianXin>();
+            var BaudRateList = new List<WuxianXin>();
             //Ê≥¢ÁâπÁéáÔºà0‰ª£Ë°®1200bpsÔºå1‰ª£Ë°®2400„ÄÅ0X02‰ª£Ë°®4800„ÄÅ0X03‰ª£Ë°®9600„ÄÅ0X04‰ª£Ë°®19200„ÄÅ0X05‰ª£Ë°®38400„ÄÅ0X06‰ª£Ë°®57600„ÄÅ      0X07‰ª£Ë°®115200bpsÔºâ
-            WuxianArray4.Add(new WuxianXin() { xh = 0, xhName = "1200" });
-            WuxianArray4.Add(new WuxianXin() { xh = 1, xhName = "2400" });
-            WuxianArray4.Add(new WuxianXin() { xh = 2, xhName = "4800" });
-            WuxianArray4.Add(new WuxianXin() { xh = 3, xhName = "9600" });
-            WuxianArray4.Add(new WuxianXin() { xh = 4, xhName = "19200" });
-            WuxianArray4.Add(new WuxianXin() { xh = 5, xhName = "38400" });
-            WuxianArray4.Add(new WuxianXin() { xh = 6, xhName = "57600" });
-            WuxianArray4.Add(new WuxianXin() { xh = 7, xhName = "115200" });
-            cbBaudRate.ItemsSource = WuxianArray4;
+            BaudRateList.Add(new WuxianXin() { xh = 0, xhName = "1200" });
+            BaudRateList.Add(new WuxianXin() { xh = 1, xhName = "2400" });
+            BaudRateList.Add(new WuxianXin() { xh = 2, xhName = "4800" });
+            BaudRateList.Add(new WuxianXin() { xh = 3, xhName = "9600" });
+            BaudRateList.Add(new WuxianXin() { xh = 4, xhName = "19200" });
+            BaudRateList.Add(new WuxianXin() { xh = 5, xhName = "38400" });
+            BaudRateList.Add(new WuxianXin() { xh = 6, xhName = "57600" });
+            BaudRateList.Add(new WuxianXin() { xh = 7, xhName = "115200" });
+            cbBaudRate.ItemsSource = BaudRateList;
             cbBaudRate.SelectedValue = 3; //Â°´ÂÖÖcbBaudRate
 
 
 
 
 
-            var WuxianArray5 = new List<WuxianXin>();
+            var CheckDigitList = new List<WuxianXin>();
             //Ê£ÄÊµãÔºà0Ë°®Á§∫Êó†Ê†°È™åÔºå1Ë°®Á§∫Â•áÊ†°È™åÔºåÈªòËÆ§Ôºå2Ë°®Á§∫ÂÅ∂Ê†°È™åÔºâ
 
-            WuxianArray5.Add(new WuxianXin() { xh = 0, xhName = "无校验" });
-            WuxianArray5.Add(new WuxianXin() { xh = 1, xhName = "奇校验" });
-            WuxianArray5.Add(new WuxianXin() { xh = 2, xhName = "偶校验" });
-            cbCheckDigit.ItemsSource = WuxianArray5;
+            CheckDigitList.Add(new WuxianXin() { xh = 0, xhName = "无校验" });
+            CheckDigitList.Add(new WuxianXin() { xh = 1, xhName = "奇校验" });
+            CheckDigitList.Add(new WuxianXin() { xh = 2, xhName = "偶校验" });
+            cbCheckDigit.ItemsSource = CheckDigitList;
             cbCheckDigit.SelectedValue = 0; //Â°´ÂÖÖcbCheckDigit
 
 
 
-            var WuxianArray6 = new List<WuxianXin>();
+            var DataBitsList = new List<WuxianXin>();
             //Êï∞ÊçÆ‰ΩçÔºà0x08Ë°®Á§∫8‰Ωç,0x09Ë°®Á§∫9‰ΩçÔºåÈªòËÆ§‰∏∫8‰ΩçÔºâ
-            WuxianArray6.Add(new WuxianXin() { xh = 8, xhName = "8" });
-            WuxianArray6.Add(new WuxianXin() { xh = 9, xhName = "9" });
-            cbDataBits.ItemsSource = WuxianArray6;
+            DataBitsList.Add(new WuxianXin() { xh = 8, xhName = "8" });
+            DataBitsList.Add(new WuxianXin() { xh = 9, xhName = "9" });
+            cbDataBits.ItemsSource = DataBitsList;
             cbDataBits.SelectedValue = 8; //Â°´ÂÖÖcbDataBits
 
 
-            var WuxianArray7 = new List<WuxianXin>();
+            var StopBitsList = new List<WuxianXin>();
             //ÂÅúÊ≠¢‰ΩçÔºàÈªòËÆ§1‰Ωç0X01Ê†áËØÜ1‰ΩçÔºå0x02Ê†áËØÜ2‰ΩçÔºâ
-            WuxianArray7.Add(new WuxianXin() { xh = 1, xhName = "1" });
-            WuxianArray7.Add(new WuxianXin() { xh = 2, xhName = "2" });
-            cbStopBits.ItemsSource = WuxianArray7;
+            StopBitsList.Add(new WuxianXin() { xh = 1, xhName = "1" });
+            StopBitsList.Add(new WuxianXin() { xh = 2, xhName = "2" });
+            cbStopBits.ItemsSource = StopBitsList;
             cbStopBits.SelectedValue = 1; //Â°´ÂÖÖcbStopBits
 
             Thread oThread = new Thread(new ThreadStart(OutputStateThread)); // Âª∫Á´ãÊñ∞Á∫øÁ®ã
@@ -269,50 +269,50 @@ namespace CYNOREL200A
                 switch (bytes[6])
                 {
                     //ËØªIDÂç°/ICÂç°/Êâ´ÊèèÊû™/ÊåÅÂç°
-                    case 0x44:
+                    case CYNOREL200ACmd.ACTION_READ_CARD:
                         {
                             HandleReadCard(bytes);
                             break;
                         }
                     //ËØªËÆ°Êï∞ÂÄº/ÂèÇÊï∞
-                    case 0x51:
+                    case CYNOREL200ACmd.ACTION_READ_CountParam:
                         {
                             HandleReadCountParam(bytes);
                             break;
                         }
                     //ÂÜôËÆ°Êï∞ÂÄº/ÂèÇÊï∞
-                    case 0x71:
+                    case CYNOREL200ACmd.ACTION_WRITE_COUNTParam:
                         {
                             App.AddSystemLog(LogLevelEnum.Info, "写计数值/参数成功");
                             break;
                         }
                     //ËæìÂÖ•Áä∂ÊÄÅ
-                    case 0x49:
+                    case CYNOREL200ACmd.ACTION_READ_INPUTSTATE:
                         {
                             HandleReadInputState(bytes);
                             break;
                         }
                     //ËæìÂá∫Áä∂ÊÄÅ
-                    case 0x4F:
+                    case CYNOREL200ACmd.ACTION_READ_OUTPUTSTATE:
                         {
                             HandleReadOutputStateParam(bytes);
                             break;
                         }
                     //ËæìÂá∫Áä∂ÊÄÅ
-                    case 0x6F:
+                    case CYNOREL200ACmd.ACTION_WRITE_OUTPUTSTATE:
                         {
                             HandleWriteOutputStateParam(bytes);
                             break;
                         }
 
                     //ËØªÊó†Á∫øÂèÇÊï∞ ËØªÊåÇËΩΩËÆæÂ§áÁÆ°ÁêÜ
-                    case 0x50:
+                    case CYNOREL200ACmd.ACTION_READ_RFPARAM:
                         {
                             HandleReadRFParam(bytes);
                             break;
                         }
                     //ÂÜôÊó†Á∫øÂèÇÊï∞ ÂÜôÊåÇËΩΩËÆæÂ§áÁÆ°ÁêÜÂèÇÊï∞
-                    case 0x70:
+                    case CYNOREL200ACmd.ACTION_WRITE_RFPARAM:
                         {
                             if (bytes[9] == 0x07)
                             {
@@ -328,7 +328,7 @@ namespace CYNOREL200A
 
 
                     //ËØªÊú¨Êú∫Âú∞ÂùÄÂ∫îÁ≠î
-                    case 0x41:
+                    case BaseCmd.ACTION_READ_ADDRESS:
                         {
                             App.AddSystemLog(LogLevelEnum.Info, $"读地址成功");
                             break;
@@ -336,14 +336,14 @@ namespace CYNOREL200A
 
 
                     //ÂÜôÊú¨Êú∫Âú∞ÂùÄÂ∫îÁ≠î
-                    case 0x61:
+                    case BaseCmd.ACTION_WRITE_ADDRESS:
                         {
                             App.AddSystemLog(LogLevelEnum.Info, $"写地址成功");
                             break;
                         }
 
                     //‰∏ÄÈîÆÊµãËØï
-                    case 0x21:
+                    case CYNOREL200ACmd.ACTION_READ_TEST:
                         {
                             HandleReadTest(bytes);
                             break;
@@ -398,8 +398,7 @@ namespace CYNOREL200A
 
         private void btnReadCard_Click(object sender, RoutedEventArgs e)
         {
-            var flag = CommValidate();
-            if (!flag) return;
+            if (!CommValidate()) return;
             byte[] redata = cmd.GetReadCardCmd(App.DeviceLocalAddress, 0x01/**µ•ª˙µÿ÷∑**/, Cardxh/**¬÷—Ø¿‡–Õ**/);
             SendData(redata);
 
@@ -422,8 +421,7 @@ namespace CYNOREL200A
 
         private void btnReadCount_Click(object sender, RoutedEventArgs e)
         {
-            var check = CommValidate("IsReadCountValues");
-            if (!check) return;
+            if (!CommValidate("IsReadCountValues")) return;
             if (IsReadCountValues)
             {
                 IsReadCountValues = false;
@@ -456,8 +454,7 @@ namespace CYNOREL200A
 
         private void btnWriteCount_Click(object sender, RoutedEventArgs e)
         {
-            var flag = CommValidate();
-            if (!flag) return;
+            if (!CommValidate()) return;
             uint[] writedata = new uint[mo.CountArray.Count()];
             for (var i = 0; i < mo.CountArray?.Count(); i++)
             {
@@ -470,33 +467,31 @@ namespace CYNOREL200A
 
         private void btnReadCountParam_Click(object sender, RoutedEventArgs e)
         {
-            var flag = CommValidate();
-            if (!flag) return;
+            if (!CommValidate()) return;
             byte[] redata = cmd.GetReadCountParamCmd(App.DeviceLocalAddress, 0x01/**µ•ª˙µÿ÷∑**/, 0x13/**Œª÷√**/);
             SendData(redata);
         }
 
         private void btnWriteCountParam_Click(object sender, RoutedEventArgs e)
         {
-            var flag = CommValidate();
-            if (!flag) return;
+            if (!CommValidate()) return;
             //Ëé∑ÂèñÊú¨Âú∞ËÆæÂ§áÂú∞ÂùÄ
-            uint[] writedata1 = new uint[mo.CountArray.Count()];
+            uint[] stepValues = new uint[mo.CountArray.Count()];
             for (var i = 0; i < mo.CountArray?.Count(); i++)
             {
-                writedata1[i] = mo.CountArray[i].ParamStepValues;
+                stepValues[i] = mo.CountArray[i].ParamStepValues;
             }
-            double[] writedata2 = new double[mo.CountArray.Count()];
+            double[] delayValues = new double[mo.CountArray.Count()];
             for (var i = 0; i < mo.CountArray?.Count(); i++)
             {
-                writedata2[i] = mo.CountArray[i].ParamDelayValues;
+                delayValues[i] = mo.CountArray[i].ParamDelayValues;
             }
-            double[] writedata3 = new double[mo.CountArray.Count()];
+            double[] closeValues = new double[mo.CountArray.Count()];
             for (var i = 0; i < mo.CountArray?.Count(); i++)
             {
-                writedata3[i] = mo.CountArray[i].ParamCloseValues;
+                closeValues[i] = mo.CountArray[i].ParamCloseValues;
             }
-            byte[] redata = cmd.GetWriteCountParamCmd(App.DeviceLocalAddress, 0x01/**µ•ª˙µÿ÷∑**/, 0x13/**Œª÷√**/, writedata1, writedata2, writedata3);
+            byte[] redata = cmd.GetWriteCountParamCmd(App.DeviceLocalAddress, 0x01/**µ•ª˙µÿ÷∑**/, 0x13/**Œª÷√**/, stepValues, delayValues, closeValues);
             SendData(redata);
 
         }
@@ -506,13 +501,13 @@ namespace CYNOREL200A
             if (redata[9] >= 0x01 && redata[9] <= 9)
             {
                 string CountKey = "CountKey";
-                var result1 = cmd.HandleReadCountResponse(redata, CountKey);
-                if (result1 != null)
+                var result = cmd.HandleReadCountResponse(redata, CountKey);
+                if (result != null)
                 {
-                    var result1Arr = result1[CountKey].Split(',');
-                    for (var i = 0; i < result1Arr?.Count(); i++)
+                    var countArr = result[CountKey].Split(',');
+                    for (var i = 0; i < countArr?.Count(); i++)
                     {
-                        mo.CountArray[i].Values = cmd.strTouints(result1Arr[i]);
+                        mo.CountArray[i].Values = cmd.strTouints(countArr[i]);
                     }
                     App.AddSystemLog(LogLevelEnum.Info, $"读计数值成功");
                 }
@@ -524,26 +519,26 @@ namespace CYNOREL200A
                 string DelayKey = "DelayKey";
                 string CloseKey = "CloseKey";
                 //ËØªËÆ°Êï∞ÂèÇÊï∞ËøîÂõû
-                var result1 = cmd.HandleReadCountParamResponse(redata, StepKey, DelayKey, CloseKey);
-                if (result1 != null)
+                var result = cmd.HandleReadCountParamResponse(redata, StepKey, DelayKey, CloseKey);
+                if (result != null)
                 {
                     //Ê≠§Â§ÑÁöÑÊµãËØïUIÁïåÈù¢Êó†Ê≥ïÁúãÂà∞ËØªËÆ°Êï∞ÁöÑÂèÇÊï∞;
-                    var result1Arr = result1[StepKey].Split(',');
-                    for (var i = 0; i < result1Arr?.Count(); i++)
+                    var stepArr = result[StepKey].Split(',');
+                    for (var i = 0; i < stepArr?.Count(); i++)
                     {
-                        mo.CountArray[i].ParamStepValues = cmd.strTouints(result1Arr[i]);
+                        mo.CountArray[i].ParamStepValues = cmd.strTouints(stepArr[i]);
                     }
 
-                    var result2Arr = result1[DelayKey].Split(',');
-                    for (var i = 0; i < result1Arr?.Count(); i++)
+                    var delayArr = result[DelayKey].Split(',');
+                    for (var i = 0; i < stepArr?.Count(); i++)
                     {
-                        mo.CountArray[i].ParamDelayValues = cmd.strTodouble(result2Arr[i]);
+                        mo.CountArray[i].ParamDelayValues = cmd.strTodouble(delayArr[i]);
                     }
 
-                    var result3Arr = result1[CloseKey].Split(',');
-                    for (var i = 0; i < result1Arr?.Count(); i++)
+                    var closeArr = result[CloseKey].Split(',');
+                    for (var i = 0; i < stepArr?.Count(); i++)
                     {
-                        mo.CountArray[i].ParamCloseValues = cmd.strTodouble(result3Arr[i]);
+                        mo.CountArray[i].ParamCloseValues = cmd.strTodouble(closeArr[i]);
                     }
 
                     App.AddSystemLog(LogLevelEnum.Info, $"读计数参数成功");
@@ -558,8 +553,7 @@ namespace CYNOREL200A
 
         private void btnReadInputState_Click(object sender, RoutedEventArgs e)
         {
-            var check = CommValidate("IsReadInputState");
-            if (!check) return;
+            if (!CommValidate("IsReadInputState")) return;
             if (IsReadInputState)
             {
                 IsReadInputState = false;
@@ -599,8 +593,7 @@ namespace CYNOREL200A
         }
         private void btnReadOutputState_Click(object sender, RoutedEventArgs e)
         {
-            var check = CommValidate("IsReadOutputState");
-            if (!check) return;
+            if (!CommValidate("IsReadOutputState")) return;
             byte[] redata = cmd.GetReadOutputStateParamCmd(App.DeviceLocalAddress, 0x01, 0x09/**µ•ª˙µÿ÷∑**/);
             SendData(redata);
         }
@@ -617,43 +610,40 @@ namespace CYNOREL200A
 
         private void btnReadOutputParam_Click(object sender, RoutedEventArgs e)
         {
-            var check = CommValidate();
-            if (!check) return;
+            if (!CommValidate()) return;
             byte[] redata = cmd.GetReadOutputStateParamCmd(App.DeviceLocalAddress, 0x01, 0x13/**µ•ª˙µÿ÷∑**/);
             SendData(redata);
         }
 
         private void btnWriteOutputParam_Click(object sender, RoutedEventArgs e)
         {
-            var flag = CommValidate();
-            if (!flag) return;
-            uint[] writedata1 = new uint[mo.OutputStateArray.Count() - 1];
+            if (!CommValidate()) return;
+            uint[] saveFlagValues = new uint[mo.OutputStateArray.Count() - 1];
             for (var i = 0; i < mo.OutputStateArray?.Count(); i++)
             {
                 if ((i + 1) >= mo.OutputStateArray?.Count()) continue;
-                writedata1[i] = mo.OutputStateArray[i + 1].SaveFlag;
+                saveFlagValues[i] = mo.OutputStateArray[i + 1].SaveFlag;
             }
-            double[] writedata2 = new double[mo.OutputStateArray.Count() - 1];
+            double[] twinkOffValues = new double[mo.OutputStateArray.Count() - 1];
             for (var i = 0; i < mo.OutputStateArray?.Count(); i++)
             {
                 if ((i + 1) >= mo.OutputStateArray?.Count()) continue;
-                writedata2[i] = mo.OutputStateArray[i + 1].TwinkOFF;
+                twinkOffValues[i] = mo.OutputStateArray[i + 1].TwinkOFF;
             }
-            double[] writedata3 = new double[mo.OutputStateArray.Count() - 1];
+            double[] twinkOnValues = new double[mo.OutputStateArray.Count() - 1];
             for (var i = 0; i < mo.OutputStateArray?.Count(); i++)
             {
                 if ((i + 1) >= mo.OutputStateArray?.Count()) continue;
-                writedata3[i] = mo.OutputStateArray[i + 1].TwinkON;
+                twinkOnValues[i] = mo.OutputStateArray[i + 1].TwinkON;
             }
 
-            byte[] redata = cmd.GetWriteOutputParamCmd(App.DeviceLocalAddress, 0x01/**µ•ª˙µÿ÷∑**/, 0x13/**Œª÷√**/, writedata1, writedata3, writedata2);
+            byte[] redata = cmd.GetWriteOutputParamCmd(App.DeviceLocalAddress, 0x01/**µ•ª˙µÿ÷∑**/, 0x13/**Œª÷√**/, saveFlagValues, twinkOnValues, twinkOffValues);
             SendData(redata);
         }
 
         private void btnWriteOutputState2_Click(object sender, RoutedEventArgs e)
         {
-            var flag = CommValidate();
-            if (!flag) return;
+            if (!CommValidate()) return;
             uint[] writedata = new uint[8];
             byte[] redata = null;
             switch (nums)
@@ -698,8 +688,7 @@ namespace CYNOREL200A
 
         private void Ellipse_MouseLeftButtonDown1(object sender, MouseButtonEventArgs e)
         {
-            var flag = CommValidate();
-            if (!flag) return;
+            if (!CommValidate()) return;
             var selfellipse = sender as Ellipse;
             if (selfellipse == null) return;
 
@@ -748,8 +737,7 @@ namespace CYNOREL200A
 
         private void btnWriteOutputState_Click(object sender, RoutedEventArgs e)
         {
-            var flag = CommValidate();
-            if (!flag) return;
+            if (!CommValidate()) return;
             Thread oThread = new Thread(new ThreadStart(WriteOutputStateThread)); // Âª∫Á´ãÊñ∞Á∫øÁ®ã
             oThread.IsBackground = true;   //ÊåáÂÆöÂÆÉ‰∏∫ÂêéÂè∞Á∫øÁ®ã
             oThread.Start();    // ÂêØÂä®Á∫øÁ®ã
@@ -897,22 +885,22 @@ namespace CYNOREL200A
                         if (i >= resultArr?.Count()) continue;
                         mo.OutputStateArray[i + 1].State = resultArr[i];
                     }
-                    int state1arr = mo.OutputStateArray?.Skip(1).ToArray().Where(item => item.State == (int)StateEnum.state1).Count() ?? 0;
-                    if (state1arr == mo.OutputStateArray?.Count() - 1)
+                    int sameStateCount = mo.OutputStateArray?.Skip(1).ToArray().Where(item => item.State == (int)StateEnum.state1).Count() ?? 0;
+                    if (sameStateCount == mo.OutputStateArray?.Count() - 1)
                     {
                         mo.OutputStateArray[0].State = (int)StateEnum.state1;
                         return;
                     }
 
-                    state1arr = mo.OutputStateArray?.Skip(1).ToArray().Where(item => item.State == (int)StateEnum.state0).Count() ?? 0;
-                    if (state1arr == mo.OutputStateArray?.Count() - 1)
+                    sameStateCount = mo.OutputStateArray?.Skip(1).ToArray().Where(item => item.State == (int)StateEnum.state0).Count() ?? 0;
+                    if (sameStateCount == mo.OutputStateArray?.Count() - 1)
                     {
                         mo.OutputStateArray[0].State = (int)StateEnum.state0;
                         return;
                     }
 
-                    state1arr = mo.OutputStateArray?.Skip(1).ToArray().Where(item => item.State == (int)StateEnum.state2).Count() ?? 0;
-                    if (state1arr == mo.OutputStateArray?.Count() - 1)
+                    sameStateCount = mo.OutputStateArray?.Skip(1).ToArray().Where(item => item.State == (int)StateEnum.state2).Count() ?? 0;
+                    if (sameStateCount == mo.OutputStateArray?.Count() - 1)
                     {
                         mo.OutputStateArray[0].State = (int)StateEnum.state2;
                         return;
@@ -934,20 +922,20 @@ namespace CYNOREL200A
                 var result = cmd.HandleReadOutputParamCmdResponse(redata, SaveFlagKey, TwinkONKey, TwinkOFFKey);
                 if (result != null)
                 {
-                    var resultArr1 = result[SaveFlagKey].Split(',');
-                    for (var i = 0; i < resultArr1?.Count(); i++)
+                    var saveFlagArr = result[SaveFlagKey].Split(',');
+                    for (var i = 0; i < saveFlagArr?.Count(); i++)
                     {
-                        mo.OutputStateArray[i + 1].SaveFlag = cmd.strTouints(resultArr1[i]);
+                        mo.OutputStateArray[i + 1].SaveFlag = cmd.strTouints(saveFlagArr[i]);
                     }
-                    var resultArr2 = result[TwinkONKey].Split(',');
-                    for (var i = 0; i < resultArr2?.Count(); i++)
+                    var twinkOnArr = result[TwinkONKey].Split(',');
+                    for (var i = 0; i < twinkOnArr?.Count(); i++)
                     {
-                        mo.OutputStateArray[i + 1].TwinkON = cmd.strTodouble(resultArr2[i]);
+                        mo.OutputStateArray[i + 1].TwinkON = cmd.strTodouble(twinkOnArr[i]);
                     }
-                    var resultArr3 = result[TwinkOFFKey].Split(',');
-                    for (var i = 0; i < resultArr3?.Count(); i++)
+                    var twinkOffArr = result[TwinkOFFKey].Split(',');
+                    for (var i = 0; i < twinkOffArr?.Count(); i++)
                     {
-                        mo.OutputStateArray[i + 1].TwinkOFF = cmd.strTodouble(resultArr3[i]);
+                        mo.OutputStateArray[i + 1].TwinkOFF = cmd.strTodouble(twinkOffArr[i]);
                     }
                 }
 
@@ -958,15 +946,13 @@ namespace CYNOREL200A
 
         private void btnReadRF_Click(object sender, RoutedEventArgs e)
         {
-            var flag = CommValidate();
-            if (!flag) return;
+            if (!CommValidate()) return;
             byte[] redata = cmd.GetReadRFParamCmd(App.DeviceLocalAddress, 0x01/**µ•ª˙µÿ÷∑**/);
             SendData(redata);
         }
         private void btnWriteRF_Click(object sender, RoutedEventArgs e)
         {
-            var flag = CommValidate();
-            if (!flag) return;
+            if (!CommValidate()) return;
             //ÈÄöÈÅì1Ë°®Á§∫Ë∑≥È¢ëÂÖ≥Èó≠Ôºå0Ë°®Á§∫Ë∑≥È¢ëÂºÄÂêØ
  
             uint Channelvalues = cmd.strTouints(cbRFChannel.SelectedValue?.ToString());
@@ -1026,8 +1012,8 @@ namespace CYNOREL200A
                         MountClass mount = result[MountParamKey];
                         cbProtocol.SelectedValue = mount.Protocol;
                         tbCycleTime.Text = mount.CycleTime + "";
-                        tbEqupmentFlag.SelectedValue = mount.EqupmentFlag + "";
-                        tbEqupmentVersion.SelectedValue = mount.EqupmentVersion + "";
+                        cbEqupmentFlag.SelectedValue = mount.EqupmentFlag + "";
+                        cbEqupmentVersion.SelectedValue = mount.EqupmentVersion + "";
                         tbEqupmentNums.Text = mount.EqupmentNums + "";
                         cbCommInterface.SelectedValue = mount.CommInterface;
                         cbCommMothed.SelectedValue = mount.CommMothed;
@@ -1064,23 +1050,21 @@ namespace CYNOREL200A
         private void cbRFVersion_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (cbRFVersion.SelectedItem == null) return;
-            var combobox = cbRFVersion.SelectedItem as WuxianVersion;
-            int xh = combobox.xh;
+            var version = cbRFVersion.SelectedItem as WuxianVersion;
+            int xh = version.xh;
             cbRFChannel.ItemsSource = WuxianVersionList.Find(item => item.xh == xh).WuxianXinList;
             cbRFChannel.SelectedValue = 0x07;
         }
 
         private void btnReadMount_Click(object sender, RoutedEventArgs e)
         {
-            var results = CommValidate();
-            if (!results) return;
+            if (!CommValidate()) return;
             byte[] redata = cmd.GetReadMountCmd(App.DeviceLocalAddress, 0x01/**µ•ª˙µÿ÷∑**/);
             SendData(redata);
         }
         private void btnWriteMount_Click(object sender, RoutedEventArgs e)
         {
-            var results = CommValidate();
-            if (!results) return;
+            if (!CommValidate()) return;
             //‰∏ä‰º†Âë®ÊúüÊó∂Èó¥| 4 | ÂçïÁ≤æÂ∫¶ÊµÆÁÇπÊï∞ | ÈúÄÂ∫èÂàóÂåñ
             if (!cmd.strIsFloat(tbCycleTime.Text.Trim()))
             {
@@ -1107,8 +1091,8 @@ namespace CYNOREL200A
             MountClass mount = new MountClass();
             mount.Protocol = cmd.strTouints(cbProtocol.SelectedValue?.ToString());
             mount.CycleTime = cmd.strToFloat(tbCycleTime.Text.Trim());
-            mount.EqupmentFlag = cmd.strTouints(tbEqupmentFlag.SelectedValue?.ToString());
-            mount.EqupmentVersion = cmd.strTouints(tbEqupmentVersion.SelectedValue?.ToString());
+            mount.EqupmentFlag = cmd.strTouints(cbEqupmentFlag.SelectedValue?.ToString());
+            mount.EqupmentVersion = cmd.strTouints(cbEqupmentVersion.SelectedValue?.ToString());
             mount.EqupmentNums = cmd.strTouints(tbEqupmentNums.Text.Trim());
 
             mount.CommInterface = cmd.strTouints(cbCommInterface.SelectedValue?.ToString());
@@ -1127,15 +1111,15 @@ namespace CYNOREL200A
 
         }
 
-        private void tbEqupmentFlag_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void cbEqupmentFlag_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (tbEqupmentFlag.SelectedItem == null) return;
-            EqupmentFlagClass eq = tbEqupmentFlag.SelectedItem as EqupmentFlagClass;
+            if (cbEqupmentFlag.SelectedItem == null) return;
+            EqupmentFlagClass eq = cbEqupmentFlag.SelectedItem as EqupmentFlagClass;
 
-            tbEqupmentVersion.ItemsSource = EqupmentVersionList.Where(item => item.EqupmentFlagId == eq.values).ToList();
-            if (tbEqupmentVersion.ItemsSource != null)
+            cbEqupmentVersion.ItemsSource = EqupmentVersionList.Where(item => item.EqupmentFlagId == eq.values).ToList();
+            if (cbEqupmentVersion.ItemsSource != null)
             {
-                tbEqupmentVersion.SelectedIndex = 0;
+                cbEqupmentVersion.SelectedIndex = 0;
             }
 
         }
@@ -1145,8 +1129,7 @@ namespace CYNOREL200A
 
         private void Ellipse_MouseLeftButtonDown_1(object sender, MouseButtonEventArgs e)
         {
-            var flag = CommValidate();
-            if (!flag) return;
+            if (!CommValidate()) return;
             Ellipse ellipse = sender as Ellipse;
             if (ellipse == null) return;
             uint xh = 0x00;
@@ -1272,8 +1255,7 @@ namespace CYNOREL200A
         /// <param name="e"></param>
         private void btnReduct_Click(object sender, RoutedEventArgs e)
         {
-            var flag = CommValidate();
-            if (!flag) return;
+            if (!CommValidate()) return;
             Thread oThread = new Thread(new ThreadStart(ReductThread)); // Âª∫Á´ãÊñ∞Á∫øÁ®ã
             oThread.IsBackground = true;   //ÊåáÂÆöÂÆÉ‰∏∫ÂêéÂè∞Á∫øÁ®ã
             oThread.Start();    // ÂêØÂä®Á∫øÁ®ã
@@ -1282,65 +1264,65 @@ namespace CYNOREL200A
         private void ReductThread()
         {
             //ËÆæÁΩÆËÆ°Êï∞ÂÄº‰∏∫0
-            uint[] writedata = new uint[mo.CountArray.Count()];
+            uint[] countValues = new uint[mo.CountArray.Count()];
             for (var i = 0; i < mo.CountArray?.Count(); i++)
             {
-                writedata[i] = 0;
+                countValues[i] = 0;
             }
 
-            byte[] redata = cmd.GetWriteCountCmd(App.DeviceLocalAddress, 0x01/**µ•ª˙µÿ÷∑**/, 0x09/**Œª÷√**/, writedata);
+            byte[] redata = cmd.GetWriteCountCmd(App.DeviceLocalAddress, 0x01/**µ•ª˙µÿ÷∑**/, 0x09/**Œª÷√**/, countValues);
             SendData(redata);
             System.Threading.Thread.Sleep(500);
             //ËÆæÁΩÆÊ®°ÊãüÈáè‰∏∫0
-            uint[] writedata1 = new uint[mo.CountArray.Count()];
+            uint[] stepValues = new uint[mo.CountArray.Count()];
             for (var i = 0; i < mo.CountArray?.Count(); i++)
             {
-                writedata1[i] = 1;
+                stepValues[i] = 1;
             }
-            double[] writedata2 = new double[mo.CountArray.Count()];
+            double[] delayValues = new double[mo.CountArray.Count()];
             for (var i = 0; i < mo.CountArray?.Count(); i++)
             {
-                writedata2[i] = 0.01;
+                delayValues[i] = 0.01;
             }
-            double[] writedata3 = new double[mo.CountArray.Count()];
+            double[] closeValues = new double[mo.CountArray.Count()];
             for (var i = 0; i < mo.CountArray?.Count(); i++)
             {
-                writedata3[i] = 0.01;
+                closeValues[i] = 0.01;
             }
-            byte[] redata1 = cmd.GetWriteCountParamCmd(App.DeviceLocalAddress, 0x01/**µ•ª˙µÿ÷∑**/, 0x13/**Œª÷√**/, writedata1, writedata2, writedata3);
+            byte[] redata1 = cmd.GetWriteCountParamCmd(App.DeviceLocalAddress, 0x01/**µ•ª˙µÿ÷∑**/, 0x13/**Œª÷√**/, stepValues, delayValues, closeValues);
             SendData(redata1);
             System.Threading.Thread.Sleep(500);
             //ÊâÄÊúâ1-8Ë∑ØÈó≠ÂêàÊåáÁ§∫ÁÅØÂ∏∏‰∫Æ
-            uint[] writedata2_1 = new uint[8];
+            uint[] outputStateValues = new uint[8];
             AllOutputState = 1;
-            for (var i = 0; i < writedata2_1?.Count(); i++)
+            for (var i = 0; i < outputStateValues?.Count(); i++)
             {
-                writedata2_1[i] = 1;
+                outputStateValues[i] = 1;
             }
-            byte[] redata2 = cmd.GetWriteOutputStateCmd(App.DeviceLocalAddress, 0x01/**µ•ª˙µÿ÷∑**/, 0x9/**Œª÷√**/, writedata2_1);
+            byte[] redata2 = cmd.GetWriteOutputStateCmd(App.DeviceLocalAddress, 0x01/**µ•ª˙µÿ÷∑**/, 0x9/**Œª÷√**/, outputStateValues);
             SendData(redata2);
             System.Threading.Thread.Sleep(500);
             //ËÆæÁΩÆÊâÄÊúâ1-8Ë∑ØÁîµÊú∫ÂèÇÊï∞Ê®°ÊãüÈáè‰∏∫0ÔºåÂºÄÈó≠Êó∂Èó¥‰∏∫100 + param[0]* 10ms,Âõ∫ÂÆö‰∏∫0.1ÁßíÔºåÁÇπÂä®ÂÖ≥Èó≠ÂêéÊó∂Èó¥‰∏∫100 + param[1]*10msÔºåÈªòËÆ§0.1Áßí
-            uint[] writedata1_1 = new uint[mo.OutputStateArray.Count() - 1];
+            uint[] saveFlagValues = new uint[mo.OutputStateArray.Count() - 1];
             for (var i = 0; i < mo.OutputStateArray?.Count(); i++)
             {
                 if ((i + 1) >= mo.OutputStateArray?.Count()) continue;
-                writedata1_1[i] = 0;
+                saveFlagValues[i] = 0;
             }
-            double[] writedata2_2 = new double[mo.OutputStateArray.Count() - 1];
+            double[] twinkOffValues = new double[mo.OutputStateArray.Count() - 1];
             for (var i = 0; i < mo.OutputStateArray?.Count(); i++)
             {
                 if ((i + 1) >= mo.OutputStateArray?.Count()) continue;
-                writedata2_2[i] = 0.1;
+                twinkOffValues[i] = 0.1;
             }
-            double[] writedata3_2 = new double[mo.OutputStateArray.Count() - 1];
+            double[] twinkOnValues = new double[mo.OutputStateArray.Count() - 1];
             for (var i = 0; i < mo.OutputStateArray?.Count(); i++)
             {
                 if ((i + 1) >= mo.OutputStateArray?.Count()) continue;
-                writedata3_2[i] = 0.1;
+                twinkOnValues[i] = 0.1;
             }
 
-            redata1 = cmd.GetWriteOutputParamCmd(App.DeviceLocalAddress, 0x01/**µ•ª˙µÿ÷∑**/, 0x13/**Œª÷√**/, writedata1_1, writedata3_2, writedata2_2);
+            redata1 = cmd.GetWriteOutputParamCmd(App.DeviceLocalAddress, 0x01/**µ•ª˙µÿ÷∑**/, 0x13/**Œª÷√**/, saveFlagValues, twinkOnValues, twinkOffValues);
             SendData(redata1);
         }
 
@@ -1351,8 +1333,7 @@ namespace CYNOREL200A
         /// <param name="e"></param>
         private async void btnOneTest_Click(object sender, RoutedEventArgs e)
         {
-            var flag = CommValidate("IsOneTest");
-            if (!flag) return;
+            if (!CommValidate("IsOneTest")) return;
 
             if (App.TcpHelper == null)
             {
@@ -1409,9 +1390,9 @@ namespace CYNOREL200A
                             outputState1[0] = 0;
                         }
                         byte[] reSetOutputState1 = cmd.GetWriteOutputStateCmd(deviceAddress, 0x01/**µ•ª˙µÿ÷∑**/, xh/**Œª÷√**/, outputState1);
-                        var oneTestByteArray4 = await App.TcpHelper.SendAndReceviceData(reSetOutputState1, 100, 100, 100);
+                        var writeOutputResponse = await App.TcpHelper.SendAndReceviceData(reSetOutputState1, 100, 100, 100);
                         //‰∏ÄÈîÆÊµãËØïÔºöÁ¨¨1Ë∑ØÂÜôËæìÂá∫Áä∂ÊÄÅÊàêÂäüÔºö
-                        var revData1 = cmd.CheckReceiceData(oneTestByteArray4);
+                        var revData1 = cmd.CheckReceiceData(writeOutputResponse);
                         var oneTestName1 = $"一键测试：写第【{xh}】路状态【{outputState1[0]}】";
                         if (revData1["DataCorrect"] == "true")
                         {
@@ -1439,15 +1420,15 @@ namespace CYNOREL200A
                         byte[] readInput2 = cmd.GetReadInputStateCmd(deviceAddress, 0x01/**µ•ª˙µÿ÷∑**/, jdqIndex);
                         //Á¨¨Âá†Ë∑ØÁä∂ÊÄÅ: Ê≠£ÂèçÂà∂Ê≠£||Ê≠£Âà∂Ê≠£ËøîÂõû
                         //ÂèëÈÄÅÊåá‰ª§
-                        var revData2ByteArray5 = await App.TcpHelper.SendAndReceviceData(readInput2, 100, 100, 100);
+                        var readInputResponse = await App.TcpHelper.SendAndReceviceData(readInput2, 100, 100, 100);
                         //Á°ÆÂÆöÂ∑•Êìç
-                        var revData2 = cmd.CheckReceiceData(revData2ByteArray5);
+                        var revData2 = cmd.CheckReceiceData(readInputResponse);
                         var oneTestName2 = $"一键测试：第【{jdqIndex}】路";
                         if (revData2["DataCorrect"] == "true")
                         {
-                            if (revData2ByteArray5[10] == a)
+                            if (readInputResponse[10] == a)
                             {
-                                mo.InputStateArray[jdqIndex - 1].State = revData2ByteArray5[10];
+                                mo.InputStateArray[jdqIndex - 1].State = readInputResponse[10];
                                 App.AddSystemLog(LogLevelEnum.Info, $"{oneTestName2}输入状态与输出状态相符合，成功！");
                             }
                             else
@@ -1471,13 +1452,13 @@ namespace CYNOREL200A
                         //| ÁªßÁîµÂô®1Áä∂ÊÄÅ | ËæìÂÖ•Á´ØÂè£1Áä∂ÊÄÅ ÊåáÂÆöÁ¨¨Âá†Ë∑Ø
                         byte[] readOutputCount = cmd.GetReadCountParamCmd(deviceAddress, 0x01/**µ•ª˙µÿ÷∑**/, jdqIndex);
                         //ÂèëÈÄÅÊåá‰ª§
-                        var revData3ByteArray6 = await App.TcpHelper.SendAndReceviceData(readOutputCount, 100, 100, 100);
+                        var readCountResponse = await App.TcpHelper.SendAndReceviceData(readOutputCount, 100, 100, 100);
                         //Á°ÆÂÆöÂ∑•Êìç
-                        var revData3 = cmd.CheckReceiceData(revData3ByteArray6);
+                        var revData3 = cmd.CheckReceiceData(readCountResponse);
                         var oneTestName3 = $"一键测试：第【{jdqIndex}】路";
                         if (revData3["DataCorrect"] == "true")
                         {
-                            uint countvalues = ((BaseCmd)cmd).BytesToUInt(revData3ByteArray6[10], revData3ByteArray6[11], revData3ByteArray6[12], revData3ByteArray6[13]);
+                            uint countvalues = cmd.BytesToUInt(readCountResponse[10], readCountResponse[11], readCountResponse[12], readCountResponse[13]);
                             mo.CountArray[jdqIndex - 1].Values = countvalues;
                             App.AddSystemLog(LogLevelEnum.Info, $"{oneTestName3}计数【{countvalues}】，成功！");
                         }
