@@ -180,43 +180,43 @@ namespace WG200B
             {
                 switch (bytes[6])
                 {
-                    case 0x44:
+                    case CYNOREL200ACmd.ACTION_READ_CARD:
                         HandleReadCard(bytes);
                         break;
-                    case 0x51:
+                    case CYNOREL200ACmd.ACTION_READ_CountParam:
                         HandleReadCountParam(bytes);
                         break;
-                    case 0x71:
+                    case CYNOREL200ACmd.ACTION_WRITE_COUNTParam:
                         App.AddSystemLog(LogEntity.LogLevelEnum.Error, "写计数值/参数成功");
                         break;
-                    case 0x49:
+                    case WG200BCmd.ACTION_READ_INPUTSTATE10:
                         HandleReadInputState(bytes);
                         break;
-                    case 0x4F:
+                    case CYNOREL200ACmd.ACTION_READ_OUTPUTSTATE:
                         HandleReadOutputStateParam(bytes);
                         break;
-                    case 0x6F:
+                    case CYNOREL200ACmd.ACTION_WRITE_OUTPUTSTATE:
                         HandleWriteOutputStateParam(bytes);
                         break;
-                    case 0x50:
+                    case CYNOREL200ACmd.ACTION_READ_RFPARAM:
                         HandleReadRFParam(bytes);
                         break;
-                    case 0x70:
+                    case CYNOREL200ACmd.ACTION_WRITE_RFPARAM:
                         App.AddSystemLog(LogEntity.LogLevelEnum.Error, "写RF参数成功");
                         break;
-                    case 0x41:
+                    case BaseCmd.ACTION_READ_ADDRESS:
                         App.AddSystemLog(LogEntity.LogLevelEnum.Error, "读地址成功");
                         break;
-                    case 0x61:
+                    case BaseCmd.ACTION_WRITE_ADDRESS:
                         App.AddSystemLog(LogEntity.LogLevelEnum.Error, "写地址成功");
                         break;
-                    case 0x21:
+                    case CYNOREL200ACmd.ACTION_READ_TEST:
                         HandleReadTest(bytes);
                         break;
-                    case 0x75:
+                    case WG200BCmd.ACTION_WRITE_ADParam:
                         App.AddSystemLog(LogEntity.LogLevelEnum.Error, "写AD参数成功");
                         break;
-                    case 0x55:
+                    case WG200BCmd.ACTION_WRITE_AdValue:
                         if (bytes[9] == 0x11)
                         {
                             HandleAd(bytes);
@@ -226,7 +226,7 @@ namespace WG200B
                             HandleReadADValues(bytes);
                         }
                         break;
-                    case 0x48:
+                    case WG200BCmd.ACTION_READ_Temperature:
                         HandleReadTemp(bytes);
                         break;
                     default:
@@ -322,8 +322,7 @@ namespace WG200B
         /// <param name="e"></param>
         private void btnReduct_Click(object sender, RoutedEventArgs e)
         {
-            bool IsSuccess = CommValidate();
-            if (!IsSuccess)
+            if (!CommValidate())
             {
                 return;
             }
@@ -423,8 +422,7 @@ namespace WG200B
 
         private void btn_ReadAd_Click(object sender, RoutedEventArgs e)
         {
-            bool IsSuccess = CommValidate("IsReadAD");
-            if (!IsSuccess)
+            if (!CommValidate("IsReadAD"))
             {
                 return;
             }
@@ -475,7 +473,7 @@ namespace WG200B
                 cmds[2] = (byte)((255 & (Convert.ToInt32(add) % 256)));
                 cmds[3] = (byte)((255 & (Convert.ToInt32(mdm) / 256)));
                 cmds[4] = (byte)((255 & (Convert.ToInt32(mdm) % 256)));
-                cmds[cmds.Length - 1] = (byte)cmd.CalcSum(cmds.Take(cmds.Length - 1).ToArray());
+                cmds[cmds.Length - 1] = cmd.CalcSum(cmds.Take(cmds.Length - 1).ToArray());
                 SendData(cmds);
                 Thread.Sleep(1000);
             }
@@ -484,8 +482,8 @@ namespace WG200B
         public void HandleAd(byte[] data)
         {
             byte[] Sumdata = data.Take(data.Length - 1).ToArray();
-            int a = cmd.CalcSum(Sumdata);
-            if (a == data[26])
+            int checkSum = cmd.CalcSum(Sumdata);
+            if (checkSum == data[26])
             {
                 this.Dispatcher.Invoke(new Action(() => 
                 {
@@ -495,16 +493,16 @@ namespace WG200B
                     lb_four.Content = SumAd(data[16], data[17], 6.144);
                     lb_five.Content = SumAd(data[18], data[19], 2.048);
                     lb_six.Content = SumAd(data[20], data[21], 2.048);
-                    lb_server.Content = SumAd(data[22], data[23], 2.048);
+                    lb_seven.Content = SumAd(data[22], data[23], 2.048);
                     lb_eight.Content = Math.Round(Convert.ToDouble(SumAd(data[24], data[25], 2.048)), 1, MidpointRounding.AwayFromZero);
                 }));
             }
         }
 
-        public double SumAd(byte a ,byte b ,double dw)
+        public double SumAd(byte high ,byte low ,double dw)
         {
-            var sum1 = Math.Round(Convert.ToDouble(double.Parse((a * 256 + b).ToString()) / 32767), 2, MidpointRounding.AwayFromZero);
-            return Math.Round(Convert.ToDouble(sum1 * dw), 2, MidpointRounding.AwayFromZero);
+            var ratio = Math.Round(Convert.ToDouble(double.Parse((high * 256 + low).ToString()) / 32767), 2, MidpointRounding.AwayFromZero);
+            return Math.Round(Convert.ToDouble(ratio * dw), 2, MidpointRounding.AwayFromZero);
         }
         #endregion
 
@@ -516,8 +514,7 @@ namespace WG200B
         /// <param name="e"></param>
         private void btnReadADParam_Click(object sender, RoutedEventArgs e)
         {
-            bool IsSuccess = CommValidate();
-            if (!IsSuccess)
+            if (!CommValidate())
             {
                 return;
             }
@@ -539,8 +536,7 @@ namespace WG200B
         /// <param name="e"></param>
         private void btnWriteADParam_Click(object sender, RoutedEventArgs e)
         {
-            bool IsSuccess = CommValidate();
-            if (!IsSuccess)
+            if (!CommValidate())
             {
                 return;
             }
@@ -557,8 +553,7 @@ namespace WG200B
         /// <param name="e"></param>
         private void btnReadRF_Click(object sender, RoutedEventArgs e)
         {
-            bool IsSuccess = CommValidate();
-            if (!IsSuccess)
+            if (!CommValidate())
             {
                 return;
             }
@@ -573,14 +568,13 @@ namespace WG200B
         /// <param name="e"></param>
         private void btnWriteRF_Click(object sender, RoutedEventArgs e)
         {
-            bool IsSuccess = CommValidate();
-            if (!IsSuccess)
+            if (!CommValidate())
             {
                 return;
             }
-            uint i = cmd.strTouints(cbRFChannel.SelectedValue?.ToString());
-            uint j = cmd.strTouints(cbRFPower.SelectedItem?.ToString());
-            byte[] redata = cmd.GetWriteRFParamCmd(App.DeviceLocalAddress, 1, RFSwitchValues, i, j);
+            uint channel = cmd.strTouints(cbRFChannel.SelectedValue?.ToString());
+            uint power = cmd.strTouints(cbRFPower.SelectedItem?.ToString());
+            byte[] redata = cmd.GetWriteRFParamCmd(App.DeviceLocalAddress, 1, RFSwitchValues, channel, power);
             SendData(redata);
         }
 
@@ -650,8 +644,7 @@ namespace WG200B
         #region 输入状态
         private void btnReadInputState_Click(object sender, RoutedEventArgs e)
         {
-            bool IsSuccess = CommValidate("IsReadInputState");
-            if (!IsSuccess)
+            if (!CommValidate("IsReadInputState"))
             {
                 return;
             }
@@ -701,8 +694,7 @@ namespace WG200B
         #region 输出值
         private void btnReadOutputState_Click(object sender, RoutedEventArgs e)
         {
-            bool IsSuccess = CommValidate("IsReadOutputState");
-            if (!IsSuccess)
+            if (!CommValidate("IsReadOutputState"))
             {
                 return;
             }
@@ -721,8 +713,7 @@ namespace WG200B
 
         private void btnReadOutputParam_Click(object sender, RoutedEventArgs e)
         {
-            bool IsSuccess = CommValidate();
-            if (!IsSuccess)
+            if (!CommValidate())
             {
                 return;
             }
@@ -737,8 +728,7 @@ namespace WG200B
         /// <param name="e"></param>
         private void btnWriteOutputParam_Click(object sender, RoutedEventArgs e)
         {
-            bool IsSuccess = CommValidate();
-            if (!IsSuccess)
+            if (!CommValidate())
             {
                 return;
             }
@@ -778,8 +768,7 @@ namespace WG200B
 
         private void btnWriteOutputState2_Click(object sender, RoutedEventArgs e)
         {
-            bool IsSuccess = CommValidate();
-            if (!IsSuccess)
+            if (!CommValidate())
             {
                 return;
             }
@@ -825,8 +814,7 @@ namespace WG200B
 
         private void Ellipse_MouseLeftButtonDown1(object sender, MouseButtonEventArgs e)
         {
-            bool IsSuccess = CommValidate();
-            if (!IsSuccess)
+            if (!CommValidate())
             {
                 return;
             }
@@ -836,50 +824,49 @@ namespace WG200B
                 return;
             }
             uint[] Outputstatevalues = new uint[1];
-            uint i = 1;
+            uint xh = 1;
             switch (el.Name)
             {
                 case "elOutState1":
                     Outputstatevalues[0] = (uint)ChangeOutputState2(mo.OutputStateArray[1].State );
-                    i = 1;
+                    xh = 1;
                     break;
                 case "elOutState2":
                     Outputstatevalues[0] = (uint)ChangeOutputState2(mo.OutputStateArray[2].State );
-                    i = 2;
+                    xh = 2;
                     break;
                 case "elOutState3":
                     Outputstatevalues[0] = (uint)ChangeOutputState2(mo.OutputStateArray[3].State );
-                    i = 3;
+                    xh = 3;
                     break;
                 case "elOutState4":
                     Outputstatevalues[0] = (uint)ChangeOutputState2(mo.OutputStateArray[4].State );
-                    i = 4;
+                    xh = 4;
                     break;
                 case "elOutState5":
                     Outputstatevalues[0] = (uint)ChangeOutputState2(mo.OutputStateArray[5].State );
-                    i = 5;
+                    xh = 5;
                     break;
                 case "elOutState6":
                     Outputstatevalues[0] = (uint)ChangeOutputState2(mo.OutputStateArray[6].State );
-                    i = 6;
+                    xh = 6;
                     break;
                 case "elOutState7":
                     Outputstatevalues[0] = (uint)ChangeOutputState2(mo.OutputStateArray[7].State );
-                    i = 7;
+                    xh = 7;
                     break;
                 case "elOutState8":
                     Outputstatevalues[0] = (uint)ChangeOutputState2(mo.OutputStateArray[8].State );
-                    i = 8;
+                    xh = 8;
                     break;
             }
-            byte[] redata = cmd.GetWriteOutputStateCmd(App.DeviceLocalAddress, 1, i, Outputstatevalues);
+            byte[] redata = cmd.GetWriteOutputStateCmd(App.DeviceLocalAddress, 1, xh, Outputstatevalues);
             SendData(redata);
         }
 
         private void btnWriteOutputState_Click(object sender, RoutedEventArgs e)
         {
-            bool IsSuccess = CommValidate();
-            if (!IsSuccess)
+            if (!CommValidate())
             {
                 return;
             }
@@ -1028,32 +1015,32 @@ namespace WG200B
                 Dictionary<string, string> OutputStateValues = cmd.HandleReadOutputStateCmdResponse(redata, OutputStateKey);
                 if (OutputStateValues != null)
                 {
-                    int[] InputStateValuesArray = Array.ConvertAll(OutputStateValues[OutputStateKey].Split(','), int.Parse);
+                    int[] OutputStateValuesArray = Array.ConvertAll(OutputStateValues[OutputStateKey].Split(','), int.Parse);
 
                     for (int i = 0; i < mo.OutputStateArray?.Count(); i++)
                     {
-                        if (i < InputStateValuesArray.Count())
+                        if (i < OutputStateValuesArray.Count())
                         {
-                            mo.OutputStateArray[i + 1].State = InputStateValuesArray[i];
+                            mo.OutputStateArray[i + 1].State = OutputStateValuesArray[i];
                         }
                     }
 
-                   var ss = mo.OutputStateArray.ToArray().Skip(1).Where(item => item.State == 1).Count();
-                    if(ss == mo.OutputStateArray.Count() - 1)
+                   var sameStateCount = mo.OutputStateArray.ToArray().Skip(1).Where(item => item.State == 1).Count();
+                    if(sameStateCount == mo.OutputStateArray.Count() - 1)
                     {
                         mo.OutputStateArray[0].State = 1;
                     }
                     else
                     {
-                        ss = mo.OutputStateArray.ToArray().Skip(1).Where(item => item.State == 0).Count();
-                        if (ss == mo.OutputStateArray.Count()-1)
+                        sameStateCount = mo.OutputStateArray.ToArray().Skip(1).Where(item => item.State == 0).Count();
+                        if (sameStateCount == mo.OutputStateArray.Count()-1)
                         {
                             mo.OutputStateArray[0].State = 0;
                         }
                         else
                         {
-                            ss = mo.OutputStateArray.ToArray().Skip(1).Where(item => item.State == 2).Count();
-                            if (ss == mo.OutputStateArray.Count() - 1)
+                            sameStateCount = mo.OutputStateArray.ToArray().Skip(1).Where(item => item.State == 2).Count();
+                            if (sameStateCount == mo.OutputStateArray.Count() - 1)
                             {
                                 mo.OutputStateArray[0].State = 2;
                             }
@@ -1068,26 +1055,26 @@ namespace WG200B
             }
             else if (redata[9] >= 11 && redata[9] <= 19)
             {
-                string OutputStateKey = "SaveFlagKey";
-                string OutputStateValuesKey1 = "TwinkONKey";
-                string OutputStateValuesKey2 = "TwinkOFFKey";
-                Dictionary<string, string> OutputStateValues = cmd.HandleReadOutputParamCmdResponse(redata, OutputStateKey, OutputStateValuesKey1,OutputStateValuesKey2);
-                if (OutputStateValues != null)
+                string SaveFlagKey = "SaveFlagKey";
+                string TwinkONKey = "TwinkONKey";
+                string TwinkOFFKey = "TwinkOFFKey";
+                Dictionary<string, string> OutputParamValues = cmd.HandleReadOutputParamCmdResponse(redata, SaveFlagKey, TwinkONKey,TwinkOFFKey);
+                if (OutputParamValues != null)
                 {
-                    string[] OutputStateOIndex = OutputStateValues[OutputStateKey].Split(',');
-                    for (int i = 0; i < OutputStateOIndex.Count(); i++)
+                    string[] SaveFlagArray = OutputParamValues[SaveFlagKey].Split(',');
+                    for (int i = 0; i < SaveFlagArray.Count(); i++)
                     {
-                        mo.OutputStateArray[i + 1].SaveFlag = cmd.strTouints(OutputStateOIndex[i]);
+                        mo.OutputStateArray[i + 1].SaveFlag = cmd.strTouints(SaveFlagArray[i]);
                     }
-                    string[] TwinkONOIndex = OutputStateValues[OutputStateValuesKey1].Split(',');
-                    for (int i = 0; i < TwinkONOIndex.Count(); i++)
+                    string[] TwinkONArray = OutputParamValues[TwinkONKey].Split(',');
+                    for (int i = 0; i < TwinkONArray.Count(); i++)
                     {
-                        mo.OutputStateArray[i + 1].TwinkON = cmd.strTodouble(TwinkONOIndex[i]);
+                        mo.OutputStateArray[i + 1].TwinkON = cmd.strTodouble(TwinkONArray[i]);
                     }
-                    string[] TwinkOFFOIndex = OutputStateValues[OutputStateValuesKey2].Split(',');
-                    for (int i = 0; i < TwinkOFFOIndex.Count(); i++)
+                    string[] TwinkOFFArray = OutputParamValues[TwinkOFFKey].Split(',');
+                    for (int i = 0; i < TwinkOFFArray.Count(); i++)
                     {
-                        mo.OutputStateArray[i+1].TwinkOFF = cmd.strTodouble(TwinkOFFOIndex[i]);
+                        mo.OutputStateArray[i+1].TwinkOFF = cmd.strTodouble(TwinkOFFArray[i]);
                     }
                 }
             }
@@ -1104,8 +1091,7 @@ namespace WG200B
         /// <param name="e"></param>
         private void btnReadCount_Click(object sender, RoutedEventArgs e)
         {
-            bool IsSuccess = CommValidate("IsReadCountValues");
-            if (!IsSuccess)
+            if (!CommValidate("IsReadCountValues"))
             {
                 return;
             }
@@ -1143,8 +1129,7 @@ namespace WG200B
         /// <param name="e"></param>
         private void btnWriteCount_Click(object sender, RoutedEventArgs e)
         {
-            bool IsSuccess = CommValidate();
-            if (!IsSuccess)
+            if (!CommValidate())
             {
                 return;
             }
@@ -1159,8 +1144,7 @@ namespace WG200B
         }
         private void btnReadCountParam_Click(object sender, RoutedEventArgs e)
         {
-            bool IsSuccess = CommValidate();
-            if (!IsSuccess)
+            if (!CommValidate())
             {
                 return;
             }
@@ -1175,8 +1159,7 @@ namespace WG200B
         /// <param name="e"></param>
         private void btnWriteCountParam_Click(object sender, RoutedEventArgs e)
         {
-            bool IsSuccess = CommValidate();
-            if (!IsSuccess)
+            if (!CommValidate())
             {
                 return;
             }
@@ -1251,8 +1234,7 @@ namespace WG200B
 
         private void BtnReadTemp_Click(object sender, RoutedEventArgs e)
         {
-            bool IsSuccess = CommValidate();
-            if (!IsSuccess)
+            if (!CommValidate())
             {
                 return;
             }
@@ -1302,8 +1284,7 @@ namespace WG200B
         #region 读卡
         private void btnReadCard_Click(object sender, RoutedEventArgs e)
         {
-            bool IsSuccess = CommValidate();
-            if (!IsSuccess)
+            if (!CommValidate())
             {
                 return;
             }
@@ -1327,8 +1308,7 @@ namespace WG200B
 
         private void Ellipse_MouseLeftButtonDown_1(object sender, MouseButtonEventArgs e)
         {
-            bool IsSuccess = CommValidate();
-            if (!IsSuccess)
+            if (!CommValidate())
             {
                 return;
             }
@@ -1337,32 +1317,32 @@ namespace WG200B
             {
                 return;
             }
-            uint i = 0;
+            uint xh = 0;
             switch (el.Name)
             {
                 case "Port1":
                     mo.PortArray[0].State = false;
-                    i = 1;
+                    xh = 1;
                     break;
                 case "Port2":
                     mo.PortArray[1].State = false;
-                    i = 2;
+                    xh = 2;
                     break;
                 case "Port3":
                     mo.PortArray[2].State = false;
-                    i = 3;
+                    xh = 3;
                     break;
             }
-            byte[] redata = cmd.GetReadTestCmd(App.DeviceLocalAddress, 1, i);
+            byte[] redata = cmd.GetReadTestCmd(App.DeviceLocalAddress, 1, xh);
             SendData(redata);
         }
         public void HandleReadTest(byte[] data)
         {
-            string Intkey = "StateKey";
-            Dictionary<string, bool> Test = cmd.HandleReadTestCmdResponse(data, Intkey);
-            if (Test != null)
+            string StateKey = "StateKey";
+            Dictionary<string, bool> testResult = cmd.HandleReadTestCmdResponse(data, StateKey);
+            if (testResult != null)
             {
-                if (Test[Intkey])
+                if (testResult[StateKey])
                 {
                     if (data[9] < 1 || mo.PortArray.Count() < data[9])
                         return;

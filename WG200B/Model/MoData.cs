@@ -5,7 +5,7 @@ using TestToolMain;
 namespace WG200B
 {
     /// <summary>
-    /// 页面数据集（StateModel、CountModel 与 019 CYNOREL200A 共用）
+    /// 页面数据集（StateModel、CountModel 与 CYNOREL200A 共用）
     /// </summary>
     public class MoData : INotifyPropertyChanged
     {
