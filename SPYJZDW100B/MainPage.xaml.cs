@@ -75,9 +75,9 @@ namespace SPYJZDW100B
             }
             for (int i = 0; i < mo.ADArray.Count(); i++)
             {
-                ADModel sm = new ADModel();
-                sm.values = 0;
-                mo.ADArray[i] = sm;
+                ADModel am = new ADModel();
+                am.values = 0;
+                mo.ADArray[i] = am;
             }
             ADPatternList.Add(new ADPatternModel { PatternValues = (int)AD_PatternEnum.单端, PatternName = "单端" });
             ADPatternList.Add(new ADPatternModel {PatternValues=(int)AD_PatternEnum.差分,PatternName="差分" });
@@ -451,11 +451,11 @@ namespace SPYJZDW100B
             {
                 IsReadFxCountValues = true;
                 btnReadFxCount.DataContext = true;
-                Thread readCountThread = new Thread(ReadFxCountThread)
+                Thread readFxCountThread = new Thread(ReadFxCountThread)
                 {
                     IsBackground = true
                 };
-                readCountThread.Start();
+                readFxCountThread.Start();
             }
         }
         private void ReadFxCountThread()
@@ -539,14 +539,14 @@ namespace SPYJZDW100B
         }
         private void HandleReadInputState(byte[] redata)
         {
-            byte[] InputOldValues = redata.Skip(10).Take(16).ToArray();
+            byte[] InputValues = redata.Skip(10).Take(16).ToArray();
             for (int i = 0; i < mo.InputStateArray.Count(); i++)
             {
-                if (mo.InputStateArray.Count() > InputOldValues.Count())
+                if (mo.InputStateArray.Count() > InputValues.Count())
                 {
                     return;
                 }
-                mo.InputStateArray[i].State = InputOldValues[i];
+                mo.InputStateArray[i].State = InputValues[i];
             }
         }
         #endregion
@@ -979,11 +979,11 @@ namespace SPYJZDW100B
             {
                 IsReadADValues = true;
                 btnReadAD.DataContext = true;
-                Thread readCountThread = new Thread(ReadADThread)
+                Thread readADThread = new Thread(ReadADThread)
                 {
                     IsBackground = true
                 };
-                readCountThread.Start();
+                readADThread.Start();
             }
 
         }
@@ -1084,9 +1084,9 @@ namespace SPYJZDW100B
             {
                 return;
             }
-            uint values1 = cmd.strTouints(cbRFChannel.SelectedValue?.ToString());
-            uint values2 = cmd.strTouints(cbRFPower.SelectedItem?.ToString());
-            byte[] cmdCode = cmd.GetWriteRFParamCmd(App.DeviceLocalAddress, 1, RFSwitchValues, values1, values2);
+            uint rfChannel = cmd.strTouints(cbRFChannel.SelectedValue?.ToString());
+            uint rfPower = cmd.strTouints(cbRFPower.SelectedItem?.ToString());
+            byte[] cmdCode = cmd.GetWriteRFParamCmd(App.DeviceLocalAddress, 1, RFSwitchValues, rfChannel, rfPower);
             SendData(cmdCode);
         }
 
@@ -1209,11 +1209,11 @@ namespace SPYJZDW100B
             {
                 return;
             }
-            Thread readCountThread = new Thread(ReductThread)
+            Thread reductThread = new Thread(ReductThread)
             {
                 IsBackground = true
             };
-            readCountThread.Start();
+            reductThread.Start();
         }
         private void ReductThread()
         {
@@ -1391,11 +1391,11 @@ namespace SPYJZDW100B
             {
                 IsOneTest = true;
                 btnOneTest.DataContext = true;
-                Thread readCountThread = new Thread(OneTestThread)
+                Thread oneTestThread = new Thread(OneTestThread)
                 {
                     IsBackground = true
                 };
-                readCountThread.Start();
+                oneTestThread.Start();
             }
         }
         private void OneTestThread()
@@ -1435,26 +1435,26 @@ namespace SPYJZDW100B
                     }
                      Thread.Sleep(100);//暂停后读输入状态
 
-                    uint num2 = i;
+                    uint channel = i;
                     if (i == 7)
                     {
-                        num2 = 1;
+                        channel = 1;
                     }
                     else if (i == 8)
                     {
-                        num2 = 2;
+                        channel = 2;
                     }
-                    byte[] CmdCodeInput = cmd.GetReadInputStateCmd(localAddress, 1, num2);
+                    byte[] CmdCodeInput = cmd.GetReadInputStateCmd(localAddress, 1, channel);
                     byte[] Bytes2 = SendTestData(PortName1, CmdCodeInput);
 
-                    string msg2 = $"一键测试：第【{num2}】路";
+                    string msg2 = $"一键测试：第【{channel}】路";
                     Dictionary<string, string> dicCheck2 = cmd.CheckReceiceData(Bytes2);
                     if (dicCheck2["DataCorrect"] == "true")
                     {
 
                         if (Bytes2[10] == k) //因为内部有反向，所以这里输入输出判断是反的
                         {
-                            mo.InputStateArray[num2 - 1].State = Bytes2[10];
+                            mo.InputStateArray[channel - 1].State = Bytes2[10];
                             App.AddSystemLog(LogEntity.LogLevelEnum.Fail, $"{msg2}输入状态与输出状态相符合，成功！");
                         }
                         else
@@ -1471,15 +1471,15 @@ namespace SPYJZDW100B
                     Thread.Sleep(100);//暂停后读计数值
 
                     //读计数值
-                    byte[] CmdCodeCountValues = cmd.GetReadCountParamCmd(localAddress, 1, num2);
+                    byte[] CmdCodeCountValues = cmd.GetReadCountParamCmd(localAddress, 1, channel);
                     byte[] Bytes3 = SendTestData(PortName1, CmdCodeCountValues);
 
-                    string msg3 = $"一键测试：第【{num2}】路";
+                    string msg3 = $"一键测试：第【{channel}】路";
                     Dictionary<string, string> dicCheck3 = cmd.CheckReceiceData(Bytes3);
                     if (dicCheck3["DataCorrect"] == "true")
                     {
                         uint values =cmd.BytesToUInt(Bytes3[10], Bytes3[11], Bytes3[12], Bytes3[13]);
-                        mo.CountArray[num2-1].Values = values;
+                        mo.CountArray[channel-1].Values = values;
                         App.AddSystemLog(LogEntity.LogLevelEnum.Fail, $"{msg3}计数【{values}】，成功！");
                     }
                     else
@@ -1666,10 +1666,10 @@ namespace SPYJZDW100B
         ///串口相互通讯测试
         /// </summary>
         /// <param name="str">发送数据</param>
-        /// <param name="isok">false是PortName2向PortName1发送数据 true是PortName1向PortName2发送数据</param>
+        /// <param name="port1ToPort2">false是PortName2向PortName1发送数据 true是PortName1向PortName2发送数据</param>
         /// <param name="delayTime">接受时间</param>
         /// <returns></returns>
-        public byte[] HuTong(string str,bool isok,int delayTime= 300)
+        public byte[] HuTong(string str,bool port1ToPort2,int delayTime= 300)
         {
             try
             {
@@ -1693,7 +1693,7 @@ namespace SPYJZDW100B
                 }
                 byte[] data = cmd.ascTobyte(str);
                 byte[] Bytes = null;
-                if (isok)
+                if (port1ToPort2)
                 {
                     sp.Write(data, 0, data.Length);
                     Thread.Sleep(delayTime);
