@@ -121,7 +121,7 @@ namespace SPYJZDW100B
             {
                 for (int i = 0; i < mo.OutputStateArray.Count(); i++)
                 {
-                    int state = (int)mo.OutputStateArray[i].State;
+                    int state = mo.OutputStateArray[i].State;
                     if (state == 1)
                     {
                         mo.OutputStateArray[i].Color = "green"; //开启
@@ -289,8 +289,7 @@ namespace SPYJZDW100B
         private void btnReadCount_Click(object sender, RoutedEventArgs e)
         {
 
-            bool isjix = CommValidate("IsReadCountValues");
-            if (!isjix)
+            if (!CommValidate("IsReadCountValues"))
             {
                 return;
             }
@@ -322,8 +321,7 @@ namespace SPYJZDW100B
         private void btnWriteCount_Click(object sender, RoutedEventArgs e)
         {
 
-            bool isjix = CommValidate();
-            if (!isjix)
+            if (!CommValidate())
             {
                 return;
             }
@@ -339,8 +337,7 @@ namespace SPYJZDW100B
 
         private void btnReadCountParam_Click(object sender, RoutedEventArgs e)
         {
-            bool isjix = CommValidate();
-            if (!isjix)
+            if (!CommValidate())
             {
                 return;
             }
@@ -351,8 +348,7 @@ namespace SPYJZDW100B
         private void btnWriteCountParam_Click(object sender, RoutedEventArgs e)
         {
 
-            bool isjix = CommValidate();
-            if (!isjix)
+            if (!CommValidate())
             {
                 return;
             }
@@ -437,8 +433,7 @@ namespace SPYJZDW100B
         private void btnReadFxCount_Click(object sender, RoutedEventArgs e)
         {
 
-            bool isjix = CommValidate("IsReadFxCountValues");
-            if (!isjix)
+            if (!CommValidate("IsReadFxCountValues"))
             {
                 return;
             }
@@ -488,8 +483,7 @@ namespace SPYJZDW100B
 
         private void btnWriteFxCount_Click(object sender, RoutedEventArgs e)
         {
-            bool isjix = CommValidate();
-            if (!isjix)
+            if (!CommValidate())
             {
                 return;
             }
@@ -507,8 +501,7 @@ namespace SPYJZDW100B
         bool IsReadInputState = false;
         private void btnReadInputState_Click(object sender, RoutedEventArgs e)
         {
-            bool isjix = CommValidate("IsReadInputState");
-            if (!isjix)
+            if (!CommValidate("IsReadInputState"))
             {
                 return;
             }
@@ -556,8 +549,7 @@ namespace SPYJZDW100B
 
         private void btnReadOutputState_Click(object sender, RoutedEventArgs e)
         {
-            bool isjix = CommValidate("IsReadOutputState");
-            if (!isjix)
+            if (!CommValidate("IsReadOutputState"))
             {
                 return;
             }
@@ -576,8 +568,7 @@ namespace SPYJZDW100B
 
         private void btnReadOutputParam_Click(object sender, RoutedEventArgs e)
         {
-            bool isjix = CommValidate();
-            if (!isjix)
+            if (!CommValidate())
             {
                 return;
             }
@@ -587,8 +578,7 @@ namespace SPYJZDW100B
 
         private void btnWriteOutputParam_Click(object sender, RoutedEventArgs e)
         {
-            bool isjix = CommValidate();
-            if (!isjix)
+            if (!CommValidate())
             {
                 return;
             }
@@ -630,8 +620,7 @@ namespace SPYJZDW100B
         int nums = 1;
         private void btnWriteOutputState2_Click(object sender, RoutedEventArgs e)
         {
-            bool isjix = CommValidate();
-            if (!isjix)
+            if (!CommValidate())
             {
                 return;
             }
@@ -681,8 +670,7 @@ namespace SPYJZDW100B
         private void Ellipse_MouseLeftButtonDown1(object sender, MouseButtonEventArgs e)
         {
 
-            bool isjix = CommValidate();
-            if (!isjix)
+            if (!CommValidate())
             {
                 return;
             }
@@ -696,35 +684,35 @@ namespace SPYJZDW100B
             switch (el.Name)
             {
                 case "elOutState1":
-                    OutputValues[0] = (uint)ChangeOutputState2((int)mo.OutputStateArray[1].State);
+                    OutputValues[0] = (uint)ChangeOutputState2(mo.OutputStateArray[1].State);
                     OutputID = 1;
                     break;
                 case "elOutState2":
-                    OutputValues[0] = (uint)ChangeOutputState2((int)mo.OutputStateArray[2].State);
+                    OutputValues[0] = (uint)ChangeOutputState2(mo.OutputStateArray[2].State);
                     OutputID = 2;
                     break;
                 case "elOutState3":
-                    OutputValues[0] = (uint)ChangeOutputState2((int)mo.OutputStateArray[3].State);
+                    OutputValues[0] = (uint)ChangeOutputState2(mo.OutputStateArray[3].State);
                     OutputID = 3;
                     break;
                 case "elOutState4":
-                    OutputValues[0] = (uint)ChangeOutputState2((int)mo.OutputStateArray[4].State);
+                    OutputValues[0] = (uint)ChangeOutputState2(mo.OutputStateArray[4].State);
                     OutputID = 4;
                     break;
                 case "elOutState5":
-                    OutputValues[0] = (uint)ChangeOutputState2((int)mo.OutputStateArray[5].State);
+                    OutputValues[0] = (uint)ChangeOutputState2(mo.OutputStateArray[5].State);
                     OutputID = 5;
                     break;
                 case "elOutState6":
-                    OutputValues[0] = (uint)ChangeOutputState2((int)mo.OutputStateArray[6].State);
+                    OutputValues[0] = (uint)ChangeOutputState2(mo.OutputStateArray[6].State);
                     OutputID = 6;
                     break;
                 case "elOutState7":
-                    OutputValues[0] = (uint)ChangeOutputState2((int)mo.OutputStateArray[7].State);
+                    OutputValues[0] = (uint)ChangeOutputState2(mo.OutputStateArray[7].State);
                     OutputID = 7;
                     break;
                 case "elOutState8":
-                    OutputValues[0] = (uint)ChangeOutputState2((int)mo.OutputStateArray[8].State);
+                    OutputValues[0] = (uint)ChangeOutputState2(mo.OutputStateArray[8].State);
                     OutputID = 8;
                     break;
                 default:
@@ -736,8 +724,7 @@ namespace SPYJZDW100B
         }
         private void btnWriteOutputState_Click(object sender, RoutedEventArgs e)
         {
-            bool isjix = CommValidate();
-            if (!isjix)
+            if (!CommValidate())
             {
                 return;
             }
@@ -835,28 +822,28 @@ namespace SPYJZDW100B
                         OutputStateChange(AllOutputState);
                         break;
                     case 0x01:
-                        mo.OutputStateArray[1].State = ChangeOutputState2((int)mo.OutputStateArray[1].State);
+                        mo.OutputStateArray[1].State = ChangeOutputState2(mo.OutputStateArray[1].State);
                         break;
                     case 0x02:
-                        mo.OutputStateArray[2].State = ChangeOutputState2((int)mo.OutputStateArray[2].State);
+                        mo.OutputStateArray[2].State = ChangeOutputState2(mo.OutputStateArray[2].State);
                         break;
                     case 0x03:
-                        mo.OutputStateArray[3].State = ChangeOutputState2((int)mo.OutputStateArray[3].State);
+                        mo.OutputStateArray[3].State = ChangeOutputState2(mo.OutputStateArray[3].State);
                         break;
                     case 0x04:
-                        mo.OutputStateArray[4].State = ChangeOutputState2((int)mo.OutputStateArray[4].State);
+                        mo.OutputStateArray[4].State = ChangeOutputState2(mo.OutputStateArray[4].State);
                         break;
                     case 0x05:
-                        mo.OutputStateArray[5].State = ChangeOutputState2((int)mo.OutputStateArray[5].State);
+                        mo.OutputStateArray[5].State = ChangeOutputState2(mo.OutputStateArray[5].State);
                         break;
                     case 0x06:
-                        mo.OutputStateArray[6].State = ChangeOutputState2((int)mo.OutputStateArray[6].State);
+                        mo.OutputStateArray[6].State = ChangeOutputState2(mo.OutputStateArray[6].State);
                         break;
                     case 0x07:
-                        mo.OutputStateArray[7].State = ChangeOutputState2((int)mo.OutputStateArray[7].State);
+                        mo.OutputStateArray[7].State = ChangeOutputState2(mo.OutputStateArray[7].State);
                         break;
                     case 0x08:
-                        mo.OutputStateArray[8].State = ChangeOutputState2((int)mo.OutputStateArray[8].State);
+                        mo.OutputStateArray[8].State = ChangeOutputState2(mo.OutputStateArray[8].State);
                         break;
                     default:
                         break;
@@ -965,8 +952,7 @@ namespace SPYJZDW100B
         bool IsReadADValues = false;
         private void btnReadAD_Click(object sender, RoutedEventArgs e)
         {
-            bool isjix = CommValidate("IsReadADValues");
-            if (!isjix)
+            if (!CommValidate("IsReadADValues"))
             {
                 return;
             }
@@ -998,8 +984,7 @@ namespace SPYJZDW100B
         }
         private void btnReadADPattern_Click(object sender, RoutedEventArgs e)
         {
-            bool isjix = CommValidate();
-            if (!isjix)
+            if (!CommValidate())
             {
                 return;
             }
@@ -1009,8 +994,7 @@ namespace SPYJZDW100B
 
         private void btnWriteADPattern_Click(object sender, RoutedEventArgs e)
         {
-            bool isjix = CommValidate();
-            if (!isjix)
+            if (!CommValidate())
             {
                 return;
             }
@@ -1066,8 +1050,7 @@ namespace SPYJZDW100B
         #region RF参数
         private void btnReadRF_Click(object sender, RoutedEventArgs e)
         {
-            bool isjix = CommValidate();
-            if (!isjix)
+            if (!CommValidate())
             {
                 return;
             }
@@ -1079,8 +1062,7 @@ namespace SPYJZDW100B
         private void btnWriteRF_Click(object sender, RoutedEventArgs e)
         {
 
-            bool isjix = CommValidate();
-            if (!isjix)
+            if (!CommValidate())
             {
                 return;
             }
@@ -1175,8 +1157,7 @@ namespace SPYJZDW100B
 
         private void btnReadCard_Click(object sender, RoutedEventArgs e)
         {
-            bool isjix = CommValidate();
-            if (!isjix)
+            if (!CommValidate())
             {
                 return;
             }
@@ -1204,8 +1185,7 @@ namespace SPYJZDW100B
 
         private void btnReduct_Click(object sender, RoutedEventArgs e)
         {
-            bool isjix = CommValidate();
-            if (!isjix)
+            if (!CommValidate())
             {
                 return;
             }
@@ -1376,8 +1356,7 @@ namespace SPYJZDW100B
         int failIndex = 0;
         private void btnOneTest_Click(object sender, RoutedEventArgs e)
         {
-            bool isjix = CommValidate("IsOneTest",false);
-            if (!isjix)
+            if (!CommValidate("IsOneTest",false))
             {
                 return;
             }
@@ -1540,8 +1519,7 @@ namespace SPYJZDW100B
         #region 232测试
         private void btn232Test_Click(object sender, RoutedEventArgs e)
         {
-            bool isjix = CommValidate("",false);
-            if (!isjix)
+            if (!CommValidate("",false))
             {
                 return;
             }
