@@ -192,47 +192,47 @@ namespace SPYJZDW100B
             {
                 switch (bytes[6])
                 {
-                    case 0x44://读产品参数
+                    case SPYJZDW100BCmd.ACTION_READ_CARD://读产品参数
                         HandleReadCard(bytes);
                         break;
 
-                    case 0x51://读计数值/参数
+                    case SPYJZDW100BCmd.ACTION_READ_CountParam://读计数值/参数
                         HandleReadCountParam(bytes);
                         break;
-                    case 0x71://写计数值/参数
+                    case SPYJZDW100BCmd.ACTION_WRITE_COUNTParam://写计数值/参数
                         App.AddSystemLog(LogEntity.LogLevelEnum.Fail, "写计数值/参数成功");
                         break;
-                    case 0x43://读带方向计数值
+                    case SPYJZDW100BCmd.ACTION_READ_FxCount://读带方向计数值
                         HandleReadFxCount(bytes);
                         break;
-                    case 0x63: //写带方向计数值
+                    case SPYJZDW100BCmd.ACTION_WRITE_FxCount: //写带方向计数值
                         App.AddSystemLog(LogEntity.LogLevelEnum.Fail, $"写第{bytes[9]}组带方向计数值成功");
                         break;
-                    case 0x49://读输入状态
+                    case SPYJZDW100BCmd.ACTION_READ_INPUTSTATE://读输入状态
                         HandleReadInputState(bytes);
                         break;
-                    case 0x4F://读输出状态参数
+                    case SPYJZDW100BCmd.ACTION_READ_OUTPUTSTATE://读输出状态参数
                         HandleReadOutputStateParam(bytes);
                         break;
-                    case 0x6F://写输出状态参数
+                    case SPYJZDW100BCmd.ACTION_WRITE_OUTPUTSTATE://写输出状态参数
                         HandleWriteOutputStateParam(bytes);
                         break;
-                    case 0x55://读AD采集
+                    case SPYJZDW100BCmd.ACTION_READ_ADValues://读AD采集
                         HandleReadAD(bytes);
                         break;
-                    case 0x75://写AD采集模式
+                    case SPYJZDW100BCmd.ACTION_WRITE_ADValues://写AD采集模式
                         App.AddSystemLog(LogEntity.LogLevelEnum.Fail, $"写AD采集模式成功");
                         break;
-                    case 0x50://读RF工作参数
+                    case SPYJZDW100BCmd.ACTION_READ_RFPARAM://读RF工作参数
                         HandleReadRFParam(bytes);
                         break;
-                    case 0x70://写RF工作参数
+                    case SPYJZDW100BCmd.ACTION_WRITE_RFPARAM://写RF工作参数
                         App.AddSystemLog(LogEntity.LogLevelEnum.Fail, $"写RF参数成功");
                         break;
-                    case 0x41://读远程地址
+                    case SPYJZDW100BCmd.ACTION_READ_ADDRESS://读远程地址
                         App.AddSystemLog(LogEntity.LogLevelEnum.Fail, $"读地址成功");
                         break;
-                    case 0x61://写远程地址
+                    case SPYJZDW100BCmd.ACTION_WRITE_ADDRESS://写远程地址
                         App.AddSystemLog(LogEntity.LogLevelEnum.Fail, $"写地址成功");
                         break;
                     case 0x21://卡号
@@ -977,7 +977,7 @@ namespace SPYJZDW100B
         {
             while (IsReadADValues)
             {
-                byte[] Cmdcode = cmd.GetReadADCmd(App.DeviceLocalAddress, App.DeviceTargetAddress, 0x11);
+                byte[] Cmdcode = cmd.GetReadADCmd(App.DeviceLocalAddress, App.DeviceTargetAddress, (uint)ADEnum.Sample_All);
                 SendData(Cmdcode);
                 Thread.Sleep(1000);
             }
@@ -988,7 +988,7 @@ namespace SPYJZDW100B
             {
                 return;
             }
-            byte[] Cmdcode = cmd.GetReadADCmd(App.DeviceLocalAddress, App.DeviceTargetAddress, 0x23);
+            byte[] Cmdcode = cmd.GetReadADCmd(App.DeviceLocalAddress, App.DeviceTargetAddress, (uint)ADEnum.Pattern);
             SendData(Cmdcode);
         }
 
@@ -999,7 +999,7 @@ namespace SPYJZDW100B
                 return;
             }
             uint values = cmd.strTouints(cbADPattern.SelectedValue.ToString());
-            byte[] Cmdcode = cmd.GetWriteADCmd(App.DeviceLocalAddress, App.DeviceTargetAddress, 0x23, values);
+            byte[] Cmdcode = cmd.GetWriteADCmd(App.DeviceLocalAddress, App.DeviceTargetAddress, (uint)ADEnum.Pattern, values);
             SendData(Cmdcode);
         }
 
@@ -1270,7 +1270,7 @@ namespace SPYJZDW100B
             Application.Current.Dispatcher.Invoke(new Action(() =>
             {
                 uint values = cmd.strTouints(cbADPattern.SelectedValue.ToString());
-                byte[] Cmdcode = cmd.GetWriteADCmd(App.DeviceLocalAddress, App.DeviceTargetAddress, 0x23, values);
+                byte[] Cmdcode = cmd.GetWriteADCmd(App.DeviceLocalAddress, App.DeviceTargetAddress, (uint)ADEnum.Pattern, values);
                 SendData(Cmdcode);
             }));
         }
@@ -1564,7 +1564,7 @@ namespace SPYJZDW100B
         #endregion
          private void btnADTest_Click(object sender, RoutedEventArgs e)
         {
-            byte[] Cmdcode = cmd.GetReadADCmd(App.DeviceLocalAddress, App.DeviceTargetAddress, 0x11);
+            byte[] Cmdcode = cmd.GetReadADCmd(App.DeviceLocalAddress, App.DeviceTargetAddress, (uint)ADEnum.Sample_All);
             SendData(Cmdcode);
         }
 
