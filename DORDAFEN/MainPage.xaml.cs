@@ -94,16 +94,16 @@ namespace DORDAFEN
             {
                 for (int i = 0; i < mo.OutputStateArray.Count(); i++)
                 {
-                    var stateIndex = mo.OutputStateArray[i].State;
-                    if (stateIndex == 1)
+                    var state = mo.OutputStateArray[i].State;
+                    if (state == 1)
                     {
                         mo.OutputStateArray[i].Color = "green";
                     }
-                    else if (stateIndex == 0)
+                    else if (state == 0)
                     {
                         mo.OutputStateArray[i].Color = "black";
                     }
-                    else if (stateIndex == 2)
+                    else if (state == 2)
                     {
                         if (mo.OutputStateArray[i].Color == "green")
                         {
@@ -865,7 +865,7 @@ namespace DORDAFEN
 
         private void OneTestThread2()
         {
-            uint localpoint = App.DeviceLocalAddress;
+            uint localAddress = App.DeviceLocalAddress;
             for (uint i = 1; i < mo.OutputStateArray.Count() && IsOneTest; i++)
             {
                 for (int j = 0; j < 2 && IsOneTest; j++)
@@ -879,7 +879,7 @@ namespace DORDAFEN
                     {
                         states[0] = 0;
                     }
-                    var redata = cmd.GetWriteOutputStateCmd(localpoint, Cardxh, i, states);
+                    var redata = cmd.GetWriteOutputStateCmd(localAddress, Cardxh, i, states);
                     var recdata = SendTestData(PortName1, redata, 300);
 
                     var log = string.Format("一键测试：写第【{0}】路状态【{1}】", i, states[0]);
@@ -896,21 +896,21 @@ namespace DORDAFEN
                     }
                     Thread.Sleep(100);
 
-                    uint number = i;
+                    uint channel = i;
                     if (i == 5)
                     {
-                        number = 1;
+                        channel = 1;
                     }
-                    var redata2 = cmd.GetReadInputStateCmd(localpoint, 1, number);
+                    var redata2 = cmd.GetReadInputStateCmd(localAddress, 1, channel);
                     var recdata2 = SendTestData(PortName1, redata2, 300);
 
-                    var log2 = string.Format("一键测试：第【{0}】路", number);
+                    var log2 = string.Format("一键测试：第【{0}】路", channel);
                     Dictionary<string, string> checkCorrectResult2 = cmd.CheckReceiceData(recdata2);
                     if (checkCorrectResult2["DataCorrect"] == "true")
                     {
                         if (recdata2[10] == j)
                         {
-                            mo.InputStateArray[(int)number - 1].State = recdata2[10];
+                            mo.InputStateArray[(int)channel - 1].State = recdata2[10];
                             App.AddSystemLog(LogEntity.LogLevelEnum.DEBUG, string.Format("{0}输入状态与输出状态相符合，成功！", log2));
                         }
                         else
@@ -926,15 +926,15 @@ namespace DORDAFEN
                     }
                     Thread.Sleep(100);
 
-                    var redata3 = cmd.GetReadCountParamCmd(localpoint, 1, number);
+                    var redata3 = cmd.GetReadCountParamCmd(localAddress, 1, channel);
                     var recdata3 = SendTestData(PortName1, redata3, 300);
 
-                    var log3 = string.Format("一键测试：第【{0}】路", number);
+                    var log3 = string.Format("一键测试：第【{0}】路", channel);
                     Dictionary<string, string> checkCorrectResult3 = cmd.CheckReceiceData(recdata3);
                     if (checkCorrectResult3["DataCorrect"] == "true")
                     {
                         uint counts = cmd.BytesToUInt(recdata3[10], recdata3[11], recdata3[12], recdata3[13]);
-                        mo.CountArray[(int)number - 1].Values = counts;
+                        mo.CountArray[(int)channel - 1].Values = counts;
                         App.AddSystemLog(LogEntity.LogLevelEnum.DEBUG, string.Format("{0}计数【{1}】，成功！", log3, counts));
                     }
                     else
@@ -1173,7 +1173,7 @@ namespace DORDAFEN
                 return null;
             }
         }
-        public byte[] HuTong(string str, bool isok, int delayTime = 300)
+        public byte[] HuTong(string str, bool port1ToPort2, int delayTime = 300)
         {
             try
             {
@@ -1197,7 +1197,7 @@ namespace DORDAFEN
                 }
                 var redata = cmd.ascTobyte(str);
                 byte[] temp = null;
-                if (isok)
+                if (port1ToPort2)
                 {
                     sp.Write(redata, 0, redata.Length);
                     Thread.Sleep(delayTime);

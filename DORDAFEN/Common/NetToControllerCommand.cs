@@ -1,7 +1,7 @@
 namespace TestToolMain.Action_Code
 {
     /// <summary>
-    /// 上位机发往控制器的命令码（取值同020页面ReceiveByte中的同一组分支）
+    /// 上位机发往控制器的命令码
     /// </summary>
     public enum NetToControllerCommand
     {
