@@ -389,7 +389,7 @@ namespace DORDAFEN
 
         private void HandleReadInputState(byte[] redata)
         {
-            byte[] states = redata.Skip<byte>(10).Take<byte>(16).ToArray();
+            byte[] states = redata.Skip(10).Take(16).ToArray();
             for (int i = 0; i < mo.InputStateArray?.Count(); i++)
             {
                 if (mo.InputStateArray.Count() > states.Count()) return;
@@ -1122,8 +1122,7 @@ namespace DORDAFEN
         public byte[] SendTestData(string PortName, byte[] data, int delayTime = 300)
         {
             SendSport2(PortName, data);
-            byte[] bytes = ReceiveSport2(PortName1, delayTime);
-            return bytes;
+            return ReceiveSport2(PortName1, delayTime);
         }
 
         public void SendSport2(string PortName, byte[] data)
