@@ -122,7 +122,7 @@ namespace TestToolMain.Helper
                 this.sp.Read(readBuffer, 0, readBuffer.Length);
                 return readBuffer;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return null;
             }

@@ -117,7 +117,7 @@ namespace TestToolMain.Helper
                 }
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 SetTCPStatus(TCPStatusEnum.CONECT_FAILD,136);
             }
@@ -218,7 +218,7 @@ namespace TestToolMain.Helper
                     }
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return null;
             }
@@ -302,7 +302,7 @@ namespace TestToolMain.Helper
                         SetTCPStatus(TCPStatusEnum.CONECT_FAILD);
                     }
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     return null;
                 }
@@ -363,7 +363,7 @@ namespace TestToolMain.Helper
                 }
                 return true;
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 SetTCPStatus(TCPStatusEnum.CONECT_FAILD,366);
                 return false;
