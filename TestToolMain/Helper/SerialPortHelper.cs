@@ -70,7 +70,6 @@ namespace TestToolMain.Helper
             {
                 isReading = true;//须在两个线程启动前置位，否则检测线程可能立即退出
                 Task.Factory.StartNew(() => {
-                    int tmpcount = 0;
                     while (isReading)
                     {
                         try
@@ -78,7 +77,6 @@ namespace TestToolMain.Helper
                             var st = DateTime.Now;
                             var tmp = (byte)sp.ReadByte();
                             var et = DateTime.Now;
-                            tmpcount++;
                             var iTime = (et - st).TotalMilliseconds;
                             myBytes.Add(new MyByte(et, iTime, tmp));
                         }
@@ -194,7 +192,6 @@ namespace TestToolMain.Helper
         {
             if (data.Length == 0)
                 throw new Exception("调用CRC16校验算法,（低字节在前，高字节在后）时发生异常，异常信息：被校验的数组长度为0。");
-            byte[] buffer = new byte[data.Length + 2];
             // Initial value 
             int crc = 0xffff;//初始值
             int p = 0xA001;//校验位
@@ -209,25 +206,18 @@ namespace TestToolMain.Helper
                         crc ^= p;
                 }
             }
-            buffer = new byte[] { (byte)(crc >> 8), (byte)(crc & 0xff) };
-
-            return buffer;
+            return new byte[] { (byte)(crc >> 8), (byte)(crc & 0xff) };
         }
 
 
         public static int byteToInt(byte b1, byte b2, byte b3, byte b4)
         {
-            int num1 = (b1 << 24);
-            int num2 = (b2 << 16);
-            int num3 = (b3 << 8);
-            return num1 + num2 + num3 + b4;
+            return (b1 << 24) + (b2 << 16) + (b3 << 8) + b4;
         }
 
         public static int byteToShort(byte b1, byte b2)
         {
-            int num1 = (b1 << 8);
-            int num2 = num1 + b2;
-            return (short)num2;
+            return (short)((b1 << 8) + b2);
         }
 
         /// <summary>
@@ -253,9 +243,7 @@ namespace TestToolMain.Helper
 
         public static byte[] DateTimeToBytes(DateTime dttime)
         {
-            var sum = int.Parse(dttime.Year.ToString().Substring(0, 2)) + int.Parse(dttime.Year.ToString().Substring(2, 2)) + dttime.Month + dttime.Day + Weeks(dttime) + dttime.Hour + dttime.Minute + dttime.Second;
-            var bytes = new byte[] { byte.Parse(dttime.Year.ToString().Substring(0, 2)), byte.Parse(dttime.Year.ToString().Substring(2, 2)), (byte)(dttime.Month % 256), (byte)dttime.Day, (byte)Weeks(dttime), (byte)dttime.Hour, (byte)dttime.Minute, (byte)dttime.Second };
-            return bytes;
+            return new byte[] { byte.Parse(dttime.Year.ToString().Substring(0, 2)), byte.Parse(dttime.Year.ToString().Substring(2, 2)), (byte)(dttime.Month % 256), (byte)dttime.Day, (byte)Weeks(dttime), (byte)dttime.Hour, (byte)dttime.Minute, (byte)dttime.Second };
         }
 
         private static int Weeks(DateTime dt)

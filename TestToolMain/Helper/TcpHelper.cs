@@ -377,8 +377,7 @@ namespace TestToolMain.Helper
         public Task<bool> StartAutoRead() {
             return Task<bool>.Factory.StartNew(()=> {
                 IsAutoRead = true;
-                var result = ReConnectSync(100);
-                return result;
+                return ReConnectSync(100);
             });
 
         }
@@ -389,8 +388,7 @@ namespace TestToolMain.Helper
         public Task<bool> StopAutoRead() {
             return Task<bool>.Factory.StartNew(() => {
                 IsAutoRead = false;
-                var result = ReConnectSync(100);
-                return result;
+                return ReConnectSync(100);
             });
         }
 
