@@ -13,7 +13,7 @@ namespace TestToolMain.SuperSocket.Server
         public void SendData(byte[] data) {
             foreach (var item in App.SelectedTcpSession)
             {
-                var session = (MyAppSession)item.Value;
+                var session = item.Value;
                 var isSuccess = session.TrySend(data, 0, data.Length);
                 DateSended?.BeginInvoke(session, isSuccess, data, null, null);
             }
