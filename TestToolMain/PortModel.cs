@@ -3,7 +3,7 @@ using System.ComponentModel;
 namespace TestToolMain
 {
     /// <summary>
-    /// 端口测试的端口状态（页面 016、019、021、022 共用），State 为 true 时端口亮
+    /// 端口测试的端口状态（TALNEBEX、CYNOREL200A、DORDAFEN、WG200B 页面共用），State 为 true 时端口亮
     /// </summary>
     public class PortModel : INotifyPropertyChanged
     {
