@@ -8,11 +8,11 @@ namespace TestToolMain.Helper
 {
     public class SerialPortHelper
     {
-        public delegate void MyDelegate(SerialPortHelper serialPortHelper,byte[] data);
-        public delegate void MyDelegate2(Exception exception);
-        public event MyDelegate DataReceive;
-        public event MyDelegate DataSended;
-        public event MyDelegate2 SerialPortError;
+        public delegate void DataDelegate(SerialPortHelper serialPortHelper,byte[] data);
+        public delegate void SerialPortErrorDelegate(Exception exception);
+        public event DataDelegate DataReceive;
+        public event DataDelegate DataSended;
+        public event SerialPortErrorDelegate SerialPortError;
 
         public SerialPort sp;//所控制的串口对象；
 
@@ -228,12 +228,12 @@ namespace TestToolMain.Helper
         /// <returns></returns>
         public static byte[] intToByte(int num, int byteCount)
         {
-            var array = new byte[sizeof(int)];
-            array[0] = (byte)(num >> 24 & 0xff);
-            array[1] = (byte)(num >> 16 & 0xff);
-            array[2] = (byte)(num >> 8 & 0xff);
-            array[3] = (byte)(num & 0xff);
-            return array.Skip(sizeof(int) - byteCount).Take(byteCount).ToArray();
+            var bytes = new byte[sizeof(int)];
+            bytes[0] = (byte)(num >> 24 & 0xff);
+            bytes[1] = (byte)(num >> 16 & 0xff);
+            bytes[2] = (byte)(num >> 8 & 0xff);
+            bytes[3] = (byte)(num & 0xff);
+            return bytes.Skip(sizeof(int) - byteCount).Take(byteCount).ToArray();
         }
         //计算byte数组中的单字节加和校验
         public static int calcSum(byte[] data)
