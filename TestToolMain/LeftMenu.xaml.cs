@@ -1,5 +1,3 @@
-#pragma warning disable CS0108
-
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
