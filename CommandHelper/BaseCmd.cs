@@ -7,7 +7,7 @@ namespace CommandHelper
 {
     public class BaseCmd
     {
-        private byte PRODUCT_CODE = (byte)0xFF;
+        private byte PRODUCT_CODE = 0xFF;
         /// <summary>
         /// 读地址
         /// </summary>
@@ -41,7 +41,7 @@ namespace CommandHelper
 
             var cmd_bytes = HexStringToByte(HexData).ToList();
             cmd_bytes[5] = ProductCode;
-            cmd_bytes.Add((byte)CalcSum(cmd_bytes.ToArray()));
+            cmd_bytes.Add(CalcSum(cmd_bytes.ToArray()));
             return cmd_bytes.ToArray();
         }
 
@@ -85,7 +85,7 @@ namespace CommandHelper
             cmd_bytes[5] = ProductCode;
             cmd_bytes.AddRange(ULongToByte(TargetAddress, 2));
             cmd_bytes.AddRange(ULongToByte(LocalAddress, 2));
-            cmd_bytes.Add((byte)CalcSum(cmd_bytes.ToArray()));
+            cmd_bytes.Add(CalcSum(cmd_bytes.ToArray()));
             return cmd_bytes.ToArray();
         }
 
@@ -139,7 +139,7 @@ namespace CommandHelper
             }
             //#5 Check Sum
             var CalCheckSum = CalcSum(data.Take(data.Length - 1).ToArray());
-            if (data.Last() != (byte)CalCheckSum)
+            if (data.Last() != CalCheckSum)
             {
                 ret.Add(KEY_DATA_IS_CORRECT, Boolean.FalseString.ToLower());
                 ret.Add(KEY_DATA_NOT_CORRECT_REASON, string.Format("校验和不匹配，预期校验和 - {0}，实际校验和 - {1}", CalCheckSum, data.Last()));

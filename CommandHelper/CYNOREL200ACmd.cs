@@ -67,7 +67,7 @@ namespace CommandHelper
             temp.InsertRange(3, ULongToByte(LocalAddress, 2));
             temp.InsertRange(6, ULongToByte(ACTION_READ_CARD, 1));
             temp.InsertRange(9, ULongToByte(xh, 1));
-            temp.Add((byte)CalcSum(temp.ToArray()));   //计算异或校验值
+            temp.Add(CalcSum(temp.ToArray()));   //计算异或校验值
             return temp.ToArray();
         }
 
@@ -123,7 +123,7 @@ namespace CommandHelper
             temp.InsertRange(1, ULongToByte(TargetAddress, 2));
             temp.InsertRange(3, ULongToByte(LocalAddress, 2));
             temp.InsertRange(9, ULongToByte(xh, 1));
-            temp.Add((byte)CalcSum(temp.ToArray()));   //计算异或校验值
+            temp.Add(CalcSum(temp.ToArray()));   //计算异或校验值
             return temp.ToArray();
         }
 
@@ -298,7 +298,7 @@ namespace CommandHelper
                 pos += 4;
             }
 
-            temp.Add((byte)CalcSum(temp.ToArray()));   //计算异或校验值
+            temp.Add(CalcSum(temp.ToArray()));   //计算异或校验值
             return temp.ToArray();
         }
 
@@ -368,7 +368,7 @@ namespace CommandHelper
                 pos += 2;
             }
 
-            temp.Add((byte)CalcSum(temp.ToArray()));   //计算异或校验值
+            temp.Add(CalcSum(temp.ToArray()));   //计算异或校验值
             return temp.ToArray();
         }
         #endregion
@@ -392,7 +392,7 @@ namespace CommandHelper
             temp.InsertRange(3, ULongToByte(LocalAddress, 2));
             temp.InsertRange(6, ULongToByte(ACTION_READ_INPUTSTATE, 1));
             temp.InsertRange(9, ULongToByte(xh, 1));
-            temp.Add((byte)CalcSum(temp.ToArray()));   //计算异或校验值
+            temp.Add(CalcSum(temp.ToArray()));   //计算异或校验值
             return temp.ToArray();
         }
 
@@ -456,7 +456,7 @@ namespace CommandHelper
             temp.InsertRange(3, ULongToByte(LocalAddress, 2));
             temp.InsertRange(6, ULongToByte(ACTION_READ_OUTPUTSTATE, 1));
             temp.InsertRange(9, ULongToByte(xh, 1));
-            temp.Add((byte)CalcSum(temp.ToArray()));   //计算异或校验值
+            temp.Add(CalcSum(temp.ToArray()));   //计算异或校验值
             return temp.ToArray();
         }
 
@@ -596,7 +596,7 @@ namespace CommandHelper
                 temp.InsertRange(10 + i, ULongToByte(countValuesArray[i], 1));
             }
 
-            temp.Add((byte)CalcSum(temp.ToArray()));   //计算异或校验值
+            temp.Add(CalcSum(temp.ToArray()));   //计算异或校验值
             return temp.ToArray();
         }
 
@@ -666,7 +666,7 @@ namespace CommandHelper
                 pos += 1;
             }
 
-            temp.Add((byte)CalcSum(temp.ToArray()));   //计算异或校验值
+            temp.Add(CalcSum(temp.ToArray()));   //计算异或校验值
             return temp.ToArray();
         }
         
@@ -690,7 +690,7 @@ namespace CommandHelper
             temp.InsertRange(1, ULongToByte(TargetAddress, 2));
             temp.InsertRange(3, ULongToByte(LocalAddress, 2));
             temp.InsertRange(6, ULongToByte(ACTION_READ_RFPARAM, 1));
-            temp.Add((byte)CalcSum(temp.ToArray()));   //计算异或校验值
+            temp.Add(CalcSum(temp.ToArray()));   //计算异或校验值
             return temp.ToArray();
         }
 
@@ -748,7 +748,7 @@ namespace CommandHelper
             temp.InsertRange(10, ULongToByte(RFSwitch, 1));
             temp.InsertRange(11, ULongToByte(RFChannel, 1));
             temp.InsertRange(12, ULongToByte(RFPower, 1));
-            temp.Add((byte)CalcSum(temp.ToArray()));   //计算异或校验值
+            temp.Add(CalcSum(temp.ToArray()));   //计算异或校验值
             return temp.ToArray();
         }
         #endregion
@@ -771,7 +771,7 @@ namespace CommandHelper
             temp.InsertRange(1, ULongToByte(TargetAddress, 2));
             temp.InsertRange(3, ULongToByte(LocalAddress, 2));
             temp.InsertRange(6, ULongToByte(ACTION_READ_RFPARAM, 1));
-            temp.Add((byte)CalcSum(temp.ToArray()));   //计算异或校验值
+            temp.Add(CalcSum(temp.ToArray()));   //计算异或校验值
             return temp.ToArray();
         }
 
@@ -851,7 +851,7 @@ namespace CommandHelper
             temp.InsertRange(20, ULongToByte(MountParamvalues.CheckDigit, 1));
             temp.InsertRange(21, ULongToByte(MountParamvalues.DataBits, 1));
             temp.InsertRange(22, ULongToByte(MountParamvalues.StopBits, 1));
-            temp.Add((byte)CalcSum(temp.ToArray()));   //计算异或校验值
+            temp.Add(CalcSum(temp.ToArray()));   //计算异或校验值
             return temp.ToArray();
         }
         #endregion
@@ -876,7 +876,7 @@ namespace CommandHelper
             temp.InsertRange(3, ULongToByte(LocalAddress, 2));
             temp.InsertRange(6, ULongToByte(ACTION_READ_TEST, 1));
             temp.Add(ULongToByte(xh, 1)[0]);
-            temp.Add((byte)CalcSum(temp.ToArray()));   //计算异或校验值
+            temp.Add(CalcSum(temp.ToArray()));   //计算异或校验值
             return temp.ToArray();
         }
 

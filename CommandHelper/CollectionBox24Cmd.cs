@@ -19,14 +19,14 @@ namespace CommandHelper
         {
             var RET = HexStringToByte("3A 01 43 44 0A");
             RET[1] = (byte)Address;
-            RET[3] = (byte)CalcSum(RET.Skip(1).Take(RET.Length - 3).ToArray());
+            RET[3] = CalcSum(RET.Skip(1).Take(RET.Length - 3).ToArray());
             return RET;
         }
         public byte[] WriteAddress(int Address)
         {
             var RET = HexStringToByte("3A FF FF 7A 02 01 02 7D 0A");
             RET[6] = (byte)Address;
-            RET[7] = (byte)CalcSum(RET.Skip(1).Take(RET.Length - 3).ToArray());
+            RET[7] = CalcSum(RET.Skip(1).Take(RET.Length - 3).ToArray());
             return RET;
         }
         public byte[] ReadAddress()

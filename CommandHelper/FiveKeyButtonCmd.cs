@@ -6,7 +6,7 @@ namespace CommandHelper
 {
     public class FiveKeyButtonCmd : BaseCmd
     {
-        public readonly byte PRODUCT_CODE = (byte)0x05;
+        public readonly byte PRODUCT_CODE = 0x05;
         /// <summary>
         /// 读按键
         /// </summary>
@@ -75,7 +75,7 @@ namespace CommandHelper
             }
             //#5 Check Sum
             var CalCheckSum = CalcSum(data.Take(data.Length - 1).ToArray());
-            if (data.Last() != (byte)CalCheckSum)
+            if (data.Last() != CalCheckSum)
             {
                 ret.Add(KEY_DATA_IS_CORRECT, Boolean.FalseString.ToLower());
                 ret.Add(KEY_DATA_NOT_CORRECT_REASON, string.Format("校验和不匹配，预期校验和 - {0}，实际校验和 - {1}", CalCheckSum, data.Last()));
@@ -103,7 +103,7 @@ namespace CommandHelper
             cmd_bytes.InsertRange(1, ULongToByte(TargetAddress, 2));
             cmd_bytes.InsertRange(3, ULongToByte(LocalAddress, 2));
             cmd_bytes.Insert(5, PRODUCT_CODE);
-            cmd_bytes.Add((byte)CalcSum(cmd_bytes.ToArray()));
+            cmd_bytes.Add(CalcSum(cmd_bytes.ToArray()));
             return cmd_bytes.ToArray();
         }
         public Dictionary<string, uint> HandleReadButtonKeyResponse(byte[] Data, string KeyValueKey, string EnableKey)
@@ -144,7 +144,7 @@ namespace CommandHelper
             cmd_bytes.Insert(10, (byte)KeyValue);
             cmd_bytes.Insert(11, (byte)Enables);
 
-            cmd_bytes.Add((byte)CalcSum(cmd_bytes.ToArray()));
+            cmd_bytes.Add(CalcSum(cmd_bytes.ToArray()));
             return cmd_bytes.ToArray();
         }
         #endregion
@@ -164,7 +164,7 @@ namespace CommandHelper
             cmd_bytes.InsertRange(1, ULongToByte(TargetAddress, 2));
             cmd_bytes.InsertRange(3, ULongToByte(LocalAddress, 2));
             cmd_bytes.Insert(5, PRODUCT_CODE);
-            cmd_bytes.Add((byte)CalcSum(cmd_bytes.ToArray()));
+            cmd_bytes.Add(CalcSum(cmd_bytes.ToArray()));
             return cmd_bytes.ToArray();
         }
         public Dictionary<string, uint> HandleButtonRateResponse(byte[] Data, string KGKey, string PLKey, string GLKey)
@@ -210,7 +210,7 @@ namespace CommandHelper
             cmd_bytes.Insert(11, (byte)PLValue);
             cmd_bytes.Insert(12, (byte)GLValue);
 
-            cmd_bytes.Add((byte)CalcSum(cmd_bytes.ToArray()));
+            cmd_bytes.Add(CalcSum(cmd_bytes.ToArray()));
             return cmd_bytes.ToArray();
         }
         #endregion
@@ -230,7 +230,7 @@ namespace CommandHelper
             cmd_bytes.InsertRange(1, ULongToByte(TargetAddress, 2));
             cmd_bytes.InsertRange(3, ULongToByte(LocalAddress, 2));
             cmd_bytes.Insert(5, PRODUCT_CODE);
-            cmd_bytes.Add((byte)CalcSum(cmd_bytes.ToArray()));
+            cmd_bytes.Add(CalcSum(cmd_bytes.ToArray()));
             return cmd_bytes.ToArray();
         }
         public Dictionary<string, uint> HandleReadButtonStateResponse(byte[] Data, string OneRoadKey, string TwoRoadKey, string ThreeRoadKey, string FourRoadKey, string FiveRoadKey)
@@ -275,7 +275,7 @@ namespace CommandHelper
             cmd_bytes.InsertRange(1, ULongToByte(TargetAddress, 2));
             cmd_bytes.InsertRange(3, ULongToByte(LocalAddress, 2));
             cmd_bytes.Insert(5, PRODUCT_CODE);
-            cmd_bytes.Add((byte)CalcSum(cmd_bytes.ToArray()));
+            cmd_bytes.Add(CalcSum(cmd_bytes.ToArray()));
             return cmd_bytes.ToArray();
         }
 
@@ -313,7 +313,7 @@ namespace CommandHelper
             cmd_bytes.InsertRange(1, ULongToByte(TargetAddress, 2));
             cmd_bytes.InsertRange(3, ULongToByte(LocalAddress, 2));
             cmd_bytes.Insert(5, PRODUCT_CODE);
-            cmd_bytes.Add((byte)CalcSum(cmd_bytes.ToArray()));
+            cmd_bytes.Add(CalcSum(cmd_bytes.ToArray()));
             return cmd_bytes.ToArray();
         }
 
@@ -331,7 +331,7 @@ namespace CommandHelper
             cmd_bytes.InsertRange(1, ULongToByte(TargetAddress, 2));
             cmd_bytes.InsertRange(3, ULongToByte(LocalAddress, 2));
             cmd_bytes.Insert(5, PRODUCT_CODE);
-            cmd_bytes.Add((byte)CalcSum(cmd_bytes.ToArray()));
+            cmd_bytes.Add(CalcSum(cmd_bytes.ToArray()));
             return cmd_bytes.ToArray();
         }
 

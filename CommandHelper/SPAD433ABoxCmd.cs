@@ -61,7 +61,7 @@ namespace CommandHelper
             List<byte> dataList = HexStringToByte(HexData).ToList();
             dataList.InsertRange(5, ULongToByte(BorderAdress, 1));
             dataList.InsertRange(6, ULongToByte(BoxAdress, 1));
-            dataList.Add((byte)CalcSum(dataList.Skip(1).ToArray()));
+            dataList.Add(CalcSum(dataList.Skip(1).ToArray()));
             dataList.Add(0X0A);
             return dataList.ToArray();
         }
@@ -72,7 +72,7 @@ namespace CommandHelper
             List<byte> dataList = HexStringToByte(HexData).ToList();
             dataList.InsertRange(1, ULongToByte(BoxAdress, 1));
             dataList.InsertRange(4, ULongToByte(BorderAdress, 1));
-            dataList.Add((byte)CalcSum(dataList.Skip(1).ToArray()));
+            dataList.Add(CalcSum(dataList.Skip(1).ToArray()));
             dataList.Add(0X0A);
             return dataList.ToArray();
         }
@@ -84,7 +84,7 @@ namespace CommandHelper
             dataList.InsertRange(1, ULongToByte(BoxAdress, 1));
             dataList.InsertRange(4, ULongToByte(BorderAdress, 1));
             dataList.AddRange(new byte[]{(byte)XinDao,(byte)KeyState, (byte)IsCancel });
-            dataList.Add((byte)CalcSum(dataList.Skip(1).ToArray()));
+            dataList.Add(CalcSum(dataList.Skip(1).ToArray()));
             dataList.Add(0X0A);
             return dataList.ToArray();
         }
@@ -95,7 +95,7 @@ namespace CommandHelper
             List<byte> dataList = HexStringToByte(HexData).ToList();
             dataList.InsertRange(1, ULongToByte(BoxAdress, 1));
             dataList.InsertRange(4, ULongToByte(BorderAdress, 1));
-            dataList.Add((byte)CalcSum(dataList.Skip(1).ToArray()));
+            dataList.Add(CalcSum(dataList.Skip(1).ToArray()));
             dataList.Add(0X0A);
             return dataList.ToArray();
         }
@@ -108,7 +108,7 @@ namespace CommandHelper
             dataList.InsertRange(4, ULongToByte(BorderAdress, 1));
             dataList.AddRange(new byte[] { (byte)IsOpen, (byte)DevAdress });
             dataList.AddRange(ULongToByte(MoudbusIadr, 2));
-            dataList.Add((byte)CalcSum(dataList.Skip(1).ToArray()));
+            dataList.Add(CalcSum(dataList.Skip(1).ToArray()));
             dataList.Add(0X0A);
             return dataList.ToArray();
         }

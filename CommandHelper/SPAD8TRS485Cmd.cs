@@ -54,7 +54,7 @@ namespace CommandHelper
             sendData.AddRange(ULongToByte((ulong)(1 + values.Length), 2));
             sendData.AddRange(ULongToByte(xh, 1));
             sendData.AddRange(values);
-            sendData.Add((byte)CalcSum(sendData.ToArray()));
+            sendData.Add(CalcSum(sendData.ToArray()));
 
             return sendData.ToArray();
         }

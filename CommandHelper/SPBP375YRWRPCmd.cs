@@ -69,7 +69,7 @@ namespace CommandHelper
 
             //#5 Check Sum
             var CalCheckSum = CalcSum(data.Skip(1).Take(data.Length - 3).ToArray());
-            if (data[data.Length - 2] != (byte)CalCheckSum)
+            if (data[data.Length - 2] != CalCheckSum)
             {
                 ret.Add(KEY_DATA_IS_CORRECT, Boolean.FalseString.ToLower());
                 ret.Add(KEY_DATA_NOT_CORRECT_REASON, string.Format("校验和不匹配，预期校验和 - {0}，实际校验和 - {1}", CalCheckSum, data[data.Length - 2]));
@@ -87,7 +87,7 @@ namespace CommandHelper
             var RET = HexStringToByte("3A 01 43 44 0A");
             RET[1] = (byte)TargetAddress;
             RET[2] = (byte)ACTION_READ_STATUS;
-            RET[3] = (byte)CalcSum(RET.Skip(1).Take(2).ToArray());
+            RET[3] = CalcSum(RET.Skip(1).Take(2).ToArray());
             return RET;
         }
 
@@ -127,7 +127,7 @@ namespace CommandHelper
             RET[1] = (byte)TargetAddress;
             RET[2] = (byte)ACTION_WRITE_STATUS;
             RET[5] = (byte)status;
-            RET[6] = (byte)CalcSum(RET.Skip(1).Take(5).ToArray());
+            RET[6] = CalcSum(RET.Skip(1).Take(5).ToArray());
             return RET;
 
         }

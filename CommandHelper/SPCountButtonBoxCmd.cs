@@ -110,7 +110,7 @@ namespace CommandHelper
             List<byte> dataList = HexStringToByte(HexData).ToList();
             dataList.Insert(5, PRODUCT_CODE1);
             dataList.Insert(6, ACTION_READ_DEVICE_ADRESS);
-            dataList.Add((byte)CalcSum(dataList.ToArray()));
+            dataList.Add(CalcSum(dataList.ToArray()));
             return dataList.ToArray();
         }
 
@@ -149,7 +149,7 @@ namespace CommandHelper
             dataList.Insert(6, ACTION_WRITE_DEVICE_ADRESS);
             dataList.InsertRange(10, ULongToByte(TargetAddress, 2));
             dataList.InsertRange(12, ULongToByte(LocalAddress, 2));
-            dataList.Add((byte)CalcSum(dataList.ToArray()));
+            dataList.Add(CalcSum(dataList.ToArray()));
             return dataList.ToArray();
         }
 
@@ -166,7 +166,7 @@ namespace CommandHelper
             dataList.Insert(5, PRODUCT_CODE2);
             dataList.Insert(6, ACTION_READ_DEVICE_VALUE);
             dataList.Insert(9, (byte)XuHao);
-            dataList.Add((byte)CalcSum(dataList.ToArray()));
+            dataList.Add(CalcSum(dataList.ToArray()));
             return dataList.ToArray();
         }
 
@@ -235,7 +235,7 @@ namespace CommandHelper
             dataList.Insert(6, ACTION_WRITE_DEVICE_VALUE);
             dataList.Insert(9, (byte)XuHao);
             dataList.InsertRange(10, ULongToByte(val1, 4));
-            dataList.Add((byte)CalcSum(dataList.ToArray()));
+            dataList.Add(CalcSum(dataList.ToArray()));
             return dataList.ToArray();
         }
 
@@ -256,7 +256,7 @@ namespace CommandHelper
             dataList.InsertRange(14, ULongToByte(val2, 4));
             dataList.InsertRange(18, ULongToByte(val3, 4));
             dataList.InsertRange(22, ULongToByte(val4, 4));
-            dataList.Add((byte)CalcSum(dataList.ToArray()));
+            dataList.Add(CalcSum(dataList.ToArray()));
             return dataList.ToArray();
         }
         /// <summary>
@@ -272,7 +272,7 @@ namespace CommandHelper
             dataList.Insert(5, PRODUCT_CODE2);
             dataList.Insert(6, ACTION_READ_DEVICE_PARA);
             dataList.Insert(9, (byte)XuHao);
-            dataList.Add((byte)CalcSum(dataList.ToArray()));
+            dataList.Add(CalcSum(dataList.ToArray()));
             return dataList.ToArray();
         }
 
@@ -321,7 +321,7 @@ namespace CommandHelper
             dataList.InsertRange(10, ULongToByte(val1, 2));
             dataList.InsertRange(12, ULongToByte(val2, 2));
             dataList.InsertRange(14, ULongToByte(val3, 2));
-            dataList.Add((byte)CalcSum(dataList.ToArray()));
+            dataList.Add(CalcSum(dataList.ToArray()));
             return dataList.ToArray();
         }
     }

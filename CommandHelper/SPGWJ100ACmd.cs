@@ -62,7 +62,7 @@ namespace CommandHelper
             lbs.InsertRange(3, ULongToByte(LocalAddress, 2));
             lbs.InsertRange(6, ULongToByte(ACTION_READ_CARD_NUMBER,1));
             lbs.Add((ULongToByte(XuHao,1))[0]);
-            lbs.Add((byte)CalcSum(lbs.ToArray()));
+            lbs.Add(CalcSum(lbs.ToArray()));
             return lbs.ToArray();
         }
         /// <summary>
@@ -116,7 +116,7 @@ namespace CommandHelper
             lbs.InsertRange(6, ULongToByte(ACTION_WRITE_CARD_COUNT, 1));
             lbs.InsertRange(9, ULongToByte(XuHao, 1));
             lbs.InsertRange(10, ULongToByte(CardCountKey, 4));
-            lbs.Add((byte)CalcSum(lbs.ToArray()));
+            lbs.Add(CalcSum(lbs.ToArray()));
             return lbs.ToArray();
         }
         /// <summary>
@@ -138,7 +138,7 @@ namespace CommandHelper
                 lbs.InsertRange(3, ULongToByte(LocalAddress, 2));
                 lbs.InsertRange(6, ULongToByte(ACTION_READ_COUNT_VALUE, 1));
                 lbs.Add(HexDatas[i]);
-                lbs.Add((byte)CalcSum(lbs.ToArray()));
+                lbs.Add(CalcSum(lbs.ToArray()));
                 res.Add(lbs.ToArray());
             }
             return res;
@@ -187,7 +187,7 @@ namespace CommandHelper
                 lbs.InsertRange(6, ULongToByte(ACTION_WRITE_COUNT_VALUE, 1));
                 lbs.Add(HexDatas[i]);
                 lbs.AddRange(ULongToByte(idata[i],4));
-                lbs.Add((byte)CalcSum(lbs.ToArray()));
+                lbs.Add(CalcSum(lbs.ToArray()));
                 res.Add(lbs.ToArray());
             }
             return res;
@@ -211,7 +211,7 @@ namespace CommandHelper
                 lbs.InsertRange(3, ULongToByte(LocalAddress, 2));
                 lbs.InsertRange(6, ULongToByte(ACTION_READ_COUNT_VALUE, 1));
                 lbs.Add(HexDatas[i]);
-                lbs.Add((byte)CalcSum(lbs.ToArray()));
+                lbs.Add(CalcSum(lbs.ToArray()));
                 res.Add(lbs.ToArray());
             }
             return res;
@@ -271,7 +271,7 @@ namespace CommandHelper
                 lbs.AddRange(ULongToByte(istep[i],2));
                 lbs.AddRange(ULongToByte(interval[i], 2));
                 lbs.AddRange(ULongToByte(iclose[i], 2));
-                lbs.Add((byte)CalcSum(lbs.ToArray()));
+                lbs.Add(CalcSum(lbs.ToArray()));
                 res.Add(lbs.ToArray());
             }
             return res;
@@ -295,7 +295,7 @@ namespace CommandHelper
                 lbs.InsertRange(3, ULongToByte(LocalAddress, 2));
                 lbs.InsertRange(6, ULongToByte(ACTION_READ_OUTPUT_STATE, 1));
                 lbs.Add(HexDatas[i]);
-                lbs.Add((byte)CalcSum(lbs.ToArray()));
+                lbs.Add(CalcSum(lbs.ToArray()));
                 res.Add(lbs.ToArray());
             }
             return res;
@@ -344,7 +344,7 @@ namespace CommandHelper
                 lbs.InsertRange(6, ULongToByte(ACTION_WRITE_OUTPUT_STATE, 1));
                 lbs.Add(HexDatas[i]);
                 lbs.AddRange(ULongToByte(idata[i], 1));
-                lbs.Add((byte)CalcSum(lbs.ToArray()));
+                lbs.Add(CalcSum(lbs.ToArray()));
                 res.Add(lbs.ToArray());
             }
             return res;
@@ -366,7 +366,7 @@ namespace CommandHelper
             lbs.InsertRange(3, ULongToByte(LocalAddress, 2));
             lbs.InsertRange(6, ULongToByte(ACTION_WRITE_OUTPUT_STATE, 1));
             lbs.AddRange(new byte[] { (byte)XuHao, (byte)stateVlue});
-            lbs.Add((byte)CalcSum(lbs.ToArray()));
+            lbs.Add(CalcSum(lbs.ToArray()));
             return lbs.ToArray();
         }
         /// <summary>
@@ -388,7 +388,7 @@ namespace CommandHelper
                 lbs.InsertRange(3, ULongToByte(LocalAddress, 2));
                 lbs.InsertRange(6, ULongToByte(ACTION_READ_OUTPUT_STATE, 1));
                 lbs.Add(HexDatas[i]);
-                lbs.Add((byte)CalcSum(lbs.ToArray()));
+                lbs.Add(CalcSum(lbs.ToArray()));
                 res.Add(lbs.ToArray());
             }
             return res;
@@ -447,7 +447,7 @@ namespace CommandHelper
                 lbs.InsertRange(3, ULongToByte(LocalAddress, 2));
                 lbs.InsertRange(6, ULongToByte(ACTION_WRITE_OUTPUT_STATE, 1));
                 lbs.AddRange(new byte[] { HexDatas[i], (byte)SaveIdentVlue[i], (byte)OpenTimeVlue[i], (byte)BreakTimeVlue[i] });
-                lbs.Add((byte)CalcSum(lbs.ToArray()));
+                lbs.Add(CalcSum(lbs.ToArray()));
                 res.Add(lbs.ToArray());
             }
             return res;
@@ -471,7 +471,7 @@ namespace CommandHelper
                 lbs.InsertRange(3, ULongToByte(LocalAddress, 2));
                 lbs.InsertRange(6, ULongToByte(ACTION_READ_CALL_STATE, 1));
                 lbs.Add(HexDatas[i]);
-                lbs.Add((byte)CalcSum(lbs.ToArray()));
+                lbs.Add(CalcSum(lbs.ToArray()));
                 res.Add(lbs.ToArray());
             }
             return res;
@@ -523,7 +523,7 @@ namespace CommandHelper
                 lbs.InsertRange(6, ULongToByte(ACTION_WRITE_CALL_PROJECT, 1));
                 lbs.AddRange(new byte[] { (byte)(1+byteConent[i].Length),HexDatas[i] });
                 lbs.AddRange(byteConent[i]);
-                lbs.Add((byte)CalcSum(lbs.ToArray()));
+                lbs.Add(CalcSum(lbs.ToArray()));
                 res.Add(lbs.ToArray());
             }
             return res;
@@ -544,7 +544,7 @@ namespace CommandHelper
             lbs.InsertRange(3, ULongToByte(LocalAddress, 2));
             lbs.InsertRange(6, ULongToByte(ACTION_WRITE_EDIT_SWITCH, 1));
             lbs.Add((byte)SwitchValue);
-            lbs.Add((byte)CalcSum(lbs.ToArray()));
+            lbs.Add(CalcSum(lbs.ToArray()));
             return lbs.ToArray();
         }
         /// <summary>
@@ -561,7 +561,7 @@ namespace CommandHelper
             lbs.InsertRange(1, TargetAddress);
             lbs.InsertRange(3, LocalAddress);
             lbs.Insert(9, RoadKey);
-            lbs.Add((byte)CalcSum(lbs.ToArray()));
+            lbs.Add(CalcSum(lbs.ToArray()));
             return lbs.ToArray();
         }
 

@@ -46,7 +46,7 @@ namespace CommandHelper
             var result = this.HexStringToByte(CmdData).ToList();
             result.InsertRange(1, this.ULongToByte(TargetAddress, 2));
             result.InsertRange(3, this.ULongToByte(LocalAddress, 2));
-            result.Add((byte)this.CalcSum(result.ToArray()));
+            result.Add(this.CalcSum(result.ToArray()));
 
             return result.ToArray();
         }
@@ -126,7 +126,7 @@ namespace CommandHelper
             result.Insert(11, (byte)AgreementType);
             result.Insert(12, (byte)ModbusStationNumber);
             result.InsertRange(13, this.ULongToByte(ModbusRegisterAddr, 2));
-            result.Add((byte)this.CalcSum(result.ToArray()));
+            result.Add(this.CalcSum(result.ToArray()));
 
             return result.ToArray();
         }
@@ -149,7 +149,7 @@ namespace CommandHelper
             var result = this.HexStringToByte(CmdData).ToList();
             result.InsertRange(1, this.ULongToByte(TargetAddress, 2));
             result.InsertRange(3, this.ULongToByte(LocalAddress, 2));
-            result.Add((byte)this.CalcSum(result.ToArray()));
+            result.Add(this.CalcSum(result.ToArray()));
 
             return result.ToArray();
         }

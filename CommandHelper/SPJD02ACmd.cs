@@ -39,7 +39,7 @@ namespace CommandHelper
             var result = this.HexStringToByte(CmdData).ToList();
             result.InsertRange(1, this.ULongToByte(TargetAddress, 2));
             result.InsertRange(3, this.ULongToByte(LocalAddress, 2));
-            result.Add((byte)this.CalcSum(result.ToArray()));
+            result.Add(this.CalcSum(result.ToArray()));
 
             return result.ToArray();
         }

@@ -44,7 +44,7 @@ namespace CommandHelper
             var result = this.HexStringToByte(CmdData).ToList();
             result.InsertRange(1, this.ULongToByte(TargetAddress, 2));
             result.InsertRange(3, this.ULongToByte(LocalAddress, 2));
-            result.Add((byte)this.CalcSum(result.ToArray()));
+            result.Add(this.CalcSum(result.ToArray()));
 
             return result.ToArray();
         }
@@ -142,7 +142,7 @@ namespace CommandHelper
             result.InsertRange(13, this.ULongToByte(ResistanceAlarmUpperLimit_Int, 2));
             result.InsertRange(15, this.ULongToByte(ResistanceAlarmLowerLimit_Int, 2));
 
-            result.Add((byte)this.CalcSum(result.ToArray()));
+            result.Add(this.CalcSum(result.ToArray()));
 
             return result.ToArray();
         }
@@ -165,7 +165,7 @@ namespace CommandHelper
             var result = this.HexStringToByte(CmdData).ToList();
             result.InsertRange(1, this.ULongToByte(TargetAddress, 2));
             result.InsertRange(3, this.ULongToByte(LocalAddress, 2));
-            result.Add((byte)this.CalcSum(result.ToArray()));
+            result.Add(this.CalcSum(result.ToArray()));
 
             return result.ToArray();
         }
@@ -225,7 +225,7 @@ namespace CommandHelper
             var result = this.HexStringToByte(CmdData).ToList();
             result.InsertRange(1, this.ULongToByte(TargetAddress, 2));
             result.InsertRange(3, this.ULongToByte(LocalAddress, 2));
-            result.Add((byte)this.CalcSum(result.ToArray()));
+            result.Add(this.CalcSum(result.ToArray()));
 
             return result.ToArray();
         }

@@ -83,7 +83,7 @@ namespace CommandHelper
             List<byte> dataList = HexStringToByte(HexData).ToList();
             dataList.InsertRange(1, ULongToByte(TargetAddress, 2));
             dataList.InsertRange(3, ULongToByte(LocalAddress, 2));
-            dataList.Add((byte)CalcSum(dataList.ToArray()));
+            dataList.Add(CalcSum(dataList.ToArray()));
             return dataList.ToArray();
         }
 
@@ -126,7 +126,7 @@ namespace CommandHelper
             dataList.InsertRange(10, ULongToByte(Step, 2));
             dataList.InsertRange(12, ULongToByte(DelayTime, 2));
             dataList.InsertRange(14, ULongToByte(CloseTime, 2));
-            dataList.Add((byte)CalcSum(dataList.ToArray()));
+            dataList.Add(CalcSum(dataList.ToArray()));
             return dataList.ToArray();
         }
 
@@ -140,7 +140,7 @@ namespace CommandHelper
             List<byte> dataList = HexStringToByte(HexData).ToList();
             dataList.InsertRange(1, ULongToByte(TargetAddress, 2));
             dataList.InsertRange(3, ULongToByte(LocalAddress, 2));
-            dataList.Add((byte)CalcSum(dataList.ToArray()));
+            dataList.Add(CalcSum(dataList.ToArray()));
             return dataList.ToArray();
         }
 
@@ -182,7 +182,7 @@ namespace CommandHelper
             dataList.Insert(9, (byte)Serial);
             dataList.InsertRange(10, ULongToByte(InValue, 4));
             dataList.InsertRange(14, ULongToByte(OutValue, 4));
-            dataList.Add((byte)CalcSum(dataList.ToArray()));
+            dataList.Add(CalcSum(dataList.ToArray()));
             return dataList.ToArray();
         }
 
@@ -197,7 +197,7 @@ namespace CommandHelper
             dataList.InsertRange(1, ULongToByte(TargetAddress, 2));
             dataList.InsertRange(3, ULongToByte(LocalAddress, 2));
             dataList.Insert(9, (byte)Serial);
-            dataList.Add((byte)CalcSum(dataList.ToArray()));
+            dataList.Add(CalcSum(dataList.ToArray()));
             return dataList.ToArray();
         }
 
@@ -232,7 +232,7 @@ namespace CommandHelper
             List<byte> dataList = HexStringToByte(HexData).ToList();
             dataList.InsertRange(1, ULongToByte(TargetAddress, 2));
             dataList.InsertRange(3, ULongToByte(LocalAddress, 2));
-            dataList.Add((byte)CalcSum(dataList.ToArray()));
+            dataList.Add(CalcSum(dataList.ToArray()));
             return dataList.ToArray();
         }
 
@@ -268,7 +268,7 @@ namespace CommandHelper
             dataList.InsertRange(1, ULongToByte(TargetAddress, 2));
             dataList.InsertRange(3, ULongToByte(LocalAddress, 2));
             dataList.Insert(10, (byte)Distance);
-            dataList.Add((byte)CalcSum(dataList.ToArray()));
+            dataList.Add(CalcSum(dataList.ToArray()));
             return dataList.ToArray();
         }
 
@@ -282,7 +282,7 @@ namespace CommandHelper
             List<byte> dataList = HexStringToByte(HexData).ToList();
             dataList.InsertRange(1, ULongToByte(TargetAddress, 2));
             dataList.InsertRange(3, ULongToByte(LocalAddress, 2));
-            dataList.Add((byte)CalcSum(dataList.ToArray()));
+            dataList.Add(CalcSum(dataList.ToArray()));
             return dataList.ToArray();
         }
         /// <summary>
@@ -325,7 +325,7 @@ namespace CommandHelper
             dataList.Insert(10, (byte)Switch);
             dataList.Insert(11, (byte)Channel);
             dataList.Insert(12, (byte)Power);
-            dataList.Add((byte)CalcSum(dataList.ToArray()));
+            dataList.Add(CalcSum(dataList.ToArray()));
             return dataList.ToArray();
         }
     }

@@ -66,7 +66,7 @@ namespace CommandHelper
             // 当前设备地址
             result.AddRange(this.ULongToByte(LocalAddress, 1));
             // 校验和
-            result.Add((byte)this.CalcSum(result.ToArray()));
+            result.Add(this.CalcSum(result.ToArray()));
 
             return result.ToArray();
         }
@@ -84,7 +84,7 @@ namespace CommandHelper
             // 当前设备地址
             result.InsertRange(1, this.ULongToByte(LocalAddress, 1));
             // 校验和
-            result.Add((byte)this.CalcSum(result.ToArray()));
+            result.Add(this.CalcSum(result.ToArray()));
 
             return result.ToArray();
         }
@@ -125,7 +125,7 @@ namespace CommandHelper
             // 当前设备状态
             result.AddRange(this.ULongToByte(State, 1));
             // 校验和
-            result.Add((byte)this.CalcSum(result.ToArray()));
+            result.Add(this.CalcSum(result.ToArray()));
 
             return result.ToArray();
         }

@@ -104,7 +104,7 @@ namespace CommandHelper
             string CmdData = "3A FF FF       0a";
             var result = this.HexStringToByte(CmdData).ToList();
             result.Insert(3, ACTION_READ_BOX_ADRESS);
-            var cs = (byte)CalcSum(result.Skip(1).Take(3).ToArray());
+            var cs = CalcSum(result.Skip(1).Take(3).ToArray());
             result.Insert(4, cs);
             return result.ToArray();
         }
@@ -146,7 +146,7 @@ namespace CommandHelper
             result.Insert(5, (byte)BoxAdressKey);//第五位，盒子地址
             result.Insert(6, (byte)BoardAdressKey);//第六位，模块地址
             var cs = CalcSum(result.Skip(1).Take(6).ToArray());
-            result.Insert(7, (byte)cs);
+            result.Insert(7, cs);
             return result.ToArray();
         }
 
@@ -168,7 +168,7 @@ namespace CommandHelper
             result.Insert(3, ACTION_READ_WSD_VALUE);//功能码，位置按读盒子地址命令推断
             result.Insert(4, (byte)XuHao);//Value
             var cs = CalcSum(result.Skip(1).Take(4).ToArray());
-            result.Insert(5, (byte)cs);
+            result.Insert(5, cs);
             return result.ToArray();
         }
 
@@ -239,7 +239,7 @@ namespace CommandHelper
             result.Insert(1, (byte)BoardAdressKey);
             result.Insert(2, ACTION_READ_PCWSD_VALUE);
             var cs = CalcSum(result.Skip(1).Take(2).ToArray());
-            result.Insert(3, (byte)cs);
+            result.Insert(3, cs);
             return result.ToArray();
         }
 

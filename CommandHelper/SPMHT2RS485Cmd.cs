@@ -50,7 +50,7 @@ namespace CommandHelper
             sendData.Insert(5, PRODUCT_CODE);
             sendData.Insert(6, (byte)FunctionCode);
             sendData.Add((byte)xh);
-            sendData.Add((byte)CalcSum(sendData.ToArray()));
+            sendData.Add(CalcSum(sendData.ToArray()));
 
             return sendData.ToArray();
         }

@@ -42,7 +42,7 @@ namespace CommandHelper
             var result = this.HexStringToByte(CmdData).ToList();
             result.InsertRange(1, this.ULongToByte(TargetAddress, 2));
             result.InsertRange(3, this.ULongToByte(LocalAddress, 2));
-            result.Add((byte)this.CalcSum(result.ToArray()));
+            result.Add(this.CalcSum(result.ToArray()));
 
             return result.ToArray();
         }
@@ -84,7 +84,7 @@ namespace CommandHelper
             result.Insert(11, (byte)ProtocolType);
             result.Insert(12, (byte)ModbusDeviceAddress);
             result.InsertRange(13, this.ULongToByte(RegisterStartAddress, 2));
-            result.Add((byte)this.CalcSum(result.ToArray()));
+            result.Add(this.CalcSum(result.ToArray()));
 
             return result.ToArray();
         }
@@ -99,7 +99,7 @@ namespace CommandHelper
             var result = this.HexStringToByte(CmdData).ToList();
             result.InsertRange(1, this.ULongToByte(TargetAddress, 2));
             result.InsertRange(3, this.ULongToByte(LocalAddress, 2));
-            result.Add((byte)this.CalcSum(result.ToArray()));
+            result.Add(this.CalcSum(result.ToArray()));
 
             return result.ToArray();
         }
@@ -130,7 +130,7 @@ namespace CommandHelper
             var result = this.HexStringToByte(CmdData).ToList();
             result.InsertRange(1, this.ULongToByte(TargetAddress, 2));
             result.InsertRange(3, this.ULongToByte(LocalAddress, 2));
-            result.Add((byte)this.CalcSum(result.ToArray()));
+            result.Add(this.CalcSum(result.ToArray()));
 
             return result.ToArray();
         }

@@ -48,7 +48,7 @@ namespace CommandHelper
             cmdList.InsertRange(1, ULongToByte(TargetAddress, 2));
             // 替换遥控器地址
             cmdList.InsertRange(3, ULongToByte(LocalAddress, 2));
-            cmdList.Add((byte)CalcSum(cmdList.ToArray()));
+            cmdList.Add(CalcSum(cmdList.ToArray()));
             return cmdList.ToArray();
         }
 
@@ -84,7 +84,7 @@ namespace CommandHelper
             cmdList.InsertRange(3, ULongToByte(LocalAddress, 2));
             cmdList.InsertRange(6, ULongToByte(ACTION_READ_INPUTSTATE10, 1));
             cmdList.InsertRange(9, ULongToByte(xh, 1));
-            cmdList.Add((byte)CalcSum(cmdList.ToArray()));
+            cmdList.Add(CalcSum(cmdList.ToArray()));
             return cmdList.ToArray();
         }
 
@@ -161,7 +161,7 @@ namespace CommandHelper
             // 替换遥控器地址
             cmdList.InsertRange(3, ULongToByte(LocalAddress, 2));
             cmdList.InsertRange(6, ULongToByte(ACTION_WRITE_AdValue, 1));
-            cmdList.Add((byte)CalcSum(cmdList.ToArray()));
+            cmdList.Add(CalcSum(cmdList.ToArray()));
             return cmdList.ToArray();
         }
 
@@ -183,7 +183,7 @@ namespace CommandHelper
             cmdList.InsertRange(3, ULongToByte(LocalAddress, 2));
             cmdList.InsertRange(6, ULongToByte(ACTION_WRITE_ADParam, 1));
             cmdList.Add((byte)ADCollectionModel);
-            cmdList.Add((byte)CalcSum(cmdList.ToArray()));
+            cmdList.Add(CalcSum(cmdList.ToArray()));
             return cmdList.ToArray();
         }
 

@@ -49,7 +49,7 @@ namespace CommandHelper
             cmdList.InsertRange(3, ULongToByte(LocalAddress, 2));
             cmdList.InsertRange(6, ULongToByte(ACTION_READ_STATE_SAVE, 1));
             cmdList.Add(ULongToByte(XuHao, 1)[0]);
-            cmdList.Add((byte)CalcSum(cmdList.ToArray()));
+            cmdList.Add(CalcSum(cmdList.ToArray()));
             return cmdList.ToArray();
         }
 
@@ -79,7 +79,7 @@ namespace CommandHelper
             cmdList.InsertRange(6, ULongToByte(ACTION_WRITE_STATE_SAVE, 1));
             cmdList.Add((byte)XuHao);
             cmdList.Add((byte)iState);
-            cmdList.Add((byte)CalcSum(cmdList.ToArray()));
+            cmdList.Add(CalcSum(cmdList.ToArray()));
             return cmdList.ToArray();
         }
 
@@ -97,7 +97,7 @@ namespace CommandHelper
             // 替换遥控器地址
             cmdList.InsertRange(3, ULongToByte(LocalAddress, 2));
             cmdList.InsertRange(6, ULongToByte(ACTION_READ_BTN_STATE, 1));
-            cmdList.Add((byte)CalcSum(cmdList.ToArray()));
+            cmdList.Add(CalcSum(cmdList.ToArray()));
             return cmdList.ToArray();
         }
 
