@@ -158,8 +158,7 @@ namespace CommandHelper
         /// <returns></returns>
         public byte CalcSum(byte[] data)
         {
-            byte calCheckSum = (byte)(0x000000FF & data.Select(x => (int)x).Sum() % 256);
-            return calCheckSum;
+            return (byte)(0x000000FF & data.Select(x => (int)x).Sum() % 256);
         }
         #endregion
 
@@ -266,8 +265,7 @@ namespace CommandHelper
         /// <returns></returns>
         public byte[] ULongToByte(ulong num, int byteCount)
         {
-            var CmdBytes = BitConverter.GetBytes(num);
-            return CmdBytes.Take(byteCount).Reverse().ToArray();
+            return BitConverter.GetBytes(num).Take(byteCount).Reverse().ToArray();
         }
         #endregion
     }

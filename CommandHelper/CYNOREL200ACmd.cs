@@ -44,8 +44,7 @@ namespace CommandHelper
         /// <returns></returns>
         public new Dictionary<string,string> CheckReceiceData(byte[] data,byte? expectFuntionCode = null)
         {
-            Dictionary<string, string> result = base.CheckReceiceData(data, expectFuntionCode: expectFuntionCode, expectProductCode: PRODUCT_CODE);
-            return result;
+            return base.CheckReceiceData(data, expectFuntionCode: expectFuntionCode, expectProductCode: PRODUCT_CODE);
         }
 
         #region 射频卡读取功能

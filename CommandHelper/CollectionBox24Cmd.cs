@@ -31,8 +31,7 @@ namespace CommandHelper
         }
         public byte[] ReadAddress()
         {
-            var RET = HexStringToByte("3A FF FF 5A 58 0A");
-            return RET;
+            return HexStringToByte("3A FF FF 5A 58 0A");
         }
         //---modbus--------------------------------------
         public byte[] ReadState_Modbus(int Address)
@@ -55,8 +54,7 @@ namespace CommandHelper
         }
         public byte[] ReaAddress_Modbus()
         {
-            var RET = HexStringToByte("01 03 00 00 00 01 84 0A");
-            return RET;
+            return HexStringToByte("01 03 00 00 00 01 84 0A");
         }
     }
 }

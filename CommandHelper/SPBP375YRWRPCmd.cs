@@ -100,8 +100,7 @@ namespace CommandHelper
         {
             if (CheckReceiceData(data, ACTION_READ_STATUS)[KEY_DATA_IS_CORRECT] == "true")
             {
-                uint RET = BytesToUInt(0, 0, 0, data[4]);
-                return RET;
+                return BytesToUInt(0, 0, 0, data[4]);
             }
             else { return 9999; }
         }

@@ -104,8 +104,7 @@ namespace CommandHelper
             string CmdData = "3A FF FF       0a";
             var result = this.HexStringToByte(CmdData).ToList();
             result.Insert(3, ACTION_READ_BOX_ADRESS);
-            var cs = CalcSum(result.Skip(1).Take(3).ToArray());
-            result.Insert(4, cs);
+            result.Insert(4, CalcSum(result.Skip(1).Take(3).ToArray()));
             return result.ToArray();
         }
 
@@ -145,8 +144,7 @@ namespace CommandHelper
             result.Insert(3, ACTION_WRITE_BOX_ADRESS);
             result.Insert(5, (byte)BoxAdressKey);//第五位，盒子地址
             result.Insert(6, (byte)BoardAdressKey);//第六位，模块地址
-            var cs = CalcSum(result.Skip(1).Take(6).ToArray());
-            result.Insert(7, cs);
+            result.Insert(7, CalcSum(result.Skip(1).Take(6).ToArray()));
             return result.ToArray();
         }
 
@@ -167,8 +165,7 @@ namespace CommandHelper
             result.Insert(2, (byte)BoardAdressKey);//Value
             result.Insert(3, ACTION_READ_WSD_VALUE);//功能码，位置按读盒子地址命令推断
             result.Insert(4, (byte)XuHao);//Value
-            var cs = CalcSum(result.Skip(1).Take(4).ToArray());
-            result.Insert(5, cs);
+            result.Insert(5, CalcSum(result.Skip(1).Take(4).ToArray()));
             return result.ToArray();
         }
 
@@ -238,8 +235,7 @@ namespace CommandHelper
             var result = this.HexStringToByte(CmdData).ToList();
             result.Insert(1, (byte)BoardAdressKey);
             result.Insert(2, ACTION_READ_PCWSD_VALUE);
-            var cs = CalcSum(result.Skip(1).Take(2).ToArray());
-            result.Insert(3, cs);
+            result.Insert(3, CalcSum(result.Skip(1).Take(2).ToArray()));
             return result.ToArray();
         }
 

@@ -29,8 +29,7 @@ namespace CommandHelper
         //验证返回数据是否符合和载计算的要求,并返回解析的键值对
         public Dictionary<string, string> CheckReceiceData(byte[] data, byte? expectFuntionCode = null)
         {
-            var result = base.CheckReceiceData(data, expectFuntionCode, PRODUCT_CODE);
-            return result;
+            return base.CheckReceiceData(data, expectFuntionCode, PRODUCT_CODE);
         }
         #region 读取计数参数
         //获得读取计数参数指令

@@ -33,8 +33,7 @@ namespace CommandHelper
 
         public new Dictionary<string, string> CheckReceiceData(byte[] data, byte? expectFuntionCode = null)
         {
-            Dictionary<string, string> checkResult = base.CheckReceiceData(data, expectFuntionCode, PRODUCT_CODE);
-            return checkResult;
+            return base.CheckReceiceData(data, expectFuntionCode, PRODUCT_CODE);
         }
 
         #region 读取温度
