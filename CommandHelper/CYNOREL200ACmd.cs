@@ -275,7 +275,7 @@ namespace CommandHelper
             temp.InsertRange(1, ULongToByte(TargetAddress, 2));
             temp.InsertRange(3, ULongToByte(LocalAddress, 2));
             temp.InsertRange(6, ULongToByte(ACTION_WRITE_COUNTParam, 1));
-            int writelength = (xh == 0x09) ? ACTION_READ_TEST : 0x05;
+            int writelength = (xh == 0x09) ? 0x21 : 0x05;
             temp.InsertRange(8, ULongToByte((uint)writelength, 1));
             temp.InsertRange(9, ULongToByte(xh, 1));
             uint[] countValuesArray = null;

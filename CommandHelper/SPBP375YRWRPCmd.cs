@@ -157,7 +157,7 @@ namespace CommandHelper
             {
                 return 99991;
             }
-            else if (data[1] != 0x03)
+            else if (data[1] != ACTION_READ_STATE)
             {
                 return 99992;
             }
