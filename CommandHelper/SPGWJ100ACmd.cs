@@ -103,10 +103,10 @@ namespace CommandHelper
         /// </summary>
         /// <param name="TargetAddress"></param>
         /// <param name="LocalAddress"></param>
-        /// <param name="CardCountKey"></param>
+        /// <param name="CardCount"></param>
         /// <param name="XuHao"></param>
         /// <returns></returns>
-        public byte[] GetWriteCardContentCmd(uint TargetAddress, uint LocalAddress, uint CardCountKey, uint XuHao)
+        public byte[] GetWriteCardContentCmd(uint TargetAddress, uint LocalAddress, uint CardCount, uint XuHao)
         {
             //3A LL LL RR RR RR RR 03 64 ND CH DAT CL SU
             string hexString = "3A             03    00 05                 ";
@@ -115,7 +115,7 @@ namespace CommandHelper
             lbs.InsertRange(3, ULongToByte(LocalAddress, 2));
             lbs.InsertRange(6, ULongToByte(ACTION_WRITE_CARD_COUNT, 1));
             lbs.InsertRange(9, ULongToByte(XuHao, 1));
-            lbs.InsertRange(10, ULongToByte(CardCountKey, 4));
+            lbs.InsertRange(10, ULongToByte(CardCount, 4));
             lbs.Add(CalcSum(lbs.ToArray()));
             return lbs.ToArray();
         }
@@ -573,9 +573,9 @@ namespace CommandHelper
         /// <returns></returns>
         public uint strTouints(string str)
         {
-            uint a = 0;
-            uint.TryParse(str, out a);
-            return a;
+            uint value = 0;
+            uint.TryParse(str, out value);
+            return value;
         }
 
         /// <summary>
@@ -585,9 +585,9 @@ namespace CommandHelper
         /// <returns></returns>
         public int strToints(string str)
         {
-            int a = 0;
-            int.TryParse(str, out a);
-            return a;
+            int value = 0;
+            int.TryParse(str, out value);
+            return value;
         }
 
         /// <summary>
@@ -597,9 +597,9 @@ namespace CommandHelper
         /// <returns></returns>
         public double strTodouble(string str)
         {
-            double a = 0;
-            double.TryParse(str, out a);
-            return a;
+            double value = 0;
+            double.TryParse(str, out value);
+            return value;
         }
     }
 }

@@ -132,18 +132,18 @@ namespace CommandHelper
         }
 
         /// <summary> 生成写盒子及板子地址命令数据  </summary>
-        /// <param name="BoardAdressKey">板子编号</param>
-        /// <param name="BoxAdressKey">盒子编号</param>
+        /// <param name="BoardAdress">板子编号</param>
+        /// <param name="BoxAdress">盒子编号</param>
         /// <returns></returns>
-        public byte[] GetWriteAdressCmd(uint BoardAdressKey, uint BoxAdressKey)
+        public byte[] GetWriteAdressCmd(uint BoardAdress, uint BoxAdress)
         {
             //[0x3A]+[BoardAdressValue]+[BoxAdressValue]+[写功能码7A]+0001 0203 （上电设备拥有初始地址，可不需要写地址）
             string CmdData = "3A FF FF    03          0A";
             //第三位，功能码
             var result = this.HexStringToByte(CmdData).ToList();
             result.Insert(3, ACTION_WRITE_BOX_ADRESS);
-            result.Insert(5, (byte)BoxAdressKey);//第五位，盒子地址
-            result.Insert(6, (byte)BoardAdressKey);//第六位，模块地址
+            result.Insert(5, (byte)BoxAdress);//第五位，盒子地址
+            result.Insert(6, (byte)BoardAdress);//第六位，模块地址
             result.Insert(7, CalcSum(result.Skip(1).Take(6).ToArray()));
             return result.ToArray();
         }
@@ -154,15 +154,15 @@ namespace CommandHelper
         /// <summary> 生成读设备命令数据  </summary>
         //0X3A       [BoardAdress]          [BoxAdress]            0X78           00            0D 8F                  CS
         /// <param name="XuHao">XuHao  板子序号[00启动所有板子]</param>
-        /// <param name="BoardAdressKey">板子物理地址 - 1:FF，2:FE,3:FD。。。</param>
-        /// <param name="BoxAdressKey">盒子物理地址 - AA，AB,AC。。。</param>
+        /// <param name="BoardAdress">板子物理地址 - 1:FF，2:FE,3:FD。。。</param>
+        /// <param name="BoxAdress">盒子物理地址 - AA，AB,AC。。。</param>
         /// <returns></returns>
-        public byte[] GetReadWSDCmd(uint BoardAdressKey, uint BoxAdressKey, uint XuHao)
+        public byte[] GetReadWSDCmd(uint BoardAdress, uint BoxAdress, uint XuHao)
         {
             string CmdData = "3A             0A";
             var result = this.HexStringToByte(CmdData).ToList();
-            result.Insert(1, (byte)BoxAdressKey);//Value
-            result.Insert(2, (byte)BoardAdressKey);//Value
+            result.Insert(1, (byte)BoxAdress);//Value
+            result.Insert(2, (byte)BoardAdress);//Value
             result.Insert(3, ACTION_READ_WSD_VALUE);//功能码，位置按读盒子地址命令推断
             result.Insert(4, (byte)XuHao);//Value
             result.Insert(5, CalcSum(result.Skip(1).Take(4).ToArray()));
@@ -229,11 +229,11 @@ namespace CommandHelper
 
         #region 读pc内网板温湿度
         /// <summary> 生成读pc内网板温湿度命令数据  </summary>
-        public byte[] GetReadPCBoardWSDCmd(uint BoardAdressKey)
+        public byte[] GetReadPCBoardWSDCmd(uint BoardAdress)
         {
             string CmdData = "3A          0A";
             var result = this.HexStringToByte(CmdData).ToList();
-            result.Insert(1, (byte)BoardAdressKey);
+            result.Insert(1, (byte)BoardAdress);
             result.Insert(2, ACTION_READ_PCWSD_VALUE);
             result.Insert(3, CalcSum(result.Skip(1).Take(2).ToArray()));
             return result.ToArray();

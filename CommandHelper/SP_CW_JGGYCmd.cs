@@ -31,12 +31,12 @@ namespace CommandHelper
         /// <summary>
         /// 读设备计数状态：0x43
         /// </summary>
-        public const int ACTION_WRITE_DEVICE_STATE = 0x43;
+        public const int ACTION_READ_DEVICE_STATE = 0x43;
 
         /// <summary>
         /// 读设备具体计数值：0x44
         /// </summary>
-        public const int ACTION_WRITE_DEVICE_CONTENT = 0x44;
+        public const int ACTION_READ_DEVICE_CONTENT = 0x44;
 
         /// <summary>
         /// 校验收到的数据
@@ -157,7 +157,7 @@ namespace CommandHelper
         public Dictionary<string, uint> HandleReadStateResponse(byte[] data, string stateKey)
         {
             var res = new Dictionary<string, uint>();
-            if (CheckReceiceData(data, ACTION_WRITE_DEVICE_STATE)[KEY_DATA_IS_CORRECT] == "true")
+            if (CheckReceiceData(data, ACTION_READ_DEVICE_STATE)[KEY_DATA_IS_CORRECT] == "true")
             {
                 uint stateData = BytesToUInt(0, 0, 0, data[10]);
                 res.Add(stateKey,stateData);
@@ -195,7 +195,7 @@ namespace CommandHelper
                                                                                         string IDfourKey, string IDfiveKey, string IDsixKey, string IDsevenKey)
         {
             var res = new Dictionary<string, string>();
-            if (CheckReceiceData(data, ACTION_WRITE_DEVICE_CONTENT)[KEY_DATA_IS_CORRECT] == "true")
+            if (CheckReceiceData(data, ACTION_READ_DEVICE_CONTENT)[KEY_DATA_IS_CORRECT] == "true")
             {
                 string IDone = BytesToUInt(0, 0, 0, data[10]).ToString();
                 string IDtwo = BytesToUInt(0, 0, 0, data[11]).ToString();

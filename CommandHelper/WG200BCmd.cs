@@ -15,7 +15,7 @@ namespace CommandHelper
         /// <summary>
         /// 读取采样模式
         /// </summary>
-        public const int ACTION_WRITE_AdValue = 85;
+        public const int ACTION_READ_ADParam = 85;
         /// <summary>
         /// 写入采样模式
         /// </summary>
@@ -159,7 +159,7 @@ namespace CommandHelper
             cmdList.InsertRange(1, ULongToByte(TargetAddress, 2));
             // 替换遥控器地址
             cmdList.InsertRange(3, ULongToByte(LocalAddress, 2));
-            cmdList.InsertRange(6, ULongToByte(ACTION_WRITE_AdValue, 1));
+            cmdList.InsertRange(6, ULongToByte(ACTION_READ_ADParam, 1));
             cmdList.Add(CalcSum(cmdList.ToArray()));
             return cmdList.ToArray();
         }

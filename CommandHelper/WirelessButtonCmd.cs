@@ -53,21 +53,21 @@ namespace CommandHelper
             return cmdList.ToArray();
         }
 
-        public Dictionary<string, string> HandleReadStateSaveResponse(byte[] Data, string CardNumberKey)
+        public Dictionary<string, string> HandleReadStateSaveResponse(byte[] Data, string StateKey)
         {
             Dictionary<string, string> dict = new Dictionary<string, string>();
             Dictionary<string, string> checkResult = CheckReceiceData(Data, ACTION_READ_STATE_SAVE);
             if (checkResult[KEY_DATA_IS_CORRECT] == "true")
             {
-                string CaedNumberValue = Data[10].ToString();
-                dict.Add(CardNumberKey, CaedNumberValue);
+                string StateValue = Data[10].ToString();
+                dict.Add(StateKey, StateValue);
                 return dict;
             }
 
             return null;
         }
 
-        public byte[] GetWriteJiShuParamsCmd(uint TargetAddress, uint LocalAddress, uint XuHao, uint iState)
+        public byte[] GetWriteStateSaveCmd(uint TargetAddress, uint LocalAddress, uint XuHao, uint iState)
         {
             string tempCmd = @"3A             01    00 02         ";//示例命令
             // 初始化命令列表
@@ -101,7 +101,7 @@ namespace CommandHelper
             return cmdList.ToArray();
         }
 
-        public Dictionary<string, string> HandleReadBtnStateResponse(byte[] Data, string CardNumberKey)
+        public Dictionary<string, string> HandleReadBtnStateResponse(byte[] Data, string BtnStateKey)
         {
             Dictionary<string, string> dict = new Dictionary<string, string>();
             Dictionary<string, string> checkResult = CheckReceiceData(Data, ACTION_READ_BTN_STATE);
@@ -113,7 +113,7 @@ namespace CommandHelper
                 {
                     BtnStateString += BtnStateData[i] + ",";
                 }
-                dict.Add(CardNumberKey, BtnStateString);
+                dict.Add(BtnStateKey, BtnStateString);
                 return dict;
             }
             return null;

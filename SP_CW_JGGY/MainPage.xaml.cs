@@ -68,12 +68,12 @@ namespace SP_CW_JGGY
                             HandleReadInfo(bytes);
                             break;
                         }
-                    case SP_CW_JGGYCmd.ACTION_WRITE_DEVICE_STATE:
+                    case SP_CW_JGGYCmd.ACTION_READ_DEVICE_STATE:
                         {
                             HandleReadState(bytes);
                             break;
                         }
-                    case SP_CW_JGGYCmd.ACTION_WRITE_DEVICE_CONTENT:
+                    case SP_CW_JGGYCmd.ACTION_READ_DEVICE_CONTENT:
                         {
                             HandleReadDeviceContent(bytes);
                             break;

@@ -216,7 +216,7 @@ namespace WG200B
                     case WG200BCmd.ACTION_WRITE_ADParam:
                         App.AddSystemLog(LogEntity.LogLevelEnum.Error, "写AD参数成功");
                         break;
-                    case WG200BCmd.ACTION_WRITE_AdValue:
+                    case WG200BCmd.ACTION_READ_ADParam:
                         if (bytes[9] == 0x11)
                         {
                             HandleAd(bytes);
