@@ -125,8 +125,7 @@ namespace CommandHelper
             string localAddressKey)
         {
             Dictionary<string, uint> dic = new Dictionary<string, uint>();
-            Dictionary<string, string> checkResult = CheckReceiceData(data, ACTION_READ_DEVICE_ADRESS);
-            if (checkResult[KEY_DATA_IS_CORRECT] == "true")
+            if (CheckReceiceData(data, ACTION_READ_DEVICE_ADRESS)[KEY_DATA_IS_CORRECT] == "true")
             {
                 uint TargetAddress = BytesToUInt(0, 0, data[10], data[11]);
                 uint LocalAddress = BytesToUInt(0, 0, data[12], data[13]);
@@ -181,8 +180,7 @@ namespace CommandHelper
             string valKey)
         {
             Dictionary<string, uint> dic = new Dictionary<string, uint>();
-            Dictionary<string, string> checkResult = CheckReceiceData(data, ACTION_READ_DEVICE_VALUE);
-            if (checkResult[KEY_DATA_IS_CORRECT] == "true")
+            if (CheckReceiceData(data, ACTION_READ_DEVICE_VALUE)[KEY_DATA_IS_CORRECT] == "true")
             {
                 uint XuHao = (uint)data[9];
                 uint Val = BytesToUInt(data[10], data[11], data[12], data[13]);
@@ -202,8 +200,7 @@ namespace CommandHelper
         public Dictionary<string, uint> HandleReadDeviceValueAll(byte[] data, string xuHaoKey, string valKey1, string valKey2, string valKey3, string valKey4, string valKey5, string valKey6, string valKey7, string valKey8, string valKey9, string valKey10, string valKey11, string valKey12, string valKey13, string valKey14, string valKey15, string valKey16, string valKey17, string valKey18, string valKey19, string valKey20)
         {
             Dictionary<string, uint> dic = new Dictionary<string, uint>();
-            Dictionary<string, string> checkResult = CheckReceiceData(data, ACTION_READ_DEVICE_VALUE);
-            if (checkResult[KEY_DATA_IS_CORRECT] == "true")
+            if (CheckReceiceData(data, ACTION_READ_DEVICE_VALUE)[KEY_DATA_IS_CORRECT] == "true")
             {
                 uint XuHao = (uint)data[9];
                 uint Val1 = BytesToUInt(data[10], data[11], data[12], data[13]);
@@ -289,8 +286,7 @@ namespace CommandHelper
             string valKey3)
         {
             Dictionary<string, uint> dic = new Dictionary<string, uint>();
-            Dictionary<string, string> checkResult = CheckReceiceData(data, ACTION_READ_DEVICE_PARA);
-            if (checkResult[KEY_DATA_IS_CORRECT] == "true")
+            if (CheckReceiceData(data, ACTION_READ_DEVICE_PARA)[KEY_DATA_IS_CORRECT] == "true")
             {
                 uint XuHao = (uint)data[9];
                 uint Val1 = BytesToUInt(0, 0, data[10], data[11]);

@@ -99,8 +99,7 @@ namespace CommandHelper
             string ClostTimeKey)
         {
             Dictionary<string, float> dic = new Dictionary<string, float>();
-            Dictionary<string, string> checkResult = CheckReceiceData(Data, ACTION_READ_COUNT_PARAM);
-            if (checkResult[KEY_DATA_IS_CORRECT] == "true")
+            if (CheckReceiceData(Data, ACTION_READ_COUNT_PARAM)[KEY_DATA_IS_CORRECT] == "true")
             {
                 float Step = BytesToUInt(0, 0, Data[10], Data[11]);
                 float DelayTime = ((float)BytesToUInt(0, 0, Data[12], Data[13])) / 100.0f;
@@ -155,8 +154,7 @@ namespace CommandHelper
             string OutValueKey)
         {
             Dictionary<string, uint> dic = new Dictionary<string, uint>();
-            Dictionary<string, string> checkResult = CheckReceiceData(Data, ACTION_READ_DIRECTION_VALUE);
-            if (checkResult[KEY_DATA_IS_CORRECT] == "true")
+            if (CheckReceiceData(Data, ACTION_READ_DIRECTION_VALUE)[KEY_DATA_IS_CORRECT] == "true")
             {
                 uint InValue = BytesToUInt(Data[10], Data[11], Data[12], Data[13]);
                 uint OutValue = BytesToUInt(Data[14], Data[15], Data[16], Data[17]);
@@ -211,8 +209,7 @@ namespace CommandHelper
            string ReactionStatusKey)
         {
             Dictionary<string, uint> dic = new Dictionary<string, uint>();
-            Dictionary<string, string> checkResult = CheckReceiceData(Data, ACTION_READ_REACTION_STATUS);
-            if (checkResult[KEY_DATA_IS_CORRECT] == "true")
+            if (CheckReceiceData(Data, ACTION_READ_REACTION_STATUS)[KEY_DATA_IS_CORRECT] == "true")
             {
                 uint InValue = Data[10];
                 dic.Add(ReactionStatusKey, InValue);
@@ -246,8 +243,7 @@ namespace CommandHelper
            string DistanceKey)
         {
             Dictionary<string, uint> dic = new Dictionary<string, uint>();
-            Dictionary<string, string> checkResult = CheckReceiceData(Data, ACTION_READ_DEVICE_PARAM);
-            if (checkResult[KEY_DATA_IS_CORRECT] == "true")
+            if (CheckReceiceData(Data, ACTION_READ_DEVICE_PARAM)[KEY_DATA_IS_CORRECT] == "true")
             {
                 uint InValue = Data[10];
                 dic.Add(DistanceKey, InValue);
@@ -297,8 +293,7 @@ namespace CommandHelper
             string PowerKey)
         {
             Dictionary<string, uint> dic = new Dictionary<string, uint>();
-            Dictionary<string, string> checkResult = CheckReceiceData(Data, ACTION_DEVICE_WIFI_PARAM);
-            if (checkResult[KEY_DATA_IS_CORRECT] == "true")
+            if (CheckReceiceData(Data, ACTION_DEVICE_WIFI_PARAM)[KEY_DATA_IS_CORRECT] == "true")
             {
                 uint Switch = Data[10];
                 uint Channel = Data[11];

@@ -94,8 +94,7 @@ namespace CommandHelper
         public Dictionary<string, string> HandleReadOutputParamCmdResponse(byte[] data, string SaveFlagKey, string TwinkONKey, string TwinkOFFKey)
         {
             Dictionary<string, string> dict = new Dictionary<string, string>();
-            Dictionary<string, string> checkResult = CheckReceiceData(data, (byte)ACTION_READ_OUTPUTSTATE);
-            if (checkResult[KEY_DATA_IS_CORRECT] == "true")
+            if (CheckReceiceData(data, (byte)ACTION_READ_OUTPUTSTATE)[KEY_DATA_IS_CORRECT] == "true")
             {
                 //数组切除报头
                 byte[] giveOutStateData = null;

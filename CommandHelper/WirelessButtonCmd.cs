@@ -56,8 +56,7 @@ namespace CommandHelper
         public Dictionary<string, string> HandleReadStateSaveResponse(byte[] Data, string StateKey)
         {
             Dictionary<string, string> dict = new Dictionary<string, string>();
-            Dictionary<string, string> checkResult = CheckReceiceData(Data, ACTION_READ_STATE_SAVE);
-            if (checkResult[KEY_DATA_IS_CORRECT] == "true")
+            if (CheckReceiceData(Data, ACTION_READ_STATE_SAVE)[KEY_DATA_IS_CORRECT] == "true")
             {
                 string StateValue = Data[10].ToString();
                 dict.Add(StateKey, StateValue);
@@ -104,8 +103,7 @@ namespace CommandHelper
         public Dictionary<string, string> HandleReadBtnStateResponse(byte[] Data, string BtnStateKey)
         {
             Dictionary<string, string> dict = new Dictionary<string, string>();
-            Dictionary<string, string> checkResult = CheckReceiceData(Data, ACTION_READ_BTN_STATE);
-            if (checkResult[KEY_DATA_IS_CORRECT] == "true")
+            if (CheckReceiceData(Data, ACTION_READ_BTN_STATE)[KEY_DATA_IS_CORRECT] == "true")
             {
                 string BtnStateString = "";
                 byte[] BtnStateData = Data.Skip(10).Take(25).ToArray();
