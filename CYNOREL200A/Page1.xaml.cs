@@ -17,7 +17,7 @@ using LogLevelEnum = TestToolMain.LogEntity.LogLevelEnum;
 namespace CYNOREL200A
 {
     /// <summary>
-    /// Page1.xaml ÁöÑ‰∫§‰∫íÈÄªËæë
+    /// Page1.xaml 的交互逻辑
     /// </summary>
     public partial class Page1 : BasePage
     {
@@ -25,25 +25,25 @@ namespace CYNOREL200A
         private SerialPort sp = null;
 
         /// <summary>
-        /// Â§ñËÆæÁºñÂè∑
+        /// 外设编号
         /// </summary>
         uint Cardxh = 1;
         bool IsReadInputState = false;
         bool IsReadOutputState = false;
         bool IsReadCountValues = false;
-        bool IsOutputState = true; //ÈªòËÆ§Á®ãÂ∫èÂºÄÂêØ
+        bool IsOutputState = true; //默认程序开启
         MoData mo = new MoData();
 
         List<WuxianVersion> WuxianVersionList = new List<WuxianVersion>();
 
         List<EqupmentFlagClass> EqupmentFlagList = new List<EqupmentFlagClass>();
         List<EqupmentVersionClass> EqupmentVersionList = new List<EqupmentVersionClass>();
-        int AllOutputState = -1; //ËæìÂá∫1-9Ë∑ØÁöÑÊâÄÊúâÁöÑÁä∂ÊÄÅ
+        int AllOutputState = -1; //输出1-9路的所有的状态
         int nums = 1;
         uint RFSwitchValues = 0;
-        private int TestXh = 0;  //ÊµãËØï‰∏≤Âè£Âè∑0-2
-        private bool IsOneTest = false;   //‰∏ÄÈîÆÊµãËØïÂºÄÂÖ≥
-        int failIndex = 0; //ÊµãËØïÂ§±Ë¥•‰∏™Êï∞  
+        private int TestXh = 0;  //测试串口号0-2
+        private bool IsOneTest = false;   //一键测试开关
+        int failIndex = 0; //测试失败个数  
         private string PortName1 = "COM1";
         public Page1()
         {
@@ -66,7 +66,7 @@ namespace CYNOREL200A
 
 
             double WuxianBaseMHz = 427.5;
-            //Êó†Á∫øÈ¢ëÊÆµ
+            //无线频段
             for (var i = 0; i < 3; i++)
             {
                 WuxianVersion Wuxians = new WuxianVersion();
@@ -78,7 +78,7 @@ namespace CYNOREL200A
                 {
                     WuxianXin WuxianXins = new WuxianXin();
                     WuxianXins.xh = j;
-                    WuxianXins.xhName = $"({j}){start + j * 0.5}MHz";   //Êó†Á∫øÈ¢ëÁéá
+                    WuxianXins.xhName = $"({j}){start + j * 0.5}MHz";   //无线频率
                     Wuxians.WuxianXinList.Add(WuxianXins);
                 }
 
@@ -125,12 +125,12 @@ namespace CYNOREL200A
             cbEqupmentFlag.ItemsSource = EqupmentFlagList;
             cbEqupmentFlag.SelectedValue = 10;
 
-            //0Ë°®Á§∫ÈÄè‰º†+TORMEBEX1Ë°®Á§∫JSON
+            //0表示透传+TORMEBEX1表示JSON
             var ProtocolList = new List<WuxianXin>();
             ProtocolList.Add(new WuxianXin() { xh = 0, xhName = "透传+TORMEBEX" });
             ProtocolList.Add(new WuxianXin() { xh = 1, xhName = "JSON" });
             cbProtocol.ItemsSource = ProtocolList;
-            cbProtocol.SelectedValue = 0; //Â°´ÂÖÖcbÈÄè‰º†+TORMEBEX
+            cbProtocol.SelectedValue = 0; //填充cb透传+TORMEBEX
 
 
 
@@ -141,19 +141,19 @@ namespace CYNOREL200A
             CommInterfaceList.Add(new WuxianXin() { xh = 0, xhName = "RS485" });
             CommInterfaceList.Add(new WuxianXin() { xh = 1, xhName = "RF433" });
             cbCommInterface.ItemsSource = CommInterfaceList;
-            cbCommInterface.SelectedValue = 0; //Â°´ÂÖÖcbCommInterface
+            cbCommInterface.SelectedValue = 0; //填充cbCommInterface
 
             var CommMothedList = new List<WuxianXin>();
-            //ÈÄö‰ø°ÊñπÂºèÔºà0Ë°®Á§∫‰∏ªÂä®ËΩÆËØ¢Ôºå1Ë°®Á§∫Ë¢´Âä®Êé•Êî∂Ôºâ
+            //通信方式（0表示主动轮询，1表示被动接收）
             CommMothedList.Add(new WuxianXin() { xh = 0, xhName = "主动轮询" });
             CommMothedList.Add(new WuxianXin() { xh = 1, xhName = "被动接收" });
             cbCommMothed.ItemsSource = CommMothedList;
-            cbCommMothed.SelectedValue = 0; //Â°´ÂÖÖcbCommMothed
+            cbCommMothed.SelectedValue = 0; //填充cbCommMothed
 
 
 
             var BaudRateList = new List<WuxianXin>();
-            //Ê≥¢ÁâπÁéáÔºà0‰ª£Ë°®1200bpsÔºå1‰ª£Ë°®2400„ÄÅ0X02‰ª£Ë°®4800„ÄÅ0X03‰ª£Ë°®9600„ÄÅ0X04‰ª£Ë°®19200„ÄÅ0X05‰ª£Ë°®38400„ÄÅ0X06‰ª£Ë°®57600„ÄÅ      0X07‰ª£Ë°®115200bpsÔºâ
+            //波特率（0代表1200bps，1代表2400、0X02代表4800、0X03代表9600、0X04代表19200、0X05代表38400、0X06代表57600、      0X07代表115200bps）
             BaudRateList.Add(new WuxianXin() { xh = 0, xhName = "1200" });
             BaudRateList.Add(new WuxianXin() { xh = 1, xhName = "2400" });
             BaudRateList.Add(new WuxianXin() { xh = 2, xhName = "4800" });
@@ -163,45 +163,45 @@ namespace CYNOREL200A
             BaudRateList.Add(new WuxianXin() { xh = 6, xhName = "57600" });
             BaudRateList.Add(new WuxianXin() { xh = 7, xhName = "115200" });
             cbBaudRate.ItemsSource = BaudRateList;
-            cbBaudRate.SelectedValue = 3; //Â°´ÂÖÖcbBaudRate
+            cbBaudRate.SelectedValue = 3; //填充cbBaudRate
 
 
 
 
 
             var CheckDigitList = new List<WuxianXin>();
-            //Ê£ÄÊµãÔºà0Ë°®Á§∫Êó†Ê†°È™åÔºå1Ë°®Á§∫Â•áÊ†°È™åÔºåÈªòËÆ§Ôºå2Ë°®Á§∫ÂÅ∂Ê†°È™åÔºâ
+            //检测（0表示无校验，1表示奇校验，默认，2表示偶校验）
 
             CheckDigitList.Add(new WuxianXin() { xh = 0, xhName = "无校验" });
             CheckDigitList.Add(new WuxianXin() { xh = 1, xhName = "奇校验" });
             CheckDigitList.Add(new WuxianXin() { xh = 2, xhName = "偶校验" });
             cbCheckDigit.ItemsSource = CheckDigitList;
-            cbCheckDigit.SelectedValue = 0; //Â°´ÂÖÖcbCheckDigit
+            cbCheckDigit.SelectedValue = 0; //填充cbCheckDigit
 
 
 
             var DataBitsList = new List<WuxianXin>();
-            //Êï∞ÊçÆ‰ΩçÔºà0x08Ë°®Á§∫8‰Ωç,0x09Ë°®Á§∫9‰ΩçÔºåÈªòËÆ§‰∏∫8‰ΩçÔºâ
+            //数据位（0x08表示8位,0x09表示9位，默认为8位）
             DataBitsList.Add(new WuxianXin() { xh = 8, xhName = "8" });
             DataBitsList.Add(new WuxianXin() { xh = 9, xhName = "9" });
             cbDataBits.ItemsSource = DataBitsList;
-            cbDataBits.SelectedValue = 8; //Â°´ÂÖÖcbDataBits
+            cbDataBits.SelectedValue = 8; //填充cbDataBits
 
 
             var StopBitsList = new List<WuxianXin>();
-            //ÂÅúÊ≠¢‰ΩçÔºàÈªòËÆ§1‰Ωç0X01Ê†áËØÜ1‰ΩçÔºå0x02Ê†áËØÜ2‰ΩçÔºâ
+            //停止位（默认1位0X01标识1位，0x02标识2位）
             StopBitsList.Add(new WuxianXin() { xh = 1, xhName = "1" });
             StopBitsList.Add(new WuxianXin() { xh = 2, xhName = "2" });
             cbStopBits.ItemsSource = StopBitsList;
-            cbStopBits.SelectedValue = 1; //Â°´ÂÖÖcbStopBits
+            cbStopBits.SelectedValue = 1; //填充cbStopBits
 
-            Thread oThread = new Thread(new ThreadStart(OutputStateThread)); // Âª∫Á´ãÊñ∞Á∫øÁ®ã
-            oThread.IsBackground = true;   //ÊåáÂÆöÂÆÉ‰∏∫ÂêéÂè∞Á∫øÁ®ã
-            oThread.Start();    // ÂêØÂä®Á∫øÁ®ã
+            Thread oThread = new Thread(new ThreadStart(OutputStateThread)); // 建立新线程
+            oThread.IsBackground = true;   //指定它为后台线程
+            oThread.Start();    // 启动线程
 
-            Thread PortThread1 = new Thread(new ThreadStart(PortThread)); // Âª∫Á´ãÊñ∞Á∫øÁ®ã
-            PortThread1.IsBackground = true;   //ÊåáÂÆöÂÆÉ‰∏∫ÂêéÂè∞Á∫øÁ®ã
-            PortThread1.Start();    // ÂêØÂä®Á∫øÁ®ã
+            Thread PortThread1 = new Thread(new ThreadStart(PortThread)); // 建立新线程
+            PortThread1.IsBackground = true;   //指定它为后台线程
+            PortThread1.Start();    // 启动线程
         }
 
         private void PortThread()
@@ -268,50 +268,50 @@ namespace CYNOREL200A
             {
                 switch (bytes[6])
                 {
-                    //ËØªIDÂç°/ICÂç°/Êâ´ÊèèÊû™/ÊåÅÂç°
+                    //读ID卡/IC卡/扫描枪/持卡
                     case CYNOREL200ACmd.ACTION_READ_CARD:
                         {
                             HandleReadCard(bytes);
                             break;
                         }
-                    //ËØªËÆ°Êï∞ÂÄº/ÂèÇÊï∞
+                    //读计数值/参数
                     case CYNOREL200ACmd.ACTION_READ_CountParam:
                         {
                             HandleReadCountParam(bytes);
                             break;
                         }
-                    //ÂÜôËÆ°Êï∞ÂÄº/ÂèÇÊï∞
+                    //写计数值/参数
                     case CYNOREL200ACmd.ACTION_WRITE_COUNTParam:
                         {
                             App.AddSystemLog(LogLevelEnum.Info, "写计数值/参数成功");
                             break;
                         }
-                    //ËæìÂÖ•Áä∂ÊÄÅ
+                    //输入状态
                     case CYNOREL200ACmd.ACTION_READ_INPUTSTATE:
                         {
                             HandleReadInputState(bytes);
                             break;
                         }
-                    //ËæìÂá∫Áä∂ÊÄÅ
+                    //输出状态
                     case CYNOREL200ACmd.ACTION_READ_OUTPUTSTATE:
                         {
                             HandleReadOutputStateParam(bytes);
                             break;
                         }
-                    //ËæìÂá∫Áä∂ÊÄÅ
+                    //输出状态
                     case CYNOREL200ACmd.ACTION_WRITE_OUTPUTSTATE:
                         {
                             HandleWriteOutputStateParam(bytes);
                             break;
                         }
 
-                    //ËØªÊó†Á∫øÂèÇÊï∞ ËØªÊåÇËΩΩËÆæÂ§áÁÆ°ÁêÜ
+                    //读无线参数 读挂载设备管理
                     case CYNOREL200ACmd.ACTION_READ_RFPARAM:
                         {
                             HandleReadRFParam(bytes);
                             break;
                         }
-                    //ÂÜôÊó†Á∫øÂèÇÊï∞ ÂÜôÊåÇËΩΩËÆæÂ§áÁÆ°ÁêÜÂèÇÊï∞
+                    //写无线参数 写挂载设备管理参数
                     case CYNOREL200ACmd.ACTION_WRITE_RFPARAM:
                         {
                             if (bytes[9] == 0x07)
@@ -327,7 +327,7 @@ namespace CYNOREL200A
                         }
 
 
-                    //ËØªÊú¨Êú∫Âú∞ÂùÄÂ∫îÁ≠î
+                    //读本机地址应答
                     case BaseCmd.ACTION_READ_ADDRESS:
                         {
                             App.AddSystemLog(LogLevelEnum.Info, $"读地址成功");
@@ -335,14 +335,14 @@ namespace CYNOREL200A
                         }
 
 
-                    //ÂÜôÊú¨Êú∫Âú∞ÂùÄÂ∫îÁ≠î
+                    //写本机地址应答
                     case BaseCmd.ACTION_WRITE_ADDRESS:
                         {
                             App.AddSystemLog(LogLevelEnum.Info, $"写地址成功");
                             break;
                         }
 
-                    //‰∏ÄÈîÆÊµãËØï
+                    //一键测试
                     case CYNOREL200ACmd.ACTION_READ_TEST:
                         {
                             HandleReadTest(bytes);
@@ -399,7 +399,7 @@ namespace CYNOREL200A
         private void btnReadCard_Click(object sender, RoutedEventArgs e)
         {
             if (!CommValidate()) return;
-            byte[] redata = cmd.GetReadCardCmd(App.DeviceLocalAddress, 0x01/**µ•ª˙µÿ÷∑**/, Cardxh/**¬÷—Ø¿‡–Õ**/);
+            byte[] redata = cmd.GetReadCardCmd(App.DeviceLocalAddress, 0x01/**单机地址**/, Cardxh/**轮询类型**/);
             SendData(redata);
 
         }
@@ -433,9 +433,9 @@ namespace CYNOREL200A
                 IsReadCountValues = true;
                 btnReadCount.DataContext = true;
 
-                Thread oThread = new Thread(new ThreadStart(ReadCountThread)); // Âª∫Á´ãÊñ∞Á∫øÁ®ã
-                oThread.IsBackground = true;   //ÊåáÂÆöÂÆÉ‰∏∫ÂêéÂè∞Á∫øÁ®ã
-                oThread.Start();    // ÂêØÂä®Á∫øÁ®ã
+                Thread oThread = new Thread(new ThreadStart(ReadCountThread)); // 建立新线程
+                oThread.IsBackground = true;   //指定它为后台线程
+                oThread.Start();    // 启动线程
             }
         }
 
@@ -443,8 +443,8 @@ namespace CYNOREL200A
         {
             while (IsReadCountValues)
             {
-                //Ëé∑ÂèñÊú¨Âú∞ËÆæÂ§áÂú∞ÂùÄ
-                byte[] redata = cmd.GetReadCountParamCmd(App.DeviceLocalAddress, 0x01/**µ•ª˙µÿ÷∑**/, 0x09/**Œª÷√**/);
+                //获取本地设备地址
+                byte[] redata = cmd.GetReadCountParamCmd(App.DeviceLocalAddress, 0x01/**单机地址**/, 0x09/**位置**/);
                 SendData(redata);
                 Thread.Sleep(1000);
             }
@@ -461,21 +461,21 @@ namespace CYNOREL200A
                 writedata[i] = mo.CountArray[i].Values;
             }
 
-            byte[] redata = cmd.GetWriteCountCmd(App.DeviceLocalAddress, 0x01/**µ•ª˙µÿ÷∑**/, 0x09/**Œª÷√**/, writedata);
+            byte[] redata = cmd.GetWriteCountCmd(App.DeviceLocalAddress, 0x01/**单机地址**/, 0x09/**位置**/, writedata);
             SendData(redata);
         }
 
         private void btnReadCountParam_Click(object sender, RoutedEventArgs e)
         {
             if (!CommValidate()) return;
-            byte[] redata = cmd.GetReadCountParamCmd(App.DeviceLocalAddress, 0x01/**µ•ª˙µÿ÷∑**/, 0x13/**Œª÷√**/);
+            byte[] redata = cmd.GetReadCountParamCmd(App.DeviceLocalAddress, 0x01/**单机地址**/, 0x13/**位置**/);
             SendData(redata);
         }
 
         private void btnWriteCountParam_Click(object sender, RoutedEventArgs e)
         {
             if (!CommValidate()) return;
-            //Ëé∑ÂèñÊú¨Âú∞ËÆæÂ§áÂú∞ÂùÄ
+            //获取本地设备地址
             uint[] stepValues = new uint[mo.CountArray.Count()];
             for (var i = 0; i < mo.CountArray?.Count(); i++)
             {
@@ -491,7 +491,7 @@ namespace CYNOREL200A
             {
                 closeValues[i] = mo.CountArray[i].ParamCloseValues;
             }
-            byte[] redata = cmd.GetWriteCountParamCmd(App.DeviceLocalAddress, 0x01/**µ•ª˙µÿ÷∑**/, 0x13/**Œª÷√**/, stepValues, delayValues, closeValues);
+            byte[] redata = cmd.GetWriteCountParamCmd(App.DeviceLocalAddress, 0x01/**单机地址**/, 0x13/**位置**/, stepValues, delayValues, closeValues);
             SendData(redata);
 
         }
@@ -518,11 +518,11 @@ namespace CYNOREL200A
                 string StepKey = "StepKey";
                 string DelayKey = "DelayKey";
                 string CloseKey = "CloseKey";
-                //ËØªËÆ°Êï∞ÂèÇÊï∞ËøîÂõû
+                //读计数参数返回
                 var result = cmd.HandleReadCountParamResponse(redata, StepKey, DelayKey, CloseKey);
                 if (result != null)
                 {
-                    //Ê≠§Â§ÑÁöÑÊµãËØïUIÁïåÈù¢Êó†Ê≥ïÁúãÂà∞ËØªËÆ°Êï∞ÁöÑÂèÇÊï∞;
+                    //此处的测试UI界面无法看到读计数的参数;
                     var stepArr = result[StepKey].Split(',');
                     for (var i = 0; i < stepArr?.Count(); i++)
                     {
@@ -564,9 +564,9 @@ namespace CYNOREL200A
             {
                 IsReadInputState = true;
                 btnReadInputState.DataContext = true;
-                Thread oThread = new Thread(new ThreadStart(ReadInputStateThread)); // Âª∫Á´ãÊñ∞Á∫øÁ®ã
-                oThread.IsBackground = true;   //ÊåáÂÆöÂÆÉ‰∏∫ÂêéÂè∞Á∫øÁ®ã
-                oThread.Start();    // ÂêØÂä®Á∫øÁ®ã
+                Thread oThread = new Thread(new ThreadStart(ReadInputStateThread)); // 建立新线程
+                oThread.IsBackground = true;   //指定它为后台线程
+                oThread.Start();    // 启动线程
             }
         }
 
@@ -574,14 +574,14 @@ namespace CYNOREL200A
         {
             while (IsReadInputState)
             {
-                byte[] redata = cmd.GetReadInputStateCmd(App.DeviceLocalAddress, 0x01, 0x11/**µ•ª˙µÿ÷∑**/);
+                byte[] redata = cmd.GetReadInputStateCmd(App.DeviceLocalAddress, 0x01, 0x11/**单机地址**/);
                 SendData(redata);
                 Thread.Sleep(1000);
             }
         }
         private void HandleReadInputState(byte[] redata)
         {
-            //ÂÖ±8‰∏™ÁªßÁîµÂô®
+            //共8个继电器
             byte[] relayState = redata.Skip(10).Take(16).ToArray();
             for (var i = 0; i < mo.InputStateArray?.Count(); i++)
             {
@@ -594,7 +594,7 @@ namespace CYNOREL200A
         private void btnReadOutputState_Click(object sender, RoutedEventArgs e)
         {
             if (!CommValidate("IsReadOutputState")) return;
-            byte[] redata = cmd.GetReadOutputStateParamCmd(App.DeviceLocalAddress, 0x01, 0x09/**µ•ª˙µÿ÷∑**/);
+            byte[] redata = cmd.GetReadOutputStateParamCmd(App.DeviceLocalAddress, 0x01, 0x09/**单机地址**/);
             SendData(redata);
         }
 
@@ -602,7 +602,7 @@ namespace CYNOREL200A
         {
             while (IsReadOutputState)
             {
-                byte[] redata = cmd.GetReadOutputStateParamCmd(App.DeviceLocalAddress, 0x01, 0x09/**µ•ª˙µÿ÷∑**/);
+                byte[] redata = cmd.GetReadOutputStateParamCmd(App.DeviceLocalAddress, 0x01, 0x09/**单机地址**/);
                 SendData(redata);
                 Thread.Sleep(1000);
             }
@@ -611,7 +611,7 @@ namespace CYNOREL200A
         private void btnReadOutputParam_Click(object sender, RoutedEventArgs e)
         {
             if (!CommValidate()) return;
-            byte[] redata = cmd.GetReadOutputStateParamCmd(App.DeviceLocalAddress, 0x01, 0x13/**µ•ª˙µÿ÷∑**/);
+            byte[] redata = cmd.GetReadOutputStateParamCmd(App.DeviceLocalAddress, 0x01, 0x13/**单机地址**/);
             SendData(redata);
         }
 
@@ -637,7 +637,7 @@ namespace CYNOREL200A
                 twinkOnValues[i] = mo.OutputStateArray[i + 1].TwinkON;
             }
 
-            byte[] redata = cmd.GetWriteOutputParamCmd(App.DeviceLocalAddress, 0x01/**µ•ª˙µÿ÷∑**/, 0x13/**Œª÷√**/, saveFlagValues, twinkOnValues, twinkOffValues);
+            byte[] redata = cmd.GetWriteOutputParamCmd(App.DeviceLocalAddress, 0x01/**单机地址**/, 0x13/**位置**/, saveFlagValues, twinkOnValues, twinkOffValues);
             SendData(redata);
         }
 
@@ -655,7 +655,7 @@ namespace CYNOREL200A
                         writedata[i] = (uint)StateEnum.state1;
                     }
 
-                    redata = cmd.GetWriteOutputStateCmd(App.DeviceLocalAddress, 0x01/**µ•ª˙µÿ÷∑**/, 0x9/**Œª÷√**/, writedata);
+                    redata = cmd.GetWriteOutputStateCmd(App.DeviceLocalAddress, 0x01/**单机地址**/, 0x9/**位置**/, writedata);
                     SendData(redata);
                     nums++;
                     break;
@@ -666,15 +666,15 @@ namespace CYNOREL200A
                         writedata[i] = (uint)StateEnum.state0;
                     }
 
-                    redata = cmd.GetWriteOutputStateCmd(App.DeviceLocalAddress, 0x01/**µ•ª˙µÿ÷∑**/, 0x9/**Œª÷√**/, writedata);
+                    redata = cmd.GetWriteOutputStateCmd(App.DeviceLocalAddress, 0x01/**单机地址**/, 0x9/**位置**/, writedata);
                     SendData(redata);
                     nums++;
                     break;
                 case 3:
                     nums = 1;
-                    Thread oThread = new Thread(new ThreadStart(WriteOutputStateThread)); // Âª∫Á´ãÊñ∞Á∫øÁ®ã
-                    oThread.IsBackground = true;   //ÊåáÂÆöÂÆÉ‰∏∫ÂêéÂè∞Á∫øÁ®ã
-                    oThread.Start();    // ÂêØÂä®Á∫øÁ®ã
+                    Thread oThread = new Thread(new ThreadStart(WriteOutputStateThread)); // 建立新线程
+                    oThread.IsBackground = true;   //指定它为后台线程
+                    oThread.Start();    // 启动线程
                     break;
             }
 
@@ -731,16 +731,16 @@ namespace CYNOREL200A
             }
 
 
-            byte[] redata = cmd.GetWriteOutputStateCmd(App.DeviceLocalAddress, 0x01/**µ•ª˙µÿ÷∑**/, xh/**Œª÷√**/, writedata);
+            byte[] redata = cmd.GetWriteOutputStateCmd(App.DeviceLocalAddress, 0x01/**单机地址**/, xh/**位置**/, writedata);
             SendData(redata);
         }
 
         private void btnWriteOutputState_Click(object sender, RoutedEventArgs e)
         {
             if (!CommValidate()) return;
-            Thread oThread = new Thread(new ThreadStart(WriteOutputStateThread)); // Âª∫Á´ãÊñ∞Á∫øÁ®ã
-            oThread.IsBackground = true;   //ÊåáÂÆöÂÆÉ‰∏∫ÂêéÂè∞Á∫øÁ®ã
-            oThread.Start();    // ÂêØÂä®Á∫øÁ®ã
+            Thread oThread = new Thread(new ThreadStart(WriteOutputStateThread)); // 建立新线程
+            oThread.IsBackground = true;   //指定它为后台线程
+            oThread.Start();    // 启动线程
         }
 
         private void WriteOutputStateThread()
@@ -753,7 +753,7 @@ namespace CYNOREL200A
             {
                 for (var i = 1; i <= 6; i++)
                 {
-                    //1ÂºÄ
+                    //1开
                     for (var xx = 0; xx < 2; xx++)
                     {
                         uint[] writedata = new uint[1];
@@ -767,12 +767,12 @@ namespace CYNOREL200A
                         }
 
 
-                        byte[] redata = cmd.GetWriteOutputStateCmd(App.DeviceLocalAddress, 0x01/**µ•ª˙µÿ÷∑**/, cmd.strTouints(i.ToString())/**Œª÷√**/, writedata);
+                        byte[] redata = cmd.GetWriteOutputStateCmd(App.DeviceLocalAddress, 0x01/**单机地址**/, cmd.strTouints(i.ToString())/**位置**/, writedata);
                         SendData(redata);
                         System.Threading.Thread.Sleep(100);
 
-                        //ËØªËæìÂÖ•Áä∂ÊÄÅ
-                        byte[] redata1 = cmd.GetReadInputStateCmd(App.DeviceLocalAddress, 0x01, 0x11/**µ•ª˙µÿ÷∑**/);
+                        //读输入状态
+                        byte[] redata1 = cmd.GetReadInputStateCmd(App.DeviceLocalAddress, 0x01, 0x11/**单机地址**/);
                         SendData(redata1);
                         Thread.Sleep(500);
                     }
@@ -947,18 +947,18 @@ namespace CYNOREL200A
         private void btnReadRF_Click(object sender, RoutedEventArgs e)
         {
             if (!CommValidate()) return;
-            byte[] redata = cmd.GetReadRFParamCmd(App.DeviceLocalAddress, 0x01/**µ•ª˙µÿ÷∑**/);
+            byte[] redata = cmd.GetReadRFParamCmd(App.DeviceLocalAddress, 0x01/**单机地址**/);
             SendData(redata);
         }
         private void btnWriteRF_Click(object sender, RoutedEventArgs e)
         {
             if (!CommValidate()) return;
-            //ÈÄöÈÅì1Ë°®Á§∫Ë∑≥È¢ëÂÖ≥Èó≠Ôºå0Ë°®Á§∫Ë∑≥È¢ëÂºÄÂêØ
+            //通道1表示跳频关闭，0表示跳频开启
  
             uint Channelvalues = cmd.strTouints(cbRFChannel.SelectedValue?.ToString());
 
             uint RfPower = cmd.strTouints( cbRFPower.SelectedItem?.ToString() );
-            byte[] redata = cmd.GetWriteRFParamCmd(App.DeviceLocalAddress, 0x01/**µ•ª˙µÿ÷∑**/, RFSwitchValues, Channelvalues, RfPower);
+            byte[] redata = cmd.GetWriteRFParamCmd(App.DeviceLocalAddress, 0x01/**单机地址**/, RFSwitchValues, Channelvalues, RfPower);
             SendData(redata);
         }
 
@@ -987,7 +987,7 @@ namespace CYNOREL200A
                             }
 
 
-                            //Ê≠§Â§ÑÊú¨Â∏¶Êúâ‰∏™‰ø°ÈÅì‰∫å;
+                            //此处本带有个信道二;
                             cbRFChannel.SelectedValue = RFParamValuesArray[1];
                             cbRFPower.SelectedItem = RFParamValuesArray[2];
                         }));
@@ -1059,13 +1059,13 @@ namespace CYNOREL200A
         private void btnReadMount_Click(object sender, RoutedEventArgs e)
         {
             if (!CommValidate()) return;
-            byte[] redata = cmd.GetReadMountCmd(App.DeviceLocalAddress, 0x01/**µ•ª˙µÿ÷∑**/);
+            byte[] redata = cmd.GetReadMountCmd(App.DeviceLocalAddress, 0x01/**单机地址**/);
             SendData(redata);
         }
         private void btnWriteMount_Click(object sender, RoutedEventArgs e)
         {
             if (!CommValidate()) return;
-            //‰∏ä‰º†Âë®ÊúüÊó∂Èó¥| 4 | ÂçïÁ≤æÂ∫¶ÊµÆÁÇπÊï∞ | ÈúÄÂ∫èÂàóÂåñ
+            //上传周期时间| 4 | 单精度浮点数 | 需序列化
             if (!cmd.strIsFloat(tbCycleTime.Text.Trim()))
             {
                 MessageBox.Show("上传周期时间必须为数字!");
@@ -1073,7 +1073,7 @@ namespace CYNOREL200A
                 return;
             }
 
-            //ÊåÇËΩΩËÆæÂ§áÊï∞Èáè | 4 | Êó†Á¨¶Âè∑Êï¥Êï∞ | ‰∏çÈúÄÂ∫èÂàóÂåñ ÊúÄÂ§ß32‰∏™ËÆæÂ§á
+            //挂载设备数量 | 4 | 无符号整数 | 不需序列化 最大32个设备
             if (!cmd.strIsInt(tbEqupmentNums.Text.Trim()))
             {
                 MessageBox.Show("挂载设备数量必须为数字!");
@@ -1081,7 +1081,7 @@ namespace CYNOREL200A
                 return;
             }
 
-            //ËΩÆËØ¢Âª∂Êó∂ | 4 | ÂçïÁ≤æÂ∫¶ÊµÆÁÇπÊï∞ | ÈúÄÂ∫èÂàóÂåñ
+            //轮询延时 | 4 | 单精度浮点数 | 需序列化
             if (!cmd.strIsFloat(tbPollDelay.Text.Trim()))
             {
                 MessageBox.Show("轮询延时必须为数字!");
@@ -1104,7 +1104,7 @@ namespace CYNOREL200A
             mount.CheckDigit = cmd.strTouints(cbCheckDigit.SelectedValue?.ToString());
             mount.DataBits = cmd.strTouints(cbDataBits.SelectedValue?.ToString());
             mount.StopBits = cmd.strTouints(cbStopBits.SelectedValue?.ToString());
-            byte[] redata = cmd.GetWriteMountCmd(App.DeviceLocalAddress, 0x01/**µ•ª˙µÿ÷∑**/, mount);
+            byte[] redata = cmd.GetWriteMountCmd(App.DeviceLocalAddress, 0x01/**单机地址**/, mount);
             SendData(redata);
 
 
@@ -1149,8 +1149,8 @@ namespace CYNOREL200A
                     break;
             }
 
-            //Ëé∑ÂèñÊú¨Âú∞ËÆæÂ§áÂú∞ÂùÄ
-            byte[] redata = cmd.GetReadTestCmd(App.DeviceLocalAddress, 0x01/**µ•ª˙µÿ÷∑**/, xh);
+            //获取本地设备地址
+            byte[] redata = cmd.GetReadTestCmd(App.DeviceLocalAddress, 0x01/**单机地址**/, xh);
             SendData(redata);
         }
 
@@ -1168,9 +1168,9 @@ namespace CYNOREL200A
                     mo.PortArray[data[9] - 1].State = true;
                     TestXh = data[9] - 1;
                     int xh = TestXh;
-                    Thread oThread = new Thread(() => ReadTestThread(xh)); // Âª∫Á´ãÊñ∞Á∫øÁ®ã
-                    oThread.IsBackground = true;   //ÊåáÂÆöÂÆÉ‰∏∫ÂêéÂè∞Á∫øÁ®ã
-                    oThread.Start();    // ÂêØÂä®Á∫øÁ®ã
+                    Thread oThread = new Thread(() => ReadTestThread(xh)); // 建立新线程
+                    oThread.IsBackground = true;   //指定它为后台线程
+                    oThread.Start();    // 启动线程
                 }
             }
         }
@@ -1249,31 +1249,31 @@ namespace CYNOREL200A
         }
 
         /// <summary>
-        /// ÊÅ¢Â§ç
+        /// 恢复
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
         private void btnReduct_Click(object sender, RoutedEventArgs e)
         {
             if (!CommValidate()) return;
-            Thread oThread = new Thread(new ThreadStart(ReductThread)); // Âª∫Á´ãÊñ∞Á∫øÁ®ã
-            oThread.IsBackground = true;   //ÊåáÂÆöÂÆÉ‰∏∫ÂêéÂè∞Á∫øÁ®ã
-            oThread.Start();    // ÂêØÂä®Á∫øÁ®ã
+            Thread oThread = new Thread(new ThreadStart(ReductThread)); // 建立新线程
+            oThread.IsBackground = true;   //指定它为后台线程
+            oThread.Start();    // 启动线程
         }
 
         private void ReductThread()
         {
-            //ËÆæÁΩÆËÆ°Êï∞ÂÄº‰∏∫0
+            //设置计数值为0
             uint[] countValues = new uint[mo.CountArray.Count()];
             for (var i = 0; i < mo.CountArray?.Count(); i++)
             {
                 countValues[i] = 0;
             }
 
-            byte[] redata = cmd.GetWriteCountCmd(App.DeviceLocalAddress, 0x01/**µ•ª˙µÿ÷∑**/, 0x09/**Œª÷√**/, countValues);
+            byte[] redata = cmd.GetWriteCountCmd(App.DeviceLocalAddress, 0x01/**单机地址**/, 0x09/**位置**/, countValues);
             SendData(redata);
             System.Threading.Thread.Sleep(500);
-            //ËÆæÁΩÆÊ®°ÊãüÈáè‰∏∫0
+            //设置模拟量为0
             uint[] stepValues = new uint[mo.CountArray.Count()];
             for (var i = 0; i < mo.CountArray?.Count(); i++)
             {
@@ -1289,20 +1289,20 @@ namespace CYNOREL200A
             {
                 closeValues[i] = 0.01;
             }
-            byte[] redata1 = cmd.GetWriteCountParamCmd(App.DeviceLocalAddress, 0x01/**µ•ª˙µÿ÷∑**/, 0x13/**Œª÷√**/, stepValues, delayValues, closeValues);
+            byte[] redata1 = cmd.GetWriteCountParamCmd(App.DeviceLocalAddress, 0x01/**单机地址**/, 0x13/**位置**/, stepValues, delayValues, closeValues);
             SendData(redata1);
             System.Threading.Thread.Sleep(500);
-            //ÊâÄÊúâ1-8Ë∑ØÈó≠ÂêàÊåáÁ§∫ÁÅØÂ∏∏‰∫Æ
+            //所有1-8路闭合指示灯常亮
             uint[] outputStateValues = new uint[8];
             AllOutputState = 1;
             for (var i = 0; i < outputStateValues?.Count(); i++)
             {
                 outputStateValues[i] = 1;
             }
-            byte[] redata2 = cmd.GetWriteOutputStateCmd(App.DeviceLocalAddress, 0x01/**µ•ª˙µÿ÷∑**/, 0x9/**Œª÷√**/, outputStateValues);
+            byte[] redata2 = cmd.GetWriteOutputStateCmd(App.DeviceLocalAddress, 0x01/**单机地址**/, 0x9/**位置**/, outputStateValues);
             SendData(redata2);
             System.Threading.Thread.Sleep(500);
-            //ËÆæÁΩÆÊâÄÊúâ1-8Ë∑ØÁîµÊú∫ÂèÇÊï∞Ê®°ÊãüÈáè‰∏∫0ÔºåÂºÄÈó≠Êó∂Èó¥‰∏∫100 + param[0]* 10ms,Âõ∫ÂÆö‰∏∫0.1ÁßíÔºåÁÇπÂä®ÂÖ≥Èó≠ÂêéÊó∂Èó¥‰∏∫100 + param[1]*10msÔºåÈªòËÆ§0.1Áßí
+            //设置所有1-8路电机参数模拟量为0，开闭时间为100 + param[0]* 10ms,固定为0.1秒，点动关闭后时间为100 + param[1]*10ms，默认0.1秒
             uint[] saveFlagValues = new uint[mo.OutputStateArray.Count() - 1];
             for (var i = 0; i < mo.OutputStateArray?.Count(); i++)
             {
@@ -1322,12 +1322,12 @@ namespace CYNOREL200A
                 twinkOnValues[i] = 0.1;
             }
 
-            redata1 = cmd.GetWriteOutputParamCmd(App.DeviceLocalAddress, 0x01/**µ•ª˙µÿ÷∑**/, 0x13/**Œª÷√**/, saveFlagValues, twinkOnValues, twinkOffValues);
+            redata1 = cmd.GetWriteOutputParamCmd(App.DeviceLocalAddress, 0x01/**单机地址**/, 0x13/**位置**/, saveFlagValues, twinkOnValues, twinkOffValues);
             SendData(redata1);
         }
 
         /// <summary>
-        /// ‰∏ÄÈîÆÊµãËØï
+        /// 一键测试
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
@@ -1361,9 +1361,9 @@ namespace CYNOREL200A
                     IsOneTest = true;
                     btnOneTest.DataContext = true;
 
-                    Thread oThread = new Thread(new ThreadStart(OneTestThread)); // Âª∫Á´ãÊñ∞Á∫øÁ®ã
-                    oThread.IsBackground = true;   //ÊåáÂÆöÂÆÉ‰∏∫ÂêéÂè∞Á∫øÁ®ã
-                    oThread.Start();    // ÂêØÂä®Á∫øÁ®ã
+                    Thread oThread = new Thread(new ThreadStart(OneTestThread)); // 建立新线程
+                    oThread.IsBackground = true;   //指定它为后台线程
+                    oThread.Start();    // 启动线程
                 }
             }
         }
@@ -1379,7 +1379,7 @@ namespace CYNOREL200A
 
                     for (var a = 0; a < 2 && IsOneTest; a++)
                     {
-                        //ÂÜôËæìÂá∫ÂºÄÂÖ≥ÈáèÔºåÊâìÂºÄÊàñÂÖ≥Èó≠ 
+                        //写输出开关量，打开或关闭 
                         uint[] outputState1 = new uint[1];
                         if (a == 0)
                         {
@@ -1389,9 +1389,9 @@ namespace CYNOREL200A
                         {
                             outputState1[0] = 0;
                         }
-                        byte[] reSetOutputState1 = cmd.GetWriteOutputStateCmd(deviceAddress, 0x01/**µ•ª˙µÿ÷∑**/, xh/**Œª÷√**/, outputState1);
+                        byte[] reSetOutputState1 = cmd.GetWriteOutputStateCmd(deviceAddress, 0x01/**单机地址**/, xh/**位置**/, outputState1);
                         var writeOutputResponse = await App.TcpHelper.SendAndReceviceData(reSetOutputState1, 100, 100, 100);
-                        //‰∏ÄÈîÆÊµãËØïÔºöÁ¨¨1Ë∑ØÂÜôËæìÂá∫Áä∂ÊÄÅÊàêÂäüÔºö
+                        //一键测试：第1路写输出状态成功：
                         var revData1 = cmd.CheckReceiceData(writeOutputResponse);
                         var oneTestName1 = $"一键测试：写第【{xh}】路状态【{outputState1[0]}】";
                         if (revData1["DataCorrect"] == "true")
@@ -1405,9 +1405,9 @@ namespace CYNOREL200A
                             failIndex++;
                         }
                         System.Threading.Thread.Sleep(100);
-                        //ËæìÂÖ•xxË∑Ø,‰ΩøÁî®ËØªËæìÂÖ•Â∫îÁ≠îÊåá‰ª§|‰∏ªÊú∫Âú∞ÂùÄ|ÂäüËÉΩÁ†Å=0x49|Êï∞ÊçÆÂüüÈïøÂ∫¶=2
-                        //| ÁªßÁîµÂô®1Áä∂ÊÄÅ | ËæìÂÖ•Á´ØÂè£1Áä∂ÊÄÅ
-                        //‰∏ª0x01ÂÜôËæìÂá∫Âú∞ÂùÄ[2Ë∑ØÊòØ05]:Á¨¨1Ë∑ØÂÜôËæìÂá∫09Âêó(2~8Ë∑ØÁî®)
+                        //输入xx路,使用读输入应答指令|主机地址|功能码=0x49|数据域长度=2
+                        //| 继电器1状态 | 输入端口1状态
+                        //主0x01写输出地址[2路是05]:第1路写输出09吗(2~8路用)
                         uint jdqIndex = xh;
                         if (xh == 5)
                         {
@@ -1417,11 +1417,11 @@ namespace CYNOREL200A
                         {
                             jdqIndex = 2;
                         }
-                        byte[] readInput2 = cmd.GetReadInputStateCmd(deviceAddress, 0x01/**µ•ª˙µÿ÷∑**/, jdqIndex);
-                        //Á¨¨Âá†Ë∑ØÁä∂ÊÄÅ: Ê≠£ÂèçÂà∂Ê≠£||Ê≠£Âà∂Ê≠£ËøîÂõû
-                        //ÂèëÈÄÅÊåá‰ª§
+                        byte[] readInput2 = cmd.GetReadInputStateCmd(deviceAddress, 0x01/**单机地址**/, jdqIndex);
+                        //第几路状态: 正反制正||正制正返回
+                        //发送指令
                         var readInputResponse = await App.TcpHelper.SendAndReceviceData(readInput2, 100, 100, 100);
-                        //Á°ÆÂÆöÂ∑•Êìç
+                        //确定工操
                         var revData2 = cmd.CheckReceiceData(readInputResponse);
                         var oneTestName2 = $"一键测试：第【{jdqIndex}】路";
                         if (revData2["DataCorrect"] == "true")
@@ -1445,15 +1445,15 @@ namespace CYNOREL200A
 
                         System.Threading.Thread.Sleep(100);
 
-                        //ËØªËÆ°Êï∞ÂèÇÊï∞
-                        //‰∏ª0x01
-                        //ÂäüËÉΩÁ†Å=0x51,
-                        //Êï∞ÊçÆÂüüÈïøÂ∫¶=0x02
-                        //| ÁªßÁîµÂô®1Áä∂ÊÄÅ | ËæìÂÖ•Á´ØÂè£1Áä∂ÊÄÅ ÊåáÂÆöÁ¨¨Âá†Ë∑Ø
-                        byte[] readOutputCount = cmd.GetReadCountParamCmd(deviceAddress, 0x01/**µ•ª˙µÿ÷∑**/, jdqIndex);
-                        //ÂèëÈÄÅÊåá‰ª§
+                        //读计数参数
+                        //主0x01
+                        //功能码=0x51,
+                        //数据域长度=0x02
+                        //| 继电器1状态 | 输入端口1状态 指定第几路
+                        byte[] readOutputCount = cmd.GetReadCountParamCmd(deviceAddress, 0x01/**单机地址**/, jdqIndex);
+                        //发送指令
                         var readCountResponse = await App.TcpHelper.SendAndReceviceData(readOutputCount, 100, 100, 100);
-                        //Á°ÆÂÆöÂ∑•Êìç
+                        //确定工操
                         var revData3 = cmd.CheckReceiceData(readCountResponse);
                         var oneTestName3 = $"一键测试：第【{jdqIndex}】路";
                         if (revData3["DataCorrect"] == "true")
