@@ -453,8 +453,7 @@ namespace SP_CountButtonBox
         #region 读地址
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            var isContinue = CommValidate();
-            if (!isContinue)
+            if (!CommValidate())
                 return;
             var readAddressdata = cmd.GetReadDeviceAdressCmd();
             SendData(readAddressdata);
@@ -463,8 +462,7 @@ namespace SP_CountButtonBox
         #region 写地址
         private void Button_Click_1(object sender, RoutedEventArgs e)
         {
-            var isContinue = CommValidate();
-            if (!isContinue)
+            if (!CommValidate())
                 return;
             if (string.IsNullOrWhiteSpace(txtLocal.Text))
             {
@@ -508,8 +506,7 @@ namespace SP_CountButtonBox
         #region 读光电
         private void Button_Click_2(object sender, RoutedEventArgs e)
         {
-            var isContinue = CommValidate();
-            if (!isContinue)
+            if (!CommValidate())
                 return;
             if (cboRoad1.ItemsSource != null && cboRoad1.SelectedItem != null && cboRoad1.SelectedIndex != -1)
             {
@@ -536,8 +533,7 @@ namespace SP_CountButtonBox
         #region 写光电
         private void Button_Click_3(object sender, RoutedEventArgs e)
         {
-            var isContinue = CommValidate();
-            if (!isContinue)
+            if (!CommValidate())
                 return;
             if (cboRoad1.ItemsSource != null && cboRoad1.SelectedItem != null && cboRoad1.SelectedIndex != -1)
             {
@@ -723,8 +719,7 @@ namespace SP_CountButtonBox
         #region 查询光电参数
         private void Button_Click_4(object sender, RoutedEventArgs e)
         {
-            var isContinue = CommValidate();
-            if (!isContinue)
+            if (!CommValidate())
                 return;
             if (cboRoad2.ItemsSource != null && cboRoad2.SelectedItem != null && cboRoad2.SelectedIndex != -1)
             {
@@ -772,8 +767,7 @@ namespace SP_CountButtonBox
         #region 配置光电参数
         private void Button_Click_5(object sender, RoutedEventArgs e)
         {
-            var isContinue = CommValidate();
-            if (!isContinue)
+            if (!CommValidate())
                 return;
             if (cboRoad2.ItemsSource != null && cboRoad2.SelectedItem != null && cboRoad2.SelectedIndex != -1)
             {
@@ -1031,8 +1025,7 @@ namespace SP_CountButtonBox
         #region 读计数值
         private void Button_Click_6(object sender, RoutedEventArgs e)
         {
-            var isContinue = CommValidate("IsReadCountValues");
-            if (!isContinue)
+            if (!CommValidate("IsReadCountValues"))
                 return;
             //开启读取
             if (IsReadCountValues)
