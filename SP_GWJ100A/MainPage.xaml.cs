@@ -471,8 +471,7 @@ namespace SP_GWJ100A
         /// <param name="e"></param>
         private void BtnReadCard_Click(object sender, RoutedEventArgs e)
         {
-            bool res = CommValidate("");
-            if (!res)
+            if (!CommValidate(""))
             {
                 return;
             }
@@ -488,8 +487,7 @@ namespace SP_GWJ100A
         /// <param name="e"></param>
         private void BtnWriteCard_Click(object sender, RoutedEventArgs e)
         {
-            bool res = CommValidate("");
-            if (!res)
+            if (!CommValidate(""))
             {
                 return;
             }
@@ -517,8 +515,7 @@ namespace SP_GWJ100A
         //两个路计数值清零
         private void BtnReduct_Click(object sender, RoutedEventArgs e)
         {
-            bool res = CommValidate("");
-            if (!res)
+            if (!CommValidate(""))
             {
                 return;
             }
@@ -575,8 +572,7 @@ namespace SP_GWJ100A
 
         private void BtnReadCount_Click(object sender, RoutedEventArgs e)
         {
-            bool res = CommValidate("IsReadCountValues");
-            if (!res)
+            if (!CommValidate("IsReadCountValues"))
             {
                 return;
             }
@@ -615,8 +611,7 @@ namespace SP_GWJ100A
         //两个计数值般写
         private void BtnWriteCount_Click(object sender, RoutedEventArgs e)
         {
-            bool res = CommValidate("");
-            if (!res)
+            if (!CommValidate(""))
             {
                 return;
             }
@@ -655,8 +650,7 @@ namespace SP_GWJ100A
 
         private void BtnReadCountParam_Click(object sender, RoutedEventArgs e)
         {
-            bool res = CommValidate("");
-            if (!res)
+            if (!CommValidate(""))
             {
                 return;
             }
@@ -672,8 +666,7 @@ namespace SP_GWJ100A
 
         private void BtnWriteCountParam_Click(object sender, RoutedEventArgs e)
         {
-            bool res = CommValidate("");
-            if (!res)
+            if (!CommValidate(""))
             {
                 return;
             }
@@ -778,8 +771,7 @@ namespace SP_GWJ100A
 
         private void BtnReadOutputState_Click(object sender, RoutedEventArgs e)
         {
-            bool res = CommValidate("IsReadOutputState");
-            if (!res)
+            if (!CommValidate("IsReadOutputState"))
             {
                 return;
             }
@@ -800,8 +792,7 @@ namespace SP_GWJ100A
 
         private void BtnWriteOutputState2_Click(object sender, RoutedEventArgs e)
         {
-            bool res = CommValidate("");
-            if (!res)
+            if (!CommValidate(""))
             {
                 return;
             }
@@ -878,8 +869,7 @@ namespace SP_GWJ100A
 
         private void BtnReadOutputParam_Click(object sender, RoutedEventArgs e)
         {
-            bool res = CommValidate("");
-            if (!res)
+            if (!CommValidate(""))
             {
                 return;
             }
@@ -895,8 +885,7 @@ namespace SP_GWJ100A
 
         private void BtnWriteOutputParam_Click(object sender, RoutedEventArgs e)
         {
-            bool res = CommValidate("");
-            if (!res)
+            if (!CommValidate(""))
             {
                 return;
             }
@@ -987,8 +976,7 @@ namespace SP_GWJ100A
 
         private void ElOutState_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            bool res = CommValidate("");
-            if (!res)
+            if (!CommValidate(""))
             {
                 return;
             }
@@ -1036,8 +1024,7 @@ namespace SP_GWJ100A
 
         private void BtnReadCall_Click(object sender, RoutedEventArgs e)
         {
-            bool res = CommValidate("");
-            if (!res)
+            if (!CommValidate(""))
             {
                 return;
             }
@@ -1053,8 +1040,7 @@ namespace SP_GWJ100A
 
         private void BtnWriteAllData_Click(object sender, RoutedEventArgs e)
         {
-            bool res = CommValidate("");
-            if (!res)
+            if (!CommValidate(""))
             {
                 return;
             }
@@ -1073,8 +1059,7 @@ namespace SP_GWJ100A
 
         private void BtnWriteCallName_Click(object sender, RoutedEventArgs e)
         {
-            bool res = CommValidate("");
-            if (!res)
+            if (!CommValidate(""))
             {
                 return;
             }
@@ -1112,8 +1097,7 @@ namespace SP_GWJ100A
 
         private void HandleWriteCallState(byte[] bytes)
         {
-            bool res = CommValidate("IsReadCountValues");
-            if (!res)
+            if (!CommValidate("IsReadCountValues"))
             {
                 return;
             }
