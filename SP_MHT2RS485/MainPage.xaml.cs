@@ -172,8 +172,7 @@ namespace SP_MHT2RS485
 
         private void BtnWriteDevice_Click(object sender, RoutedEventArgs e)
         {
-            bool commCheck = CommValidate();
-            if (!commCheck)
+            if (!CommValidate())
             {
                 return;
             }
@@ -194,8 +193,7 @@ namespace SP_MHT2RS485
 
         private void BtnReadDeviceInfo_Click(object sender, RoutedEventArgs e)
         {
-            bool commCheck = CommValidate();
-            if (!commCheck)
+            if (!CommValidate())
             {
                 return;
             }
@@ -209,8 +207,7 @@ namespace SP_MHT2RS485
 
         private void BtnReadWSD_Click(object sender, RoutedEventArgs e)
         {
-            bool commCheck = CommValidate();
-            if (!commCheck)
+            if (!CommValidate())
             {
                 return;
             }
